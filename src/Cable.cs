@@ -12,6 +12,8 @@ public enum LoadOption{
     None = 0,
     Design = 1,
     Full = 2,
+    Play,
+    Skeleton,
 }
 
 [RequireComponent(typeof(MeshFilter))]

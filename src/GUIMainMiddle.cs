@@ -94,8 +94,7 @@ public class GUIMainMiddle : GUIMainBase {
 	
 	protected override void OnAwakeEvent()
 	{
-		// This calls base.OnAwakeData, not base.OnAwakeEvent.
-		base.OnAwakeData();
+		base.OnAwakeEvent();
 	}
 	
 	protected override void OnLoadUI(){

@@ -153,7 +153,7 @@ public class SnapObject : CachedComponentBase
 
 	public static GameObject SnapMove2(SnapPoint snapPoint1, SnapPoint snapPoint2)
 	{
-		return SnapMove2(snapPoint1, snapPoint2, null);
+		return SnapMove2(snapPoint1, snapPoint2, (Transform)null);
 	}
 
 	/// <summary>

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 /// <summary>
 /// Runs the external updater executable to check for and apply updates.

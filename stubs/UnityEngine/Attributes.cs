@@ -1,0 +1,58 @@
+// A stand-in for the Unity engine, written for this project: the script attributes the code carries.
+using System;
+
+namespace UnityEngine
+{
+	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property, Inherited = true, AllowMultiple = false)]
+	public sealed class HideInInspector : Attribute
+	{
+	}
+
+	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
+	public sealed class SerializeField : Attribute
+	{
+	}
+
+	[AttributeUsage(AttributeTargets.Class, Inherited = true, AllowMultiple = false)]
+	public sealed class ExecuteInEditMode : Attribute
+	{
+	}
+
+	[AttributeUsage(AttributeTargets.Class, Inherited = true, AllowMultiple = false)]
+	public sealed class AddComponentMenu : Attribute
+	{
+		public AddComponentMenu(string menuName)
+		{
+			componentMenu = menuName;
+		}
+
+		public string componentMenu { get; private set; }
+	}
+
+	// AddComponent adds the required components first (GameObject.AddComponent reads these).
+	[AttributeUsage(AttributeTargets.Class, Inherited = true, AllowMultiple = true)]
+	public sealed class RequireComponent : Attribute
+	{
+		public Type m_Type0;
+		public Type m_Type1;
+		public Type m_Type2;
+
+		public RequireComponent(Type requiredComponent)
+		{
+			m_Type0 = requiredComponent;
+		}
+
+		public RequireComponent(Type requiredComponent, Type requiredComponent2)
+		{
+			m_Type0 = requiredComponent;
+			m_Type1 = requiredComponent2;
+		}
+
+		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
+		{
+			m_Type0 = requiredComponent;
+			m_Type1 = requiredComponent2;
+			m_Type2 = requiredComponent3;
+		}
+	}
+}

@@ -1,0 +1,439 @@
+// A stand-in for the Unity engine, written for this project: Component, Behaviour and MonoBehaviour
+// (enabled, coroutines, Invoke).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public class Component : Object
+	{
+		internal GameObject m_GameObject;
+
+		public GameObject gameObject { get { return m_GameObject; } }
+
+		public Transform transform { get { return (object)m_GameObject != null ? m_GameObject.m_Transform : null; } }
+
+		internal override string GetName()
+		{
+			return (object)m_GameObject != null ? m_GameObject.m_Name : m_Name;
+		}
+
+		internal override void SetName(string value)
+		{
+			if ((object)m_GameObject != null)
+				m_GameObject.m_Name = value;
+			else
+				m_Name = value;
+		}
+
+		public string tag
+		{
+			get { return m_GameObject.tag; }
+			set { m_GameObject.tag = value; }
+		}
+
+		public bool CompareTag(string tag)
+		{
+			return m_GameObject.CompareTag(tag);
+		}
+
+		public Collider collider { get { return m_GameObject.GetComponent<Collider>(); } }
+
+		public Renderer renderer { get { return m_GameObject.GetComponent<Renderer>(); } }
+
+		public Camera camera { get { return m_GameObject.GetComponent<Camera>(); } }
+
+		public Component GetComponent(Type type)
+		{
+			return m_GameObject.GetComponent(type);
+		}
+
+		public T GetComponent<T>()
+		{
+			return m_GameObject.GetComponent<T>();
+		}
+
+		public Component[] GetComponents(Type type)
+		{
+			return m_GameObject.GetComponents(type);
+		}
+
+		public T[] GetComponents<T>()
+		{
+			return m_GameObject.GetComponents<T>();
+		}
+
+		public Component GetComponentInChildren(Type type)
+		{
+			return m_GameObject.GetComponentInChildren(type);
+		}
+
+		public T GetComponentInChildren<T>()
+		{
+			return m_GameObject.GetComponentInChildren<T>();
+		}
+
+		public Component[] GetComponentsInChildren(Type type)
+		{
+			return m_GameObject.GetComponentsInChildren(type);
+		}
+
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
+		{
+			return m_GameObject.GetComponentsInChildren(type, includeInactive);
+		}
+
+		public T[] GetComponentsInChildren<T>()
+		{
+			return m_GameObject.GetComponentsInChildren<T>();
+		}
+
+		public T[] GetComponentsInChildren<T>(bool includeInactive)
+		{
+			return m_GameObject.GetComponentsInChildren<T>(includeInactive);
+		}
+
+		public Component GetComponentInParent(Type type)
+		{
+			return m_GameObject.GetComponentInParent(type);
+		}
+
+		public T GetComponentInParent<T>()
+		{
+			return m_GameObject.GetComponentInParent<T>();
+		}
+
+		public void SendMessage(string methodName)
+		{
+			m_GameObject.SendMessage(methodName);
+		}
+
+		public void SendMessage(string methodName, object value)
+		{
+			m_GameObject.SendMessage(methodName, value);
+		}
+
+		public void SendMessage(string methodName, SendMessageOptions options)
+		{
+			m_GameObject.SendMessage(methodName, options);
+		}
+
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		{
+			m_GameObject.SendMessage(methodName, value, options);
+		}
+
+		public void BroadcastMessage(string methodName)
+		{
+			m_GameObject.BroadcastMessage(methodName);
+		}
+
+		public void BroadcastMessage(string methodName, object parameter)
+		{
+			m_GameObject.BroadcastMessage(methodName, parameter);
+		}
+
+		public void BroadcastMessage(string methodName, SendMessageOptions options)
+		{
+			m_GameObject.BroadcastMessage(methodName, options);
+		}
+
+		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
+		{
+			m_GameObject.BroadcastMessage(methodName, parameter, options);
+		}
+
+		public void SendMessageUpwards(string methodName)
+		{
+			m_GameObject.SendMessageUpwards(methodName);
+		}
+
+		public void SendMessageUpwards(string methodName, object value)
+		{
+			m_GameObject.SendMessageUpwards(methodName, value);
+		}
+
+		public void SendMessageUpwards(string methodName, SendMessageOptions options)
+		{
+			m_GameObject.SendMessageUpwards(methodName, options);
+		}
+
+		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
+		{
+			m_GameObject.SendMessageUpwards(methodName, value, options);
+		}
+
+		// OnDisable and OnDestroy, then the component leaves its object. A Transform stays.
+		internal static void DestroyComponent(Component component)
+		{
+			if (component.m_Destroyed)
+				return;
+			if (component is Transform)
+			{
+				Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
+				return;
+			}
+			MonoBehaviour mb = component as MonoBehaviour;
+			if ((object)mb != null)
+			{
+				mb.Disable();
+				Coroutine.StopAll(mb);
+				MonoBehaviour.CancelAllInvokes(mb);
+				if (mb.m_Awoken)
+					Messages.Call(mb, "OnDestroy");
+			}
+			component.m_Destroyed = true;
+			if ((object)component.m_GameObject != null)
+				component.m_GameObject.m_Components.Remove(component);
+		}
+	}
+
+	public class Behaviour : Component
+	{
+		internal bool m_Enabled = true;
+
+		public bool enabled
+		{
+			get { return m_Enabled; }
+			set
+			{
+				if (m_Enabled == value)
+					return;
+				m_Enabled = value;
+				MonoBehaviour mb = this as MonoBehaviour;
+				if ((object)mb != null)
+					mb.UpdateEnabledState();
+			}
+		}
+	}
+
+	public class MonoBehaviour : Behaviour
+	{
+		internal bool m_Awoken;
+		internal bool m_Started;
+		// OnEnable has run and OnDisable not since.
+		internal bool m_EnabledState;
+
+		public MonoBehaviour()
+		{
+			useGUILayout = true;
+		}
+
+		public bool useGUILayout { get; set; }
+
+		public static void print(object message)
+		{
+			Debug.Log(message);
+		}
+
+		// Enabled, on an active object of the world, not destroyed: what the frame loop calls.
+		internal bool IsLive
+		{
+			get
+			{
+				return !m_Destroyed && m_Enabled && (object)m_GameObject != null && !m_GameObject.m_Destroyed &&
+					!m_GameObject.m_IsPrefab && m_GameObject.activeInHierarchy;
+			}
+		}
+
+		internal void AwakeAndEnable()
+		{
+			if (!m_Awoken)
+			{
+				m_Awoken = true;
+				Messages.Call(this, "Awake");
+			}
+			UpdateEnabledState();
+		}
+
+		internal void UpdateEnabledState()
+		{
+			bool should = m_Awoken && m_Enabled && !m_Destroyed && (object)m_GameObject != null &&
+				!m_GameObject.m_Destroyed && m_GameObject.activeInHierarchy;
+			if (should && !m_EnabledState)
+			{
+				m_EnabledState = true;
+				Messages.Call(this, "OnEnable");
+			}
+			else if (!should && m_EnabledState)
+			{
+				m_EnabledState = false;
+				Messages.Call(this, "OnDisable");
+			}
+		}
+
+		internal void Disable()
+		{
+			if (m_EnabledState)
+			{
+				m_EnabledState = false;
+				Messages.Call(this, "OnDisable");
+			}
+		}
+
+		// ---- Coroutines ----------------------------------------------------------------------------
+
+		public Coroutine StartCoroutine(IEnumerator routine)
+		{
+			return StartChecked(routine, null);
+		}
+
+		public Coroutine StartCoroutine(string methodName)
+		{
+			return StartByName(methodName, null, false);
+		}
+
+		public Coroutine StartCoroutine(string methodName, object value)
+		{
+			return StartByName(methodName, value, true);
+		}
+
+		Coroutine StartByName(string methodName, object value, bool hasArg)
+		{
+			object result;
+			if (!Messages.TryInvoke(this, methodName, value, hasArg, out result) || !(result is IEnumerator))
+			{
+				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
+				return null;
+			}
+			return StartChecked((IEnumerator)result, methodName);
+		}
+
+		Coroutine StartChecked(IEnumerator routine, string methodName)
+		{
+			if (routine == null)
+				throw new NullReferenceException("routine is null");
+			if (m_Destroyed || (object)m_GameObject == null || !m_GameObject.activeInHierarchy)
+			{
+				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+				return null;
+			}
+			return Coroutine.Start(this, routine, methodName);
+		}
+
+		public void StopCoroutine(string methodName)
+		{
+			Coroutine.Stop(this, c => c.m_MethodName == methodName);
+		}
+
+		public void StopCoroutine(IEnumerator routine)
+		{
+			Coroutine.Stop(this, c => ReferenceEquals(c.m_Routine, routine));
+		}
+
+		public void StopCoroutine(Coroutine routine)
+		{
+			Coroutine.Stop(this, c => ReferenceEquals(c, routine));
+		}
+
+		public void StopAllCoroutines()
+		{
+			Coroutine.StopAll(this);
+		}
+
+		// ---- Invoke --------------------------------------------------------------------------------
+
+		internal sealed class InvokeEntry
+		{
+			internal MonoBehaviour m_Owner;
+			internal string m_MethodName;
+			internal double m_Time;
+			internal float m_Rate;
+			internal bool m_Repeating;
+			internal bool m_Cancelled;
+		}
+
+		internal static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
+
+		public void Invoke(string methodName, float time)
+		{
+			AddInvoke(methodName, time, 0f, false);
+		}
+
+		public void InvokeRepeating(string methodName, float time, float repeatRate)
+		{
+			AddInvoke(methodName, time, repeatRate, true);
+		}
+
+		void AddInvoke(string methodName, float time, float rate, bool repeating)
+		{
+			InvokeEntry entry = new InvokeEntry();
+			entry.m_Owner = this;
+			entry.m_MethodName = methodName;
+			entry.m_Time = Time.s_Time + time;
+			entry.m_Rate = rate;
+			entry.m_Repeating = repeating;
+			s_Invokes.Add(entry);
+		}
+
+		public void CancelInvoke()
+		{
+			CancelAllInvokes(this);
+		}
+
+		public void CancelInvoke(string methodName)
+		{
+			foreach (InvokeEntry entry in s_Invokes)
+			{
+				if (entry.m_Owner == this && entry.m_MethodName == methodName)
+					entry.m_Cancelled = true;
+			}
+		}
+
+		public bool IsInvoking()
+		{
+			foreach (InvokeEntry entry in s_Invokes)
+			{
+				if (!entry.m_Cancelled && ReferenceEquals(entry.m_Owner, this))
+					return true;
+			}
+			return false;
+		}
+
+		public bool IsInvoking(string methodName)
+		{
+			foreach (InvokeEntry entry in s_Invokes)
+			{
+				if (!entry.m_Cancelled && ReferenceEquals(entry.m_Owner, this) && entry.m_MethodName == methodName)
+					return true;
+			}
+			return false;
+		}
+
+		internal static void CancelAllInvokes(MonoBehaviour owner)
+		{
+			foreach (InvokeEntry entry in s_Invokes)
+			{
+				if (ReferenceEquals(entry.m_Owner, owner))
+					entry.m_Cancelled = true;
+			}
+		}
+
+		// The frame loop's Invoke step: calls the due timers by name.
+		internal static void RunInvokes()
+		{
+			foreach (InvokeEntry entry in s_Invokes.ToArray())
+			{
+				if (entry.m_Cancelled)
+					continue;
+				if (entry.m_Owner.m_Destroyed)
+				{
+					entry.m_Cancelled = true;
+					continue;
+				}
+				if (entry.m_Time > Time.s_Time + 1e-6)
+					continue;
+				if (entry.m_Repeating)
+					entry.m_Time += entry.m_Rate;
+				else
+					entry.m_Cancelled = true;
+				if (!Messages.Call(entry.m_Owner, entry.m_MethodName))
+					Debug.LogError("Trying to Invoke method: " + entry.m_Owner.GetType().Name + "." + entry.m_MethodName +
+						" couldn't be called.");
+			}
+			s_Invokes.RemoveAll(e => e.m_Cancelled);
+		}
+	}
+}

@@ -1,0 +1,115 @@
+// A stand-in for the Unity engine, written for this project: the console log (Debug).
+using System;
+
+namespace UnityEngine
+{
+	/// <summary>The kind of a logged message (Unity's values).</summary>
+	public enum LogType
+	{
+		Error = 0,
+		Warning = 2,
+		Log = 3,
+		Exception = 4
+	}
+
+	/// <summary>
+	/// Logs to the console (errors and exceptions to stderr) and raises <see cref="onLog"/>, which the host
+	/// or tests may subscribe to. Line drawing is inert.
+	/// </summary>
+	public static class Debug
+	{
+		/// <summary>Raised for every logged message, after it is printed.</summary>
+		public static Action<LogType, string> onLog;
+
+		/// <summary>A release player: false.</summary>
+		public static bool isDebugBuild
+		{
+			get { return false; }
+		}
+
+		public static void Log(object message)
+		{
+			Write(LogType.Log, Text(message));
+		}
+
+		public static void Log(object message, Object context)
+		{
+			Write(LogType.Log, Text(message));
+		}
+
+		public static void LogWarning(object message)
+		{
+			Write(LogType.Warning, Text(message));
+		}
+
+		public static void LogWarning(object message, Object context)
+		{
+			Write(LogType.Warning, Text(message));
+		}
+
+		public static void LogError(object message)
+		{
+			Write(LogType.Error, Text(message));
+		}
+
+		public static void LogError(object message, Object context)
+		{
+			Write(LogType.Error, Text(message));
+		}
+
+		public static void LogException(Exception exception)
+		{
+			Write(LogType.Exception, exception == null ? "Null" : exception.ToString());
+		}
+
+		public static void LogException(Exception exception, Object context)
+		{
+			LogException(exception);
+		}
+
+		public static void DrawLine(Vector3 start, Vector3 end)
+		{
+		}
+
+		public static void DrawLine(Vector3 start, Vector3 end, Color color)
+		{
+		}
+
+		public static void DrawRay(Vector3 start, Vector3 dir)
+		{
+		}
+
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color)
+		{
+		}
+
+		static string Text(object message)
+		{
+			if (message == null)
+				return "Null";
+			string s = message.ToString();
+			return s == null ? "Null" : s;
+		}
+
+		static void Write(LogType type, string text)
+		{
+			switch (type)
+			{
+			case LogType.Error:
+			case LogType.Exception:
+				Console.Error.WriteLine(text);
+				break;
+			case LogType.Warning:
+				Console.Out.WriteLine("Warning: " + text);
+				break;
+			default:
+				Console.Out.WriteLine(text);
+				break;
+			}
+
+			Action<LogType, string> handler = onLog;
+			if (handler != null)
+				handler(type, text);
+		}
+	}
+}
