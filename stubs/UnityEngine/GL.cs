@@ -35,5 +35,9 @@ namespace UnityEngine
 		public static void Vertex(Vector3 v)
 		{
 		}
+
+		public static void Vertex3(float x, float y, float z)
+		{
+		}
 	}
 }

@@ -8,7 +8,6 @@ namespace UnityEngine
 	public enum TextureFormat
 	{
 		RGB24 = 3,
-		RGBA32 = 4,
 		ARGB32 = 5
 	}
 
@@ -49,8 +48,9 @@ namespace UnityEngine
 		TextureFormat m_Format;
 		Color[] m_Pixels;
 
+		/// <summary>An ARGB32 texture, as Unity 4 makes it.</summary>
 		public Texture2D(int width, int height)
-			: this(width, height, TextureFormat.RGBA32, true)
+			: this(width, height, TextureFormat.ARGB32, true)
 		{
 		}
 
