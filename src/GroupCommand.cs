@@ -1,0 +1,28 @@
+using UnityEngine;
+
+/// <summary>
+/// A group made of the army (_gameObject, the new group). Undo dissolves it as Robot.DestroyGroup
+/// does (the group is only deactivated); redo re-forms the same group and puts the events back as
+/// they were after grouping.
+/// </summary>
+public class GroupCommand : methodCommand
+{
+	private EventSnapshot _groupedEvents;
+
+	public GroupCommand(undoManager manager, Soldier[] army, GameObject group)
+		: base(manager, UndoStatus.Group, army, group)
+	{
+		_groupedEvents = new EventSnapshot(group.GetComponentsInChildren<AniSlideEvent>());
+	}
+
+	protected override void OnUnExcute()
+	{
+		robot.DestroyGroup(_gameObject.GetComponent<Group>());
+	}
+
+	protected override void OnExcute()
+	{
+		FormGroup();
+		_groupedEvents.Restore(robot.aniSlideShow, true);
+	}
+}
