@@ -1853,10 +1853,12 @@ public class GUIMain2013 : GUIMainMiddle
             }
             else if (Input.GetKeyDown(KeyCode.M) && EventSelection == SelectionType.ToEditEvent)
             {
+                _eventFlag = EventState.Add;
                 AddMoveEvent();
             }
             else if (Input.GetKeyDown(KeyCode.H))
             {
+                _eventFlag = EventState.Add;
                 AddHideEvent();
             }
             else if (Input.GetKeyDown(KeyCode.V))

@@ -138,6 +138,7 @@ public class PackageWindow : Window {
 		// Quantities are reset first, so confirming is based only on the current added list and
 		// doesn't add to earlier confirmations.
 		PartsData.InitQuantity();
+		ConnectorsData.InitQuantity();
 		
 		foreach(PackageData _data in _addedPackage)
 		{
@@ -160,6 +161,7 @@ public class PackageWindow : Window {
 		
 		
 		PartsData.CorrectQuantity((num > 0));
+		ConnectorsData.CorrectQuantity((num > 0));
 		
 	}
 }
