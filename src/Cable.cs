@@ -317,8 +317,8 @@ public class Cable : BaseComponent
 
     public void Refresh()
     {
-		// Overwrites the name just read from XML with the key and guid, for example "Servo[7]".
-		name = string.Format("{0}[{1:d}]", key, guid);
+		// Names the object after the key and guid, for example "Cable_3P[7]".
+		CachedGameObject.name = string.Format("{0}[{1:d}]", key, guid);
 		if(mesh != null){
 			MeshFilter meshfilter = GetComponent<MeshFilter>();
 			meshfilter.sharedMesh = mesh;

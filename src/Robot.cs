@@ -1131,11 +1131,6 @@ public class Robot : SingletonBase<Robot>
 					BaseObject bo	= thisGO.AddComponent<BaseObject>();
 					bo.SaveLayer();
 				}
-
-				// In Design mode the Part component is removed after it has built the mesh and
-				// children, so the object keeps its shape but is no longer typed as a part.
-				if(option == LoadOption.Design)
-					DestroyImmediate(part);
 			}
 			catch(Exception e)
 			{
@@ -1169,9 +1164,6 @@ public class Robot : SingletonBase<Robot>
 				BaseObject bo	= thisGO.AddComponent<BaseObject>();
 				bo.SaveLayer();
 			}
-
-			if(option == LoadOption.Design)
-				DestroyImmediate(fixer);
 		}
 		else if(type.Equals("cable"))
 		{
@@ -1200,9 +1192,6 @@ public class Robot : SingletonBase<Robot>
 				BaseObject bo	= thisGO.AddComponent<BaseObject>();
 				bo.SaveLayer();
 			}
-
-			if(option == LoadOption.Design)
-				DestroyImmediate(cable);	
 		}
 		else if(type.Equals("group"))
 		{
