@@ -243,18 +243,19 @@ public class AniSlideShow : CachedComponentBase
 	}
 
 	/// <summary>
-	/// Removes and destroys every event that plays after the current one (the lower indexes).
-	/// The current event stays current, now at index 0; with no current event nothing changes.
+	/// Removes and destroys every event below the current one in the event list, which shows
+	/// index 0 first (the higher indexes). The current event stays current; with no current event
+	/// nothing changes.
 	/// </summary>
 	public void RemoveBelowEvent()
 	{
 		Settle();
-		if (_currentIndex <= 0)
+		int from = _currentIndex + 1;
+		if (_currentIndex < 0 || from >= eventCount)
 			return;
 
-		List<AniSlideEvent> below = eventOrders.GetRange(0, _currentIndex);
-		eventOrders.RemoveRange(0, _currentIndex);
-		_currentIndex = 0;
+		List<AniSlideEvent> below = eventOrders.GetRange(from, eventCount - from);
+		eventOrders.RemoveRange(from, below.Count);
 		foreach (AniSlideEvent e in below)
 		{
 			if (e == null)

@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// A group made of the army (_gameObject, the new group). Undo dissolves it as Robot.DestroyGroup
-/// does (the group is only deactivated); redo re-forms the same group and puts the events back as
-/// they were after grouping.
+/// does (the group is only deactivated) and takes the members' views back; redo re-forms the
+/// same group and puts the events back as they were after grouping.
 /// </summary>
 public class GroupCommand : methodCommand
 {
@@ -17,6 +17,10 @@ public class GroupCommand : methodCommand
 
 	protected override void OnUnExcute()
 	{
+		// Grouping moved the members' views by SaveGroupView; SaveUngroupView moves them back.
+		foreach (BaseObject bo in ArmyObjects())
+			foreach (AniSlideEvent e in bo.GetComponentsInChildren<AniSlideEvent>())
+				e.SaveUngroupView();
 		robot.DestroyGroup(_gameObject.GetComponent<Group>());
 	}
 
