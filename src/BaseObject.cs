@@ -24,6 +24,9 @@ public class BaseObject : CachedComponentBase
 		// Layer index 2 is Unity's built-in Ignore Raycast layer; hidden or unselectable objects
 		// move there so picking skips them.
 		_Ignorelayer = 2;
+		// Also recorded here: an object built by a load can be put back by LoadTransform
+		// (Robot.ReadyToEdit) before its Start runs.
+		SaveTransform();
 	}
 	
 	// Use this for initialization
