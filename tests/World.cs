@@ -43,3 +43,55 @@ public static class HostInput
 		Host.Frame();
 	}
 }
+
+/// <summary>
+/// A world with the player's data folder under a temp folder, and the player's typed lines to
+/// drive a screen built by Player.Scene.
+/// </summary>
+public abstract class ScreenWorld : World, System.IDisposable
+{
+	protected readonly string root = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "design-player-tests", System.Guid.NewGuid().ToString("N"));
+	protected readonly System.IO.StringWriter output = new System.IO.StringWriter();
+	protected readonly Player.Commands commands;
+	readonly string _dataPath = Application.dataPath;
+	readonly string _persistentDataPath = Application.persistentDataPath;
+
+	protected ScreenWorld()
+	{
+		Player.Scene.PrepareData(root);
+		commands = new Player.Commands(output);
+	}
+
+	public void Dispose()
+	{
+		Host.Reset();
+		Application.dataPath = _dataPath;
+		Application.persistentDataPath = _persistentDataPath;
+		try
+		{
+			System.IO.Directory.Delete(root, true);
+		}
+		catch (System.IO.IOException)
+		{
+		}
+	}
+
+	/// <summary>
+	/// Runs each typed line; asserts that the player took it.
+	/// </summary>
+	protected void Run(params string[] lines)
+	{
+		foreach (string line in lines)
+			Assert.True(commands.Run(line), line);
+	}
+
+	/// <summary>
+	/// The screen as the player's show prints it.
+	/// </summary>
+	protected string Show()
+	{
+		output.GetStringBuilder().Clear();
+		commands.Run("show");
+		return output.ToString().Replace("\r", string.Empty);
+	}
+}
