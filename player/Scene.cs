@@ -93,6 +93,7 @@ namespace Player
 			plugins.localizations = LoadAll<TextAsset>("Localization");
 			c.localization = Build.Add<Localization>(sys, "Localization");
 			Build.Add<UpdateCheck>(sys, "UpdateCheck");
+			Build.Add<WMPlayer>(sys, "WMPlayer");
 			ButtonMethodHandle handle = Build.Add<ButtonMethodHandle>(sys, "ButtonMethodHandle");
 			handle._targetObject = c.screen;
 			handle._methodName = "MethodHandle";

@@ -27,7 +27,7 @@ public class UpdateCheck : SingletonBase<UpdateCheck>
     {
         get
         {
-            return string.Empty;
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, _updatorName);
         }
     }
 
