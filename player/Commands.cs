@@ -13,7 +13,7 @@ namespace Player
 	/// Runs one typed line at a time against the running scene, as the engine player would turn the
 	/// user's input into NGUI messages and input state:
 	/// click NAME, dclick NAME, drag NAME TARGET, type NAME TEXT, key KEY [ctrl] [shift] [alt],
-	/// mouse X Y [down|up|move|rdown|rup] (pixels, y from the top), wheel NOTCHES, wait SECONDS,
+	/// mouse X Y [down|up|move|rdown|rup] (pixels, y from the top), wheel NOTCHES, pinch PIXELS, wait SECONDS,
 	/// show, quit. After each line it runs frames until the coroutines the line started have
 	/// settled, or a second has passed.
 	/// </summary>
@@ -64,6 +64,9 @@ namespace Player
 						break;
 					case "wheel":
 						Wheel(Number(Arg(words, 1)));
+						break;
+					case "pinch":
+						Pinch(Number(Arg(words, 1)));
 						break;
 					case "wait":
 						Host.Frames(Mathf.Max(1, Mathf.RoundToInt(Number(Arg(words, 1)) * FramesPerSecond)));
@@ -332,6 +335,37 @@ namespace Player
 			if (screen != null)
 				screen.gameObject.SendMessage("OnScroll", notches * 0.1f, SendMessageOptions.DontRequireReceiver);
 			Host.Frame();
+		}
+
+		/// <summary>
+		/// Two fingers either side of the screen's centre spread apart by pixels (negative: pinched
+		/// together): they touch down, move and lift, and the full-screen InputScreen gets NGUI's
+		/// drag of the move.
+		/// </summary>
+		void Pinch(float pixels)
+		{
+			InputScreen screen = UnityEngine.Object.FindObjectOfType(typeof(InputScreen)) as InputScreen;
+			Vector2 centre = new Vector2(Screen.width / 2f, Screen.height / 2f);
+			Vector2 half = new Vector2(50f, 0f);
+			Vector2 move = new Vector2(pixels / 2f, 0f);
+			Input.SetTouches(Finger(0, centre - half, Vector2.zero, TouchPhase.Began), Finger(1, centre + half, Vector2.zero, TouchPhase.Began));
+			Host.Frame();
+			Input.SetTouches(Finger(0, centre - half - move, -move, TouchPhase.Moved), Finger(1, centre + half + move, move, TouchPhase.Moved));
+			if (screen != null)
+				screen.gameObject.SendMessage("OnDrag", move, SendMessageOptions.DontRequireReceiver);
+			Host.Frame();
+			Input.SetTouches(Finger(0, centre - half - move, Vector2.zero, TouchPhase.Ended), Finger(1, centre + half + move, Vector2.zero, TouchPhase.Ended));
+			Host.Frame();
+		}
+
+		static Touch Finger(int id, Vector2 position, Vector2 delta, TouchPhase phase)
+		{
+			Touch touch = new Touch();
+			touch.fingerId = id;
+			touch.position = position;
+			touch.deltaPosition = delta;
+			touch.phase = phase;
+			return touch;
 		}
 
 		/// <summary>
