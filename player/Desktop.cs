@@ -29,7 +29,8 @@ namespace Player
 			PartPackage package = Build.Add<PartPackage>(sys, "PartPackage");
 			package.PartsData = parts;
 			package.ConnectorsData = connectors;
-			package.packages = new PackageData[] { Package("Basic Kit", parts, connectors) };
+			package.packages = new PackageData[] { Package("Basic Kit", parts, connectors),
+				Kit("Starter Kit", "Frame_Plate", 4, "Servo", 1, "Rivet", 8, "Cable_Short", 2) };
 
 			Texture2D defaultImage = Icon("Default");
 			s.defaultImage = defaultImage;
@@ -150,6 +151,24 @@ namespace Player
 			PackageData package = new PackageData();
 			package.Key = key;
 			package.Units = units.ToArray();
+			package.Quantity = 1;
+			return package;
+		}
+
+		/// <summary>
+		/// A kit of a few entries, given as key and quantity pairs.
+		/// </summary>
+		static PackageData Kit(string key, params object[] units)
+		{
+			PackageData package = new PackageData();
+			package.Key = key;
+			package.Units = new PackageUnit[units.Length / 2];
+			for (int i = 0; i < package.Units.Length; i++)
+			{
+				package.Units[i] = new PackageUnit();
+				package.Units[i].Key = (string)units[2 * i];
+				package.Units[i].Quantity = (int)units[2 * i + 1];
+			}
 			package.Quantity = 1;
 			return package;
 		}
@@ -470,8 +489,9 @@ namespace Player
 		static PackageWindow Packages(Transform ui, PartDataHelper parts, PartDataHelper connectors)
 		{
 			PackageWindow w = Build.Window<PackageWindow>(ui, "PackageWindow", "Packages");
-			w.PackagesList = Build.List(w.transform, "Packages", null);
-			w.AddedPackagesList = Build.List(w.transform, "Added", null);
+			GameObject row = CountRow();
+			w.PackagesList = Build.List(w.transform, "Packages", row);
+			w.AddedPackagesList = Build.List(w.transform, "Added", row);
 			w.PartsData = parts;
 			w.ConnectorsData = connectors;
 			foreach (string name in new string[] { "AddPackage", "DeletePackage", "ConfirmPackage" })
@@ -484,8 +504,9 @@ namespace Player
 		{
 			Window w = Build.Window<Window>(ui, "PartListWindow", "Part List");
 			PartList list = w.gameObject.AddComponent<PartList>();
-			list._categoryList = Build.List(w.transform, "Categories", null);
-			list._partsList = Build.List(w.transform, "Parts", null);
+			GameObject row = CountRow();
+			list._categoryList = Build.List(w.transform, "Categories", row);
+			list._partsList = Build.List(w.transform, "Parts", row);
 			list._image = Build.Texture(w.transform, "Image");
 			list._label = Build.Label(w.transform, "Name", string.Empty);
 			list._totalLabel = Build.Label(w.transform, "Total", string.Empty);
