@@ -746,14 +746,6 @@ public class GUIMain2013 : GUIMainMiddle
 
         tempFileName = string.Format("{0}/design.tmp", Application.dataPath);
         StartCoroutine(_CheckTempFile());
-
-        if (_directlyLoading)
-        {
-            _directlyLoading = false;
-            // Only .dgn files passed for direct loading are opened.
-            if (Path.GetExtension(_fileFullPath) == ".dgn")
-                StartCoroutine(OpenFile(_fileFullPath));
-        }
     }
 
     private IEnumerator _RestoreEventList(int _id)
@@ -2655,7 +2647,8 @@ public class GUIMain2013 : GUIMainMiddle
 
     /// <summary>
     /// On start-up, offers to restore a temp file left behind by an unsaved session. Declining
-    /// deletes it.
+    /// deletes it. Then a file passed for direct loading is opened, unless the temp file was
+    /// restored.
     /// </summary>
     private IEnumerator _CheckTempFile()
     {
@@ -2683,6 +2676,11 @@ public class GUIMain2013 : GUIMainMiddle
             while (confirmWindow.IsOpened)
                 yield return new WaitForEndOfFrame();
         }
+
+        // Only .dgn files passed for direct loading are opened.
+        if (_directlyLoading && Path.GetExtension(_fileFullPath) == ".dgn")
+            StartCoroutine(OpenFile(_fileFullPath));
+        _directlyLoading = false;
     }
 
     private IEnumerator ImportRobot()
@@ -2692,6 +2690,10 @@ public class GUIMain2013 : GUIMainMiddle
 
     private IEnumerator ExportRobot()
     {
+        _OpenWinform("Save", () =>
+        {
+            robot.Export(_fileFullPath);
+        }, null);
         yield break;
     }
 
