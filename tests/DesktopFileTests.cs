@@ -156,7 +156,8 @@ public class DesktopFileTests : ScreenWorld, System.IDisposable
 		// Changed, the gallery asks first; Cancel goes back to the gallery.
 		Run("click Capture", "click Main", "click GalleryWindow/Gallery", "click ConfirmWindow/Cancel");
 		Assert.StartsWith("mode: Main", Show());
-		Run("click SaveFile");
+		// Cancelling the file window lets the next file job start.
+		Run("click SaveFile", "click FileWindow/Cancel", "click SaveFile");
 		Assert.Contains("window FileWindow: Save", Show());
 	}
 
