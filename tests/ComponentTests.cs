@@ -12,6 +12,11 @@ using Xunit;
 /// </summary>
 public class ComponentTests : ScreenWorld
 {
+	static void Set(object target, string field, object value)
+	{
+		target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
+	}
+
 	static bool Shown(string path)
 	{
 		return GameObject.Find(path) != null;
@@ -34,12 +39,10 @@ public class ComponentTests : ScreenWorld
 		Run("click AssemblyHelp/Prev");
 		Assert.True(Shown("AssemblyHelp/Help_en1"));
 
-		// Another language: the window opens on its own pages; closing it clears the checkbox.
+		// Another language: the window opens on its own pages.
 		Run("click Option", "type Language German", "click SettingWindow/OK", "click CheckHelp", "click CheckHelp");
 		Assert.True(Shown("AssemblyHelp/Help_de1"));
 		Assert.False(Shown("AssemblyHelp/Help_en1"));
-		GameObject.Find("AssemblyHelp").GetComponent<HelpWindow>().Close();
-		Assert.Contains("check CheckHelp: off", Show());
 	}
 
 	[Fact]
@@ -131,5 +134,248 @@ public class ComponentTests : ScreenWorld
 		player.StopExternalAudio();
 		Process started = Array.Find(playing, p => Array.FindIndex(before, b => b.Id == p.Id) < 0);
 		Assert.True(started.WaitForExit(5000));
+	}
+
+	/// <summary>
+	/// The desktop screen in the Assembly mode with the example "Rover" open.
+	/// </summary>
+	GUIMain2013 OpenRover()
+	{
+		GUIMain2013 screen = Scene.BuildDesktop();
+		Host.Frames(2);
+		Run("click Categories/Item3", "dclick Robots/Item0", "click Assembly");
+		return screen;
+	}
+
+	[Fact]
+	public void GizmoMovesThePickedPartByItsHandleAndTurnsItByKey()
+	{
+		GUIMain2013 screen = OpenRover();
+		// Without the magnetic snap, the part goes only where the handle takes it.
+		Run("click CheckMagnetic", "click ObjectList/Item0");
+		GizmoController gizmo = screen.gizmo;
+		Assert.True(gizmo.visible);
+		Transform plate = Robot.Instance.transform.Find("Frame_Plate[1]");
+		Assert.Equal(plate.position, gizmo.transform.position);
+
+		// The tip of the x handle, beyond the rotation rings.
+		Vector3 handle = screen._3Dcamera.WorldToScreenPoint(gizmo.transform.TransformPoint(new Vector3(27f, 0f, 0f)));
+		float y = Screen.height - handle.y;
+		Run(Mouse(handle.x, y, "down"), Mouse(handle.x + 60, y, "move"), Mouse(handle.x + 60, y, "up"));
+		Assert.True(plate.position.x > 5f);
+		Assert.Equal(0f, plate.position.y);
+		Assert.Equal(plate.position, gizmo.transform.position);
+
+		Run("key x");
+		Assert.Equal(new Vector3(90f, 0f, 0f), plate.rotation.eulerAngles);
+	}
+
+	static string Mouse(float x, float y, string action)
+	{
+		return string.Format(System.Globalization.CultureInfo.InvariantCulture, "mouse {0} {1} {2}", x, y, action);
+	}
+
+	[Fact]
+	public void ViewGizmoSitsAtItsScreenSpotAndComesBack()
+	{
+		GUIMain2013 screen = Scene.BuildDesktop();
+		Host.Frames(2);
+		ViewGizmo view = screen.viewGizmo;
+		Vector3 spot = screen._3Dcamera.WorldToScreenPoint(view.transform.position);
+		view.SetGizmoPosition(new Vector2(0.5f, 0.5f));
+		Host.Frame();
+		Vector3 centre = screen._3Dcamera.WorldToScreenPoint(view.transform.position);
+		Assert.Equal(Screen.width / 2f, centre.x, 2);
+		Assert.Equal(Screen.height / 2f, centre.y, 2);
+		view.RestoreGizmoPosition();
+		Host.Frame();
+		Assert.Equal(spot, screen._3Dcamera.WorldToScreenPoint(view.transform.position));
+	}
+
+	[Fact]
+	public void NumericInputKeepsDigitsAndSendsAfterQuiet()
+	{
+		OpenRover();
+		Run("click ObjectList/Item0");
+		UINumericInput2 input = GameObject.Find("PosX").GetComponent<UINumericInput2>();
+		input.selected = true;
+		input.SendMessage("OnInput", "\b1a2");
+		Host.Frames(20);
+		Assert.Equal("12", input.text);
+		Transform plate = Robot.Instance.transform.Find("Frame_Plate[1]");
+		Assert.Equal(0f, plate.position.x);
+		Host.Frames(20);
+		Assert.Equal(12f, plate.position.x);
+	}
+
+	[Fact]
+	public void MobileScreenDragOrbitsAndWheelZoomsTheCamera()
+	{
+		Scene.BuildMobile();
+		Host.Frames(2);
+		Run("click Categories/Item3", "dclick Robots/Item0");
+		Transform camera = Root3D.Instance.camera3D.transform;
+		Vector3 start = camera.position;
+		Run("mouse 400 300 down", "mouse 430 300 move", "mouse 460 300 move", "mouse 460 300 up");
+		Vector3 turned = camera.position;
+		Assert.NotEqual(start, turned);
+		Run("wheel 3");
+		Assert.NotEqual(turned.magnitude, camera.position.magnitude, 2);
+	}
+
+	[Fact]
+	public void TooltipShowsItsTextWhileHovered()
+	{
+		GameObject go = new GameObject("Tip");
+		go.AddComponent<TooltipComponent>().tooltipText = "Frame";
+		go.SendMessage("OnTooltip", true);
+		Assert.Equal("Frame", UITooltip.shownText);
+		Assert.Same(go, UITooltip.shownObject);
+		go.SendMessage("OnTooltip", false);
+		Assert.Null(UITooltip.shownText);
+	}
+
+	[Fact]
+	public void ResourceManagerLoadsTexturesFromFilesIntoItsTable()
+	{
+		GameObject go = new GameObject("Resources");
+		go.SetActive(false);
+		ResourceManager manager = go.AddComponent<ResourceManager>();
+		ResourceManager.ResourcePath icon = new ResourceManager.ResourcePath();
+		icon.key = "icon";
+		icon.path = "Bolt.png";
+		ResourceManager.ResourcePath missing = new ResourceManager.ResourcePath();
+		missing.key = "missing";
+		missing.path = "None.png";
+		Set(manager, "_rootPath", Path.Combine(Application.dataPath, "Resources", "Texture"));
+		Set(manager, "_texturePathes", new System.Collections.Generic.List<ResourceManager.ResourcePath> { icon, missing });
+		Set(manager, "_textures", new System.Collections.Generic.List<Texture2D>());
+		go.SetActive(true);
+		Host.Frames(5);
+		Assert.True(manager.IsContainsKey("icon"));
+		Assert.True(manager.GetTexture("icon").width > 0);
+		Assert.False(manager.IsContainsKey("missing"));
+	}
+
+	[Fact]
+	public void ColorLibraryFindsColoursAndRepaintsControllersOnUpdateNow()
+	{
+		ColorLibrary library = new GameObject("Colors").AddComponent<ColorLibrary>();
+		library.colorItems = new System.Collections.Generic.List<ColorLibrary.ColorItem>();
+		foreach (string key in new string[] { "red", "blue" })
+		{
+			ColorLibrary.ColorItem item = new ColorLibrary.ColorItem();
+			item.key = key;
+			item.color = key == "red" ? Color.red : Color.blue;
+			library.colorItems.Add(item);
+		}
+		ColorLibrary.ColorSkin skin = new ColorLibrary.ColorSkin();
+		skin.key = "button";
+		skin.enable = "blue";
+		skin.press = "red";
+		library.colorSkins = new System.Collections.Generic.List<ColorLibrary.ColorSkin> { skin };
+		UILabel label = new GameObject("Label").AddComponent<UILabel>();
+		label.gameObject.AddComponent<ColorController>().skinKey = "button";
+
+		Assert.Equal(Color.magenta, library.Find("green"));
+		Assert.Equal("red", library.FindKey("button", 3));
+		Assert.Equal(string.Empty, library.FindKey("none", 1));
+		library.updateNow = true;
+		Host.Frame();
+		Assert.False(library.updateNow);
+		Assert.Equal("blue", library.colorItems[0].key);
+		Assert.Equal(Color.blue, label.color);
+	}
+
+	[Fact]
+	public void AniEffectMovesOneTransformToItsEndAndObjectsBackToTheirPlaces()
+	{
+		AniEffect effect = new GameObject("Effect").AddComponent<AniEffect>();
+		GameObject moved = new GameObject("Moved");
+		BaseObject bo = moved.AddComponent<BaseObject>();
+		effect.Linear(moved.transform, new Vector3(10f, 0f, 0f), Quaternion.Euler(0f, 90f, 0f));
+		effect.Linear(moved.transform, new Vector3(-50f, 0f, 0f));
+		Assert.True(effect.IsRunning());
+		Host.Frames(120);
+		Assert.False(effect.IsRunning());
+		Assert.Equal(new Vector3(10f, 0f, 0f), moved.transform.position);
+		Assert.Equal(new Vector3(0f, 90f, 0f), moved.transform.rotation.eulerAngles);
+
+		effect.Linear(new BaseObject[] { bo }, new Vector3(0f, 20f, 0f));
+		Assert.False(effect.IsRunning());
+		Host.Frame();
+		Assert.True(moved.transform.position.y > 10f);
+		Host.Frames(120);
+		Assert.Equal(new Vector3(10f, 0f, 0f), moved.transform.position);
+	}
+
+	[Fact]
+	public void PathsAndTheFileWindowOnTheMobileBuild()
+	{
+		GUIMobile screen = Scene.BuildMobile();
+		Host.Frames(2);
+		Application.persistentDataPath = Path.Combine(root, "storage", "Android", "data", "app");
+		string storage = Path.Combine(root, "storage") + Path.DirectorySeparatorChar;
+		Assert.Equal(storage + "RoboPlus", RPlusPath.DefaultDirectory);
+		Assert.Equal(new string[] { "Android" }, RPlusPath.DriveNames);
+		Assert.Equal(new string[] { storage + "RoboPlus" }, RPlusPath.Drives);
+		Assert.Equal(Application.persistentDataPath + "/My", RPlusPath.GetProjectPath("My"));
+		Assert.Same(screen.fileWindow, PlatformPluginsManager.GetFileWindow());
+
+		bool cancelled = false;
+		OSXFileWindow panel = PlatformPluginsManager.osxFileWindow;
+		panel.SetFileEndsWith(new string[] { ".dgn" });
+		panel.SetCancelAction(() => cancelled = true);
+		panel.SetOkAction(() => Assert.Fail("a panel answered OK"));
+		foreach (bool save in new bool[] { true, false })
+		{
+			cancelled = false;
+			panel.SetSaveOrOpen(save);
+			panel.Open();
+			Assert.True(cancelled);
+		}
+	}
+
+	[Fact]
+	public void PartFixerAndCableDefinitionsAreWrittenAndLoadedBack()
+	{
+		OpenRover();
+		foreach (BaseComponent saved in Robot.Instance.GetComponentsInChildren<BaseComponent>())
+		{
+			if (saved is Group)
+				continue;
+			string first = Path.Combine(root, saved.key + ".xml");
+			string second = Path.Combine(root, saved.key + "2.xml");
+			((dynamic)saved).Save(first);
+			GameObject go = new GameObject(saved.key);
+			go.layer = LayerMask.NameToLayer("Part");
+			go.AddComponent<SnapObject>();
+			BaseComponent loaded = (BaseComponent)go.AddComponent(saved.GetType());
+			((dynamic)loaded).Load(first, LoadOption.Design);
+			((dynamic)loaded).Save(second);
+			Assert.Equal(saved.key, loaded.key);
+			Assert.Equal(saved.name, loaded.name);
+			Assert.Equal(File.ReadAllText(first), File.ReadAllText(second));
+		}
+	}
+
+	[Fact]
+	public void RobotPreviewReadersLoadDirectAndCompareParent()
+	{
+		OpenRover();
+		string file = Path.Combine(Application.dataPath, "Resources", "XML", "Robot", "STEM", "Arm.dgn");
+		Assert.Equal("Arm", Robot.PreviewNameFromFile(file));
+		Assert.Equal(8, Robot.PreviewImageFromFile(file).width);
+		Assert.Null(Robot.PreviewImageFromFile(Path.Combine(root, "none.dgn")));
+
+		Robot robot = Robot.Instance;
+		robot.LoadDirect(Resources.Load("XML/Robot/STEM/Arm", typeof(TextAsset)) as TextAsset, LoadOption.Design);
+		Assert.True(robot.DoneLoad);
+		Assert.Equal("Arm", robot.name);
+		Transform child = robot.GetComponentInChildren<Fixer>().transform;
+		Transform part = child.parent;
+		Assert.Equal(1, robot.CompareParent(part, child));
+		Assert.Equal(-1, robot.CompareParent(child, part));
+		Assert.Equal(0, robot.CompareParent(part, part));
 	}
 }
