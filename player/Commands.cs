@@ -12,8 +12,9 @@ namespace Player
 	/// <summary>
 	/// Runs one typed line at a time against the running scene, as the engine player would turn the
 	/// user's input into NGUI messages and input state:
-	/// click NAME, dclick NAME, drag NAME TARGET, type NAME TEXT, key KEY [ctrl] [shift] [alt],
-	/// mouse X Y [down|up|move|rdown|rup] (pixels, y from the top), wheel NOTCHES, wait SECONDS,
+	/// click NAME [ctrl] [shift] [alt], dclick NAME, drag NAME TARGET, type NAME TEXT, key KEY [ctrl] [shift] [alt],
+	/// mouse X Y [down|up|move|rdown|rup] [ctrl] [shift] [alt] (pixels, y from the top),
+	/// wheel NOTCHES [ctrl] [shift] [alt], wait SECONDS,
 	/// show, quit. After each line it runs frames until the coroutines the line started have
 	/// settled, or a second has passed.
 	/// </summary>
@@ -48,7 +49,9 @@ namespace Player
 				{
 					case "click":
 					case "dclick":
+						Held(words, 2, true);
 						Click(Arg(words, 1), verb == "dclick");
+						Held(words, 2, false);
 						break;
 					case "drag":
 						Drag(Arg(words, 1), Arg(words, 2));
@@ -63,7 +66,9 @@ namespace Player
 						Mouse(words);
 						break;
 					case "wheel":
+						Held(words, 2, true);
 						Wheel(Number(Arg(words, 1)));
+						Held(words, 2, false);
 						break;
 					case "wait":
 						Host.Frames(Mathf.Max(1, Mathf.RoundToInt(Number(Arg(words, 1)) * FramesPerSecond)));
@@ -278,11 +283,31 @@ namespace Player
 		}
 
 		/// <summary>
+		/// Holds (down) or lets go of the modifier keys named from words[start] on: they are held
+		/// a frame before the click, mouse or wheel line acts, as the user's finger is on the key first.
+		/// </summary>
+		static void Held(string[] words, int start, bool down)
+		{
+			bool any = false;
+			for (int i = start; i < words.Length; i++)
+			{
+				string mod = words[i].ToLowerInvariant();
+				if (mod != "ctrl" && mod != "shift" && mod != "alt")
+					throw new ArgumentException("unknown modifier: " + words[i]);
+				Input.SetKey(mod == "ctrl" ? KeyCode.LeftControl : mod == "shift" ? KeyCode.LeftShift : KeyCode.LeftAlt, down);
+				any = true;
+			}
+			if (any && down)
+				Host.Frame();
+		}
+
+		/// <summary>
 		/// Moves the mouse and presses or releases a button. Over the mobile screen the full-screen
 		/// InputScreen also gets NGUI's press, drag, release and click.
 		/// </summary>
 		void Mouse(string[] words)
 		{
+			Held(words, 4, true);
 			Vector3 previous = Input.mousePosition;
 			Vector3 position = new Vector3(Number(Arg(words, 1)), Screen.height - Number(Arg(words, 2)), 0f);
 			string action = words.Length > 3 ? words[3].ToLowerInvariant() : "move";
@@ -321,6 +346,7 @@ namespace Player
 					throw new ArgumentException("unknown mouse action: " + words[3]);
 			}
 			Host.Frame();
+			Held(words, 4, false);
 		}
 
 		Vector3 _pressPosition;

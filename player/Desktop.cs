@@ -273,6 +273,12 @@ namespace Player
 			s._partWindow_Group = Build.Panel(bottom.transform, "GroupPanel", target);
 			s._partWindow_Connect = Build.Panel(bottom.transform, "ConnectorPanel", target);
 			s._partWindow_SnapAndPort = Build.Panel(bottom.transform, "HolePanel", target, MethodName.LookAtThis, MethodName.Attach, MethodName.Move);
+			// The rotate buttons act on a selected part or group, so their panels hold them.
+			foreach (SelectionWindow panel in new SelectionWindow[] { s._partWindow_Single, s._partWindow_Multi, s._partWindow_Group })
+			{
+				for (int i = 1; i <= 4; i++)
+					Build.Sender(panel.transform, "Rotate" + i, target, "RotateObjectByButton");
+			}
 			bottom.panels = new BottomUI.Panel[]
 			{
 				BottomPanel(SelectionType.SinglePart, s._partWindow_Single),
