@@ -205,4 +205,78 @@ public class AssemblyTests : ScreenWorld
 		Assert.Contains("list ObjectList: 2 rows\n    [Bar 32x8]\n    [Plate 48x16]\n", screen);
 		Assert.Contains("window GroupEditWindow: Group[2]", screen);
 	}
+
+	/// <summary>
+	/// A mouse drag from a point to another, given as offsets from the gizmo in its own size.
+	/// </summary>
+	void Drag(Vector3 from, Vector3 to, string keys)
+	{
+		Transform gizmo = GameObject.Find("World/Gizmo").transform;
+		float size = gizmo.localScale.x;
+		string a = At(gizmo.position + from * size), b = At(gizmo.position + (from + to) * 0.5f * size), c = At(gizmo.position + to * size);
+		Run("mouse " + a + " down" + keys, "mouse " + b + " move" + keys, "mouse " + c + " move" + keys, "mouse " + c + " up" + keys);
+	}
+
+	[Fact]
+	public void GizmoDragMovesAndTheMagneticSnapJoinsTouchingHolesInOneUndoStep()
+	{
+		Place(1, "512 384");
+		// The second plate is placed 7.5 up (five notches of Ctrl+wheel), 40 to the right.
+		Run("key p", "click PartBrowser/Parts/Item1", "click PartBrowser/OK", "mouse 600 370", "wheel 5 ctrl");
+		string at = At(new Vector3(40f, 7.5f, 0f));
+		Run("mouse " + at, "mouse " + at + " down", "mouse " + at + " up", "mouse " + at + " down", "mouse " + at + " up");
+		Transform plate = Robot("Frame_Plate[1]").transform;
+		Vector3 placed = plate.position;
+
+		// Dragged by the x axis to about x = 0: its lower hole faces meet the upper ones of the
+		// first plate, and the snap seats it on them.
+		Drag(new Vector3(10f, 0f, 0f), new Vector3(10f - 40f / GameObject.Find("World/Gizmo").transform.localScale.x, 0f, 0f), string.Empty);
+		Assert.Contains("Part Frame_Plate[1] \"Plate 48x16\" guid 1 pos (0,3,0) rot (0,0,0)", Show());
+
+		Run("click Undo");
+		Assert.True(Vector3.Distance(placed, plate.position) < 0.01f);
+
+		// With the magnetic snap off, the drag leaves it where it was let go.
+		Run("mouse " + at + " down", "mouse " + at + " up", "click CheckMagnetic");
+		Drag(new Vector3(10f, 0f, 0f), new Vector3(10f - 40f / GameObject.Find("World/Gizmo").transform.localScale.x, 0f, 0f), string.Empty);
+		Assert.Equal(7.5f, plate.position.y, 3);
+		Assert.True(Mathf.Abs(plate.position.x) > 0.01f && Mathf.Abs(plate.position.x) < 3f);
+	}
+
+	[Fact]
+	public void GizmoRotatesWithAltAndMovesInLocalAxesWithCtrl()
+	{
+		Place(1, "512 384");
+		Run("mouse 512 384 down", "mouse 512 384 up");
+		Drag(new Vector3(10f, 10f, 0f), new Vector3(10f, 25f, 0f), " alt");
+		Transform plate = Robot("Frame_Plate[0]").transform;
+		Assert.True(plate.eulerAngles.z > 5f);
+		Assert.True(plate.position.magnitude < 0.01f);
+
+		// Turned a quarter about y, its own x axis points to -z: Ctrl drags along it.
+		Run("click Undo", "mouse 512 384 down", "mouse 512 384 up", "key y");
+		Drag(new Vector3(0f, 0f, -10f), new Vector3(0f, 0f, -25f), " ctrl");
+		Assert.True(plate.position.z < -2f);
+		Assert.Equal(0f, plate.position.x, 3);
+	}
+
+	[Fact]
+	public void QuarterTurnsByKeysAndButtonsAndTypedPoseEachAnUndoStep()
+	{
+		Place(1, "512 384");
+		Run("mouse 512 384 down", "mouse 512 384 up", "key x", "key z", "key d");
+		Assert.Contains("guid 0 pos (0,0,0) rot (0,180,90)", Show());
+		Run("key w", "click SinglePartPanel/Rotate3");
+		Assert.Contains("guid 0 pos (0,0,0) rot (270,180,0)", Show());
+
+		Run("type PosX 10", "type RotY 45");
+		string screen = Show();
+		Assert.Contains("guid 0 pos (10,0,0) rot (270,45,0)", screen);
+		Assert.Contains("input PosX: 10", screen);
+		// A lone minus does not parse: nothing changes and no step is recorded.
+		Run("type PosZ -", "click Undo");
+		Assert.Contains("guid 0 pos (10,0,0) rot (270,180,0)", Show());
+		Run("click Undo", "click Undo", "click Undo", "click Undo", "click Undo", "click Undo");
+		Assert.Contains("guid 0 pos (0,0,0) rot (0,0,0)", Show());
+	}
 }
