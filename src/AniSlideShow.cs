@@ -26,7 +26,8 @@ public class AniSlideShow : CachedComponentBase
 	/// </summary>
 	public bool _isNext = false;
 	/// <summary>
-	/// Gets "DonePlaying" when a Play reaches the end.
+	/// Gets "OnPlayingEventChanged" with each event a Play starts, and "DonePlaying" when a Play
+	/// reaches the end.
 	/// </summary>
 	public GameObject messageObject;
 
@@ -399,6 +400,8 @@ public class AniSlideShow : CachedComponentBase
 
 		_currentIndex = index;
 		PlayEvent(eventOrders[index], false, false);
+		if (messageObject != null)
+			messageObject.SendMessage("OnPlayingEventChanged", eventOrders[index], SendMessageOptions.DontRequireReceiver);
 	}
 
 	private void PlayEvent(AniSlideEvent e, bool reverse, bool once)
