@@ -13,7 +13,7 @@ namespace Player
 	/// Runs one typed line at a time against the running scene, as the engine player would turn the
 	/// user's input into NGUI messages and input state:
 	/// click NAME, dclick NAME, drag NAME TARGET, type NAME TEXT, key KEY [ctrl] [shift] [alt],
-	/// mouse X Y [down|up|move|rdown|rup] (pixels, y from the top), wheel NOTCHES, wait SECONDS,
+	/// mouse X Y [down|up|move|rdown|rup] [ctrl] [shift] [alt] (pixels, y from the top), wheel NOTCHES, wait SECONDS,
 	/// show, quit. After each line it runs frames until the coroutines the line started have
 	/// settled, or a second has passed.
 	/// </summary>
@@ -286,6 +286,15 @@ namespace Player
 			Vector3 previous = Input.mousePosition;
 			Vector3 position = new Vector3(Number(Arg(words, 1)), Screen.height - Number(Arg(words, 2)), 0f);
 			string action = words.Length > 3 ? words[3].ToLowerInvariant() : "move";
+			// Modifier words after the action are held for the line: mouse X Y up shift.
+			List<KeyCode> mods = new List<KeyCode>();
+			for (int i = 4; i < words.Length; i++)
+			{
+				string mod = words[i].ToLowerInvariant();
+				if (mod != "ctrl" && mod != "shift" && mod != "alt")
+					throw new ArgumentException("unknown modifier: " + words[i]);
+				mods.Add(mod == "ctrl" ? KeyCode.LeftControl : mod == "shift" ? KeyCode.LeftShift : KeyCode.LeftAlt);
+			}
 			InputScreen screen = UnityEngine.Object.FindObjectOfType(typeof(InputScreen)) as InputScreen;
 			GameObject touch = screen != null ? screen.gameObject : null;
 
@@ -320,7 +329,11 @@ namespace Player
 				default:
 					throw new ArgumentException("unknown mouse action: " + words[3]);
 			}
+			foreach (KeyCode mod in mods)
+				Input.SetKey(mod, true);
 			Host.Frame();
+			foreach (KeyCode mod in mods)
+				Input.SetKey(mod, false);
 		}
 
 		Vector3 _pressPosition;

@@ -31,6 +31,10 @@ namespace Player
 					Widget(w, child.gameObject, 0);
 			}
 
+			OrbitControl orbit = Object.FindObjectOfType(typeof(OrbitControl)) as OrbitControl;
+			if (orbit != null)
+				w.WriteLine("camera pos " + Vec(orbit.transform.position) + " look " + Vec(orbit.lookAtPos));
+
 			Robot robot = Robot.Instance;
 			if (robot != null)
 			{

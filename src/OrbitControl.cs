@@ -150,7 +150,6 @@ public class OrbitControl : CachedComponentBase
     public void ChangeLookAtPos()
     {
         lookAtPos = CachedTransform.position + CachedTransform.forward * distanceFrom;
-        lookAtPos = Vector3.zero;
         ResetOffset();
     }
 
