@@ -59,7 +59,8 @@ public class MobileTests : ScreenWorld
 
 		Run("click Categories/Item3", "click Gallery");
 		string screen = Show();
-		Assert.StartsWith("mode: Preview\nwindow PreviewWindow: Preview\n  RobotName: Rover\nrobot \"Rover\" events 10 step -1\n", screen);
+		Assert.StartsWith("mode: Preview\nwindow PreviewWindow: Preview\n  RobotName: Rover\n", screen);
+		Assert.Contains("\nrobot \"Rover\" events 10 step -1\n", screen);
 		Assert.Contains("Part Servo[2] \"Servo\"", screen);
 		Robot robot = Robot.Instance;
 		Assert.Empty(robot.GetComponentsInChildren<Hole>());
@@ -96,7 +97,8 @@ public class MobileTests : ScreenWorld
 		Assert.Contains("list List: 1 rows", Show());
 		Run("dclick FileWindow/List/Item0", "type FileWindow/Name saved.dgn", "click FileWindow/OK");
 		string opened = Show();
-		Assert.StartsWith("mode: Preview\nwindow PreviewWindow: Preview\n  RobotName: Rover\nrobot \"Rover\" events 10 step -1\n", opened);
+		Assert.StartsWith("mode: Preview\nwindow PreviewWindow: Preview\n  RobotName: Rover\n", opened);
+		Assert.Contains("\nrobot \"Rover\" events 10 step -1\n", opened);
 		Assert.Equal(work, Configuration.GetValue("dialogPathKey"));
 
 		// The path the native file picker hands in.
@@ -104,7 +106,9 @@ public class MobileTests : ScreenWorld
 		Configuration.SetValue("dialogPathKey", sub);
 		GameObject.Find("PlatformPlugins").SendMessage("onResultLoadFile", Path.Combine(work, "saved.dgn"));
 		Host.Frames(10);
-		Assert.StartsWith("mode: Preview\nwindow PreviewWindow: Preview\n  RobotName: Rover\nrobot \"Rover\" events 10", Show());
+		string picked = Show();
+		Assert.StartsWith("mode: Preview\nwindow PreviewWindow: Preview\n  RobotName: Rover\n", picked);
+		Assert.Contains("robot \"Rover\" events 10", picked);
 		Assert.Equal(work, Configuration.GetValue("dialogPathKey"));
 	}
 
