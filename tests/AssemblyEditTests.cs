@@ -106,6 +106,14 @@ public class AssemblyEditTests : ScreenWorld
 		Assert.Contains("Label: Hall is not movable.", Show());
 		Run("click ConfirmWindow/OK", "key z ctrl");
 		Assert.Contains("Part Frame_Bar[3] \"Bar 32x8\" guid 3 pos (12,27,10) rot (0,0,0)", Show());
+
+		// A spacer's own hole belongs to a fixer, not a part.
+		Pick(Hole("Frame_Plate[1]", 0));
+		Run("key t", "click ConnectorBrowser/Parts/Item3", "click ConnectorBrowser/OK", "wait 1");
+		Pick(Hole("Spacer[5]", 0));
+		Pick(Hole("Frame_Plate[1]", 3), "shift");
+		Run("click Move");
+		Assert.Contains("Label: This hole does not support the move.", Show());
 	}
 
 	/// <summary>

@@ -99,7 +99,7 @@ public class CatalogueTests : ScreenWorld
 		string screen = Show();
 		Assert.Contains("window ConnectorBrowser: Connectors", screen);
 		Assert.Contains("toggle AttachFully: on", screen);
-		Assert.Contains("list Parts: 3 rows\n      STEM [Bolt 5mm]\n      IDEAS [Rivet 3mm]\n      IDEAS [Rivet 3mm (gray)]\n", screen);
+		Assert.Contains("list Parts: 4 rows\n      STEM [Bolt 5mm]\n      IDEAS [Rivet 3mm]\n      IDEAS [Rivet 3mm (gray)]\n      IDEAS [Spacer 3mm]\n", screen);
 
 		Run("click ConnectorBrowser/AttachFully", "click ConnectorBrowser/Series/Item3", "type ConnectorBrowser/Search gray");
 		Assert.Contains("list Parts: 1 rows\n      IDEAS [Rivet 3mm (gray)]\n", Show());
@@ -114,7 +114,7 @@ public class CatalogueTests : ScreenWorld
 		Run("key t");
 		screen = Show();
 		Assert.Contains("toggle AttachFully: off", screen);
-		Assert.Contains("list Parts: 2 rows\n      IDEAS [Rivet 3mm]\n    * IDEAS [Rivet 3mm (gray)]\n", screen);
+		Assert.Contains("list Parts: 3 rows\n      IDEAS [Rivet 3mm]\n    * IDEAS [Rivet 3mm (gray)]\n      IDEAS [Spacer 3mm]\n", screen);
 		Run("click ConnectorBrowser/AttachFully", "key 1", "wait 1");
 		Assert.Contains("    Fixer Rivet_Gray[9] \"Rivet 3mm (gray)\" guid 9 pos (-6,-1.5,0)", Show());
 	}
@@ -216,7 +216,7 @@ public class CatalogueTests : ScreenWorld
 
 		Assert.Single(log, m => m.StartsWith("The Key is not same"));
 		Assert.Contains("The Key is not same to File name : Rivet", log);
-		Assert.Contains("   ---   Finish Check between XML and key : 16   ---", log);
+		Assert.Contains("   ---   Finish Check between XML and key : 17   ---", log);
 	}
 
 	[Fact]
