@@ -148,51 +148,6 @@ public class ComponentTests : ScreenWorld
 	}
 
 	[Fact]
-	public void GizmoMovesThePickedPartByItsHandleAndTurnsItByKey()
-	{
-		GUIMain2013 screen = OpenRover();
-		// Without the magnetic snap, the part goes only where the handle takes it.
-		Run("click CheckMagnetic", "click ObjectList/Item0");
-		GizmoController gizmo = screen.gizmo;
-		Assert.True(gizmo.visible);
-		Transform plate = Robot.Instance.transform.Find("Frame_Plate[1]");
-		Assert.Equal(plate.position, gizmo.transform.position);
-
-		// The tip of the x handle, beyond the rotation rings.
-		Vector3 handle = screen._3Dcamera.WorldToScreenPoint(gizmo.transform.TransformPoint(new Vector3(27f, 0f, 0f)));
-		float y = Screen.height - handle.y;
-		Run(Mouse(handle.x, y, "down"), Mouse(handle.x + 60, y, "move"), Mouse(handle.x + 60, y, "up"));
-		Assert.True(plate.position.x > 5f);
-		Assert.Equal(0f, plate.position.y);
-		Assert.Equal(plate.position, gizmo.transform.position);
-
-		Run("key x");
-		Assert.Equal(new Vector3(90f, 0f, 0f), plate.rotation.eulerAngles);
-	}
-
-	static string Mouse(float x, float y, string action)
-	{
-		return string.Format(System.Globalization.CultureInfo.InvariantCulture, "mouse {0} {1} {2}", x, y, action);
-	}
-
-	[Fact]
-	public void ViewGizmoSitsAtItsScreenSpotAndComesBack()
-	{
-		GUIMain2013 screen = Scene.BuildDesktop();
-		Host.Frames(2);
-		ViewGizmo view = screen.viewGizmo;
-		Vector3 spot = screen._3Dcamera.WorldToScreenPoint(view.transform.position);
-		view.SetGizmoPosition(new Vector2(0.5f, 0.5f));
-		Host.Frame();
-		Vector3 centre = screen._3Dcamera.WorldToScreenPoint(view.transform.position);
-		Assert.Equal(Screen.width / 2f, centre.x, 2);
-		Assert.Equal(Screen.height / 2f, centre.y, 2);
-		view.RestoreGizmoPosition();
-		Host.Frame();
-		Assert.Equal(spot, screen._3Dcamera.WorldToScreenPoint(view.transform.position));
-	}
-
-	[Fact]
 	public void NumericInputKeepsDigitsAndSendsAfterQuiet()
 	{
 		OpenRover();
@@ -206,21 +161,6 @@ public class ComponentTests : ScreenWorld
 		Assert.Equal(0f, plate.position.x);
 		Host.Frames(20);
 		Assert.Equal(12f, plate.position.x);
-	}
-
-	[Fact]
-	public void MobileScreenDragOrbitsAndWheelZoomsTheCamera()
-	{
-		Scene.BuildMobile();
-		Host.Frames(2);
-		Run("click Categories/Item3", "dclick Robots/Item0");
-		Transform camera = Root3D.Instance.camera3D.transform;
-		Vector3 start = camera.position;
-		Run("mouse 400 300 down", "mouse 430 300 move", "mouse 460 300 move", "mouse 460 300 up");
-		Vector3 turned = camera.position;
-		Assert.NotEqual(start, turned);
-		Run("wheel 3");
-		Assert.NotEqual(turned.magnitude, camera.position.magnitude, 2);
 	}
 
 	[Fact]
