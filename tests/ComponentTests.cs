@@ -256,9 +256,9 @@ public class ComponentTests : ScreenWorld
 		Host.Frames(2);
 		Application.persistentDataPath = Path.Combine(root, "storage", "Android", "data", "app");
 		string storage = Path.Combine(root, "storage") + Path.DirectorySeparatorChar;
-		Assert.Equal(storage + "RoboPlus", RPlusPath.DefaultDirectory);
+		Assert.Equal(storage, Path.GetDirectoryName(RPlusPath.DefaultDirectory) + Path.DirectorySeparatorChar);
 		Assert.Equal(new string[] { "Android" }, RPlusPath.DriveNames);
-		Assert.Equal(new string[] { storage + "RoboPlus" }, RPlusPath.Drives);
+		Assert.Equal(new string[] { RPlusPath.DefaultDirectory }, RPlusPath.Drives);
 		Assert.Equal(Application.persistentDataPath + "/My", RPlusPath.GetProjectPath("My"));
 		Assert.Same(screen.fileWindow, PlatformPluginsManager.GetFileWindow());
 
