@@ -239,25 +239,7 @@ namespace Player
 		void Key(string[] words)
 		{
 			KeyCode key = KeyOf(Arg(words, 1));
-			List<KeyCode> mods = new List<KeyCode>();
-			for (int i = 2; i < words.Length; i++)
-			{
-				switch (words[i].ToLowerInvariant())
-				{
-					case "ctrl":
-						mods.Add(KeyCode.LeftControl);
-						break;
-					case "shift":
-						mods.Add(KeyCode.LeftShift);
-						break;
-					case "alt":
-						mods.Add(KeyCode.LeftAlt);
-						break;
-					default:
-						throw new ArgumentException("unknown modifier: " + words[i]);
-				}
-			}
-
+			List<KeyCode> mods = Modifiers(words, 2);
 			foreach (KeyCode mod in mods)
 				Input.SetKey(mod, true);
 			Input.SetKey(key, true);
@@ -291,17 +273,37 @@ namespace Player
 		/// </summary>
 		static void Held(string[] words, int start, bool down)
 		{
-			bool any = false;
+			List<KeyCode> mods = Modifiers(words, start);
+			foreach (KeyCode mod in mods)
+				Input.SetKey(mod, down);
+			if (mods.Count > 0 && down)
+				Host.Frame();
+		}
+
+		/// <summary>
+		/// The modifier keys named from words[start] on: ctrl, shift, alt.
+		/// </summary>
+		static List<KeyCode> Modifiers(string[] words, int start)
+		{
+			List<KeyCode> mods = new List<KeyCode>();
 			for (int i = start; i < words.Length; i++)
 			{
-				string mod = words[i].ToLowerInvariant();
-				if (mod != "ctrl" && mod != "shift" && mod != "alt")
-					throw new ArgumentException("unknown modifier: " + words[i]);
-				Input.SetKey(mod == "ctrl" ? KeyCode.LeftControl : mod == "shift" ? KeyCode.LeftShift : KeyCode.LeftAlt, down);
-				any = true;
+				switch (words[i].ToLowerInvariant())
+				{
+					case "ctrl":
+						mods.Add(KeyCode.LeftControl);
+						break;
+					case "shift":
+						mods.Add(KeyCode.LeftShift);
+						break;
+					case "alt":
+						mods.Add(KeyCode.LeftAlt);
+						break;
+					default:
+						throw new ArgumentException("unknown modifier: " + words[i]);
+				}
 			}
-			if (any && down)
-				Host.Frame();
+			return mods;
 		}
 
 		/// <summary>
