@@ -8,14 +8,6 @@ using UnityEngine;
 public class UIRoot : CachedComponentBase
 {
 	/// <summary>
-	/// Sends the message to every active object (for example "OnLocalize" after a language change).
-	/// </summary>
-	public static void Broadcast(string funcName)
-	{
-		Broadcast(funcName, null);
-	}
-
-	/// <summary>
 	/// Sends the message with the argument to every active object.
 	/// </summary>
 	public static void Broadcast(string funcName, object param)

@@ -22,20 +22,8 @@ namespace UnityEngine
         bool m_Orthographic;
         float m_OrthographicSize = 5f;
         Rect m_Rect = new Rect(0f, 0f, 1f, 1f);
-        float m_Depth;
-        int m_CullingMask = -1;
-        CameraClearFlags m_ClearFlags = CameraClearFlags.Skybox;
         Color m_BackgroundColor = new Color(0.192f, 0.302f, 0.475f, 0.02f);
         RenderTexture m_TargetTexture;
-
-        /// <summary>
-        /// The vertical field of view, in degrees.
-        /// </summary>
-        public float fieldOfView
-        {
-            get { return m_FieldOfView; }
-            set { m_FieldOfView = value; }
-        }
 
         public float nearClipPlane
         {
@@ -56,39 +44,12 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Half the view's height in world units, when orthographic.
-        /// </summary>
-        public float orthographicSize
-        {
-            get { return m_OrthographicSize; }
-            set { m_OrthographicSize = value; }
-        }
-
-        /// <summary>
         /// The viewport: the part of the screen (or target texture) drawn to, from 0 to 1.
         /// </summary>
         public Rect rect
         {
             get { return m_Rect; }
             set { m_Rect = value; }
-        }
-
-        public float depth
-        {
-            get { return m_Depth; }
-            set { m_Depth = value; }
-        }
-
-        public int cullingMask
-        {
-            get { return m_CullingMask; }
-            set { m_CullingMask = value; }
-        }
-
-        public CameraClearFlags clearFlags
-        {
-            get { return m_ClearFlags; }
-            set { m_ClearFlags = value; }
         }
 
         public Color backgroundColor
@@ -123,16 +84,6 @@ namespace UnityEngine
             }
         }
 
-        public float pixelWidth
-        {
-            get { return pixelRect.width; }
-        }
-
-        public float pixelHeight
-        {
-            get { return pixelRect.height; }
-        }
-
         /// <summary>
         /// Width over height of the pixel rect.
         /// </summary>
@@ -142,61 +93,6 @@ namespace UnityEngine
             {
                 Rect r = pixelRect;
                 return r.height > 0f ? r.width / r.height : 1f;
-            }
-        }
-
-        /// <summary>
-        /// World to view space: right-handed, looking down -z (the camera's scale is ignored).
-        /// </summary>
-        public Matrix4x4 worldToCameraMatrix
-        {
-            get
-            {
-                Matrix4x4 flip = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3(1f, 1f, -1f));
-                return flip * Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one).inverse;
-            }
-        }
-
-        public Matrix4x4 cameraToWorldMatrix
-        {
-            get { return worldToCameraMatrix.inverse; }
-        }
-
-        /// <summary>
-        /// The OpenGL-style projection of view space to clip space.
-        /// </summary>
-        public Matrix4x4 projectionMatrix
-        {
-            get
-            {
-                if (m_Orthographic)
-                {
-                    float halfWidth = m_OrthographicSize * aspect;
-                    return Matrix4x4.Ortho(-halfWidth, halfWidth, -m_OrthographicSize, m_OrthographicSize, m_NearClipPlane, m_FarClipPlane);
-                }
-                return Matrix4x4.Perspective(m_FieldOfView, aspect, m_NearClipPlane, m_FarClipPlane);
-            }
-        }
-
-        /// <summary>
-        /// The enabled camera tagged "MainCamera", else the first enabled camera, else null.
-        /// </summary>
-        public static Camera main
-        {
-            get
-            {
-                Camera first = null;
-                foreach (Object o in Object.FindObjectsOfType(typeof(Camera)))
-                {
-                    Camera c = o as Camera;
-                    if (c == null || !c.enabled)
-                        continue;
-                    if (c.gameObject.tag == "MainCamera")
-                        return c;
-                    if (first == null)
-                        first = c;
-                }
-                return first;
             }
         }
 

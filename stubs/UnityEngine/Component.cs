@@ -34,30 +34,15 @@ namespace UnityEngine
 			set { m_GameObject.tag = value; }
 		}
 
-		public bool CompareTag(string tag)
-		{
-			return m_GameObject.CompareTag(tag);
-		}
-
 		public Collider collider { get { return m_GameObject.GetComponent<Collider>(); } }
 
 		public Renderer renderer { get { return m_GameObject.GetComponent<Renderer>(); } }
 
 		public Camera camera { get { return m_GameObject.GetComponent<Camera>(); } }
 
-		public Component GetComponent(Type type)
-		{
-			return m_GameObject.GetComponent(type);
-		}
-
 		public T GetComponent<T>()
 		{
 			return m_GameObject.GetComponent<T>();
-		}
-
-		public Component[] GetComponents(Type type)
-		{
-			return m_GameObject.GetComponents(type);
 		}
 
 		public T[] GetComponents<T>()
@@ -65,24 +50,9 @@ namespace UnityEngine
 			return m_GameObject.GetComponents<T>();
 		}
 
-		public Component GetComponentInChildren(Type type)
-		{
-			return m_GameObject.GetComponentInChildren(type);
-		}
-
 		public T GetComponentInChildren<T>()
 		{
 			return m_GameObject.GetComponentInChildren<T>();
-		}
-
-		public Component[] GetComponentsInChildren(Type type)
-		{
-			return m_GameObject.GetComponentsInChildren(type);
-		}
-
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-		{
-			return m_GameObject.GetComponentsInChildren(type, includeInactive);
 		}
 
 		public T[] GetComponentsInChildren<T>()
@@ -93,16 +63,6 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
 			return m_GameObject.GetComponentsInChildren<T>(includeInactive);
-		}
-
-		public Component GetComponentInParent(Type type)
-		{
-			return m_GameObject.GetComponentInParent(type);
-		}
-
-		public T GetComponentInParent<T>()
-		{
-			return m_GameObject.GetComponentInParent<T>();
 		}
 
 		public void SendMessage(string methodName)
@@ -123,46 +83,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			m_GameObject.SendMessage(methodName, value, options);
-		}
-
-		public void BroadcastMessage(string methodName)
-		{
-			m_GameObject.BroadcastMessage(methodName);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter)
-		{
-			m_GameObject.BroadcastMessage(methodName, parameter);
-		}
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options)
-		{
-			m_GameObject.BroadcastMessage(methodName, options);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			m_GameObject.BroadcastMessage(methodName, parameter, options);
-		}
-
-		public void SendMessageUpwards(string methodName)
-		{
-			m_GameObject.SendMessageUpwards(methodName);
-		}
-
-		public void SendMessageUpwards(string methodName, object value)
-		{
-			m_GameObject.SendMessageUpwards(methodName, value);
-		}
-
-		public void SendMessageUpwards(string methodName, SendMessageOptions options)
-		{
-			m_GameObject.SendMessageUpwards(methodName, options);
-		}
-
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-		{
-			m_GameObject.SendMessageUpwards(methodName, value, options);
 		}
 
 		// OnDisable and OnDestroy, then the component leaves its object. A Transform stays.
@@ -223,11 +143,6 @@ namespace UnityEngine
 
 		public bool useGUILayout { get; set; }
 
-		public static void print(object message)
-		{
-			Debug.Log(message);
-		}
-
 		// Enabled, on an active object of the world, not destroyed: what the frame loop calls.
 		internal bool IsLive
 		{
@@ -280,27 +195,6 @@ namespace UnityEngine
 			return StartChecked(routine, null);
 		}
 
-		public Coroutine StartCoroutine(string methodName)
-		{
-			return StartByName(methodName, null, false);
-		}
-
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			return StartByName(methodName, value, true);
-		}
-
-		Coroutine StartByName(string methodName, object value, bool hasArg)
-		{
-			object result;
-			if (!Messages.TryInvoke(this, methodName, value, hasArg, out result) || !(result is IEnumerator))
-			{
-				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
-				return null;
-			}
-			return StartChecked((IEnumerator)result, methodName);
-		}
-
 		Coroutine StartChecked(IEnumerator routine, string methodName)
 		{
 			if (routine == null)
@@ -311,26 +205,6 @@ namespace UnityEngine
 				return null;
 			}
 			return Coroutine.Start(this, routine, methodName);
-		}
-
-		public void StopCoroutine(string methodName)
-		{
-			Coroutine.Stop(this, c => c.m_MethodName == methodName);
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			Coroutine.Stop(this, c => ReferenceEquals(c.m_Routine, routine));
-		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			Coroutine.Stop(this, c => ReferenceEquals(c, routine));
-		}
-
-		public void StopAllCoroutines()
-		{
-			Coroutine.StopAll(this);
 		}
 
 		// ---- Invoke --------------------------------------------------------------------------------
@@ -346,61 +220,6 @@ namespace UnityEngine
 		}
 
 		internal static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
-
-		public void Invoke(string methodName, float time)
-		{
-			AddInvoke(methodName, time, 0f, false);
-		}
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			AddInvoke(methodName, time, repeatRate, true);
-		}
-
-		void AddInvoke(string methodName, float time, float rate, bool repeating)
-		{
-			InvokeEntry entry = new InvokeEntry();
-			entry.m_Owner = this;
-			entry.m_MethodName = methodName;
-			entry.m_Time = Time.s_Time + time;
-			entry.m_Rate = rate;
-			entry.m_Repeating = repeating;
-			s_Invokes.Add(entry);
-		}
-
-		public void CancelInvoke()
-		{
-			CancelAllInvokes(this);
-		}
-
-		public void CancelInvoke(string methodName)
-		{
-			foreach (InvokeEntry entry in s_Invokes)
-			{
-				if (entry.m_Owner == this && entry.m_MethodName == methodName)
-					entry.m_Cancelled = true;
-			}
-		}
-
-		public bool IsInvoking()
-		{
-			foreach (InvokeEntry entry in s_Invokes)
-			{
-				if (!entry.m_Cancelled && ReferenceEquals(entry.m_Owner, this))
-					return true;
-			}
-			return false;
-		}
-
-		public bool IsInvoking(string methodName)
-		{
-			foreach (InvokeEntry entry in s_Invokes)
-			{
-				if (!entry.m_Cancelled && ReferenceEquals(entry.m_Owner, this) && entry.m_MethodName == methodName)
-					return true;
-			}
-			return false;
-		}
 
 		internal static void CancelAllInvokes(MonoBehaviour owner)
 		{

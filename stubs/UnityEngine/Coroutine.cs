@@ -161,15 +161,6 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void Stop(MonoBehaviour owner, Predicate<Coroutine> match)
-		{
-			foreach (Coroutine c in s_Running)
-			{
-				if (ReferenceEquals(c.m_Owner, owner) && match(c))
-					c.m_Done = true;
-			}
-		}
-
 		internal static void StopAll(MonoBehaviour owner)
 		{
 			foreach (Coroutine c in s_Running)

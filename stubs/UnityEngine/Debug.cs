@@ -32,17 +32,7 @@ namespace UnityEngine
 			Write(LogType.Log, Text(message));
 		}
 
-		public static void Log(object message, Object context)
-		{
-			Write(LogType.Log, Text(message));
-		}
-
 		public static void LogWarning(object message)
-		{
-			Write(LogType.Warning, Text(message));
-		}
-
-		public static void LogWarning(object message, Object context)
 		{
 			Write(LogType.Warning, Text(message));
 		}
@@ -52,34 +42,12 @@ namespace UnityEngine
 			Write(LogType.Error, Text(message));
 		}
 
-		public static void LogError(object message, Object context)
-		{
-			Write(LogType.Error, Text(message));
-		}
-
 		public static void LogException(Exception exception)
 		{
 			Write(LogType.Exception, exception == null ? "Null" : exception.ToString());
 		}
 
-		public static void LogException(Exception exception, Object context)
-		{
-			LogException(exception);
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end)
-		{
-		}
-
 		public static void DrawLine(Vector3 start, Vector3 end, Color color)
-		{
-		}
-
-		public static void DrawRay(Vector3 start, Vector3 dir)
-		{
-		}
-
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color)
 		{
 		}
 

@@ -44,16 +44,6 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// The mouse in GUI coordinates (y from the top), relative to the current group or window
-        /// as in Unity.
-        /// </summary>
-        public Vector2 mousePosition
-        {
-            get { return m_MousePosition - GUIState.offset; }
-            set { m_MousePosition = value + GUIState.offset; }
-        }
-
-        /// <summary>
         /// The mouse in screen GUI coordinates, whatever group is open.
         /// </summary>
         internal Vector2 absoluteMousePosition
@@ -74,28 +64,9 @@ namespace UnityEngine
             get { return (modifiers & EventModifiers.Shift) != 0; }
         }
 
-        public bool control
-        {
-            get { return (modifiers & EventModifiers.Control) != 0; }
-        }
-
-        public bool alt
-        {
-            get { return (modifiers & EventModifiers.Alt) != 0; }
-        }
-
         public bool isKey
         {
             get { return m_Type == EventType.KeyDown || m_Type == EventType.KeyUp; }
-        }
-
-        public bool isMouse
-        {
-            get
-            {
-                return m_Type == EventType.MouseDown || m_Type == EventType.MouseUp ||
-                    m_Type == EventType.MouseMove || m_Type == EventType.MouseDrag;
-            }
         }
 
         /// <summary>

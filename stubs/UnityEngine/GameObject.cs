@@ -32,14 +32,6 @@ namespace UnityEngine
 			s_All.Add(this);
 		}
 
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			if (components == null)
-				return;
-			foreach (Type type in components)
-				AddComponent(type);
-		}
-
 		public Transform transform { get { return m_Transform; } }
 
 		public GameObject gameObject { get { return this; } }
@@ -56,16 +48,9 @@ namespace UnityEngine
 			set { m_Tag = value ?? "Untagged"; }
 		}
 
-		public bool CompareTag(string tag)
-		{
-			return m_Tag == tag;
-		}
-
 		public Collider collider { get { return GetComponent<Collider>(); } }
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
-
-		public Camera camera { get { return GetComponent<Camera>(); } }
 
 		// ---- Activation ----------------------------------------------------------------------------
 
@@ -205,11 +190,6 @@ namespace UnityEngine
 			return (T)(object)GetComponentInChildren(typeof(T));
 		}
 
-		public Component[] GetComponentsInChildren(Type type)
-		{
-			return GetComponentsInChildren(type, false);
-		}
-
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
 		{
 			List<Component> found = new List<Component>();
@@ -225,24 +205,6 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
 			return Cast<T>(GetComponentsInChildren(typeof(T), includeInactive));
-		}
-
-		public Component GetComponentInParent(Type type)
-		{
-			for (Transform t = m_Transform; (object)t != null; t = t.m_Parent)
-			{
-				if (!t.m_GameObject.activeInHierarchy)
-					continue;
-				Component c = t.m_GameObject.GetComponent(type);
-				if ((object)c != null)
-					return c;
-			}
-			return null;
-		}
-
-		public T GetComponentInParent<T>()
-		{
-			return (T)(object)GetComponentInParent(typeof(T));
 		}
 
 		// Pre-order, the object itself first; inactive objects are skipped unless includeInactive.
@@ -300,80 +262,10 @@ namespace UnityEngine
 			Send(methodName, value, true, options);
 		}
 
-		public void BroadcastMessage(string methodName)
-		{
-			Broadcast(methodName, null, false, SendMessageOptions.RequireReceiver);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter)
-		{
-			Broadcast(methodName, parameter, true, SendMessageOptions.RequireReceiver);
-		}
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options)
-		{
-			Broadcast(methodName, null, false, options);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			Broadcast(methodName, parameter, true, options);
-		}
-
-		public void SendMessageUpwards(string methodName)
-		{
-			Upwards(methodName, null, false, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessageUpwards(string methodName, object value)
-		{
-			Upwards(methodName, value, true, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessageUpwards(string methodName, SendMessageOptions options)
-		{
-			Upwards(methodName, null, false, options);
-		}
-
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-		{
-			Upwards(methodName, value, true, options);
-		}
-
 		void Send(string methodName, object value, bool hasArg, SendMessageOptions options)
 		{
 			bool received = Deliver(this, methodName, value, hasArg);
 			NoReceiver(received, methodName, options);
-		}
-
-		void Broadcast(string methodName, object value, bool hasArg, SendMessageOptions options)
-		{
-			bool received = BroadcastTree(this, methodName, value, hasArg, true);
-			NoReceiver(received, methodName, options);
-		}
-
-		void Upwards(string methodName, object value, bool hasArg, SendMessageOptions options)
-		{
-			bool received = false;
-			for (Transform t = m_Transform; (object)t != null; t = t.m_Parent)
-			{
-				if (Deliver(t.m_GameObject, methodName, value, hasArg))
-					received = true;
-			}
-			NoReceiver(received, methodName, options);
-		}
-
-		static bool BroadcastTree(GameObject go, string methodName, object value, bool hasArg, bool isRoot)
-		{
-			if (!isRoot && !go.m_ActiveSelf)
-				return false;
-			bool received = Deliver(go, methodName, value, hasArg);
-			foreach (Transform child in go.m_Transform.m_Children.ToArray())
-			{
-				if (BroadcastTree(child.m_GameObject, methodName, value, hasArg, false))
-					received = true;
-			}
-			return received;
 		}
 
 		// To every behaviour of the object, disabled ones included.

@@ -235,11 +235,6 @@ namespace UnityEngine
             return s_keysDown.Contains(key);
         }
 
-        public static bool GetKeyUp(KeyCode key)
-        {
-            return s_keysUp.Contains(key);
-        }
-
         /// <summary>
         /// True in the frame a key or a mouse button went down.
         /// </summary>
@@ -256,14 +251,6 @@ namespace UnityEngine
                 }
                 return false;
             }
-        }
-
-        /// <summary>
-        /// The characters typed in this frame.
-        /// </summary>
-        public static string inputString
-        {
-            get { return s_inputString.ToString(); }
         }
 
         /// <summary>

@@ -27,12 +27,6 @@ namespace UnityEngine
 			return names;
 		}
 
-		public int value
-		{
-			get { return m_Mask; }
-			set { m_Mask = value; }
-		}
-
 		public static implicit operator int(LayerMask mask)
 		{
 			return mask.m_Mask;
@@ -55,27 +49,6 @@ namespace UnityEngine
 					return i;
 			}
 			return -1;
-		}
-
-		public static string LayerToName(int layer)
-		{
-			if (layer < 0 || layer >= s_Names.Length || s_Names[layer] == null)
-				return "";
-			return s_Names[layer];
-		}
-
-		public static int GetMask(params string[] layerNames)
-		{
-			int mask = 0;
-			if (layerNames == null)
-				return 0;
-			foreach (string name in layerNames)
-			{
-				int layer = NameToLayer(name);
-				if (layer != -1)
-					mask |= 1 << layer;
-			}
-			return mask;
 		}
 	}
 }

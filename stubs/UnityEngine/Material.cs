@@ -50,12 +50,6 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		Shader m_Shader;
-		Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
-		Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
-		int m_RenderQueue = -1;
-
-		/// <summary>The renderer that made this material as its own copy (Renderer.material), else null.</summary>
-		internal Renderer m_Owner;
 
 		/// <summary>A material from shader source text; its shader takes the name given in the text.</summary>
 		public Material(string contents)
@@ -70,66 +64,10 @@ namespace UnityEngine
 			m_Shader = shader;
 		}
 
-		/// <summary>A copy of another material, with its name, shader and values.</summary>
-		public Material(Material source)
-		{
-			name = source.name;
-			m_Shader = source.m_Shader;
-			m_Colors = new Dictionary<string, Color>(source.m_Colors);
-			m_Textures = new Dictionary<string, Texture>(source.m_Textures);
-			m_RenderQueue = source.m_RenderQueue;
-		}
-
 		public Shader shader
 		{
 			get { return m_Shader; }
 			set { m_Shader = value; }
-		}
-
-		/// <summary>The "_Color" value (white until set).</summary>
-		public Color color
-		{
-			get { return GetColor("_Color"); }
-			set { SetColor("_Color", value); }
-		}
-
-		/// <summary>The "_MainTex" texture.</summary>
-		public Texture mainTexture
-		{
-			get { return GetTexture("_MainTex"); }
-			set { SetTexture("_MainTex", value); }
-		}
-
-		public int renderQueue
-		{
-			get { return m_RenderQueue; }
-			set { m_RenderQueue = value; }
-		}
-
-		public void SetColor(string propertyName, Color color)
-		{
-			m_Colors[propertyName] = color;
-		}
-
-		public Color GetColor(string propertyName)
-		{
-			Color c;
-			if (m_Colors.TryGetValue(propertyName, out c))
-				return c;
-			return new Color(1f, 1f, 1f, 1f);
-		}
-
-		public void SetTexture(string propertyName, Texture texture)
-		{
-			m_Textures[propertyName] = texture;
-		}
-
-		public Texture GetTexture(string propertyName)
-		{
-			Texture t;
-			if (m_Textures.TryGetValue(propertyName, out t))
-				return t;
-			return null;
 		}
 
 		/// <summary>Readies the material for GL drawing: inert.</summary>

@@ -22,58 +22,11 @@ namespace UnityEngine
 		{
 		}
 
-		public Vector3[] vertices
-		{
-			get { return (Vector3[])m_Vertices.Clone(); }
-			set
-			{
-				m_Vertices = value == null ? new Vector3[0] : (Vector3[])value.Clone();
-				RecalculateBounds();
-			}
-		}
-
-		public Vector3[] normals
-		{
-			get { return (Vector3[])m_Normals.Clone(); }
-			set { m_Normals = value == null ? new Vector3[0] : (Vector3[])value.Clone(); }
-		}
-
-		public Vector2[] uv
-		{
-			get { return (Vector2[])m_Uv.Clone(); }
-			set { m_Uv = value == null ? new Vector2[0] : (Vector2[])value.Clone(); }
-		}
-
-		/// <summary>Three vertex indices per triangle, clockwise seen from the front.</summary>
-		public int[] triangles
-		{
-			get { return (int[])m_Triangles.Clone(); }
-			set
-			{
-				m_Triangles = value == null ? new int[0] : (int[])value.Clone();
-				RecalculateBounds();
-			}
-		}
-
 		/// <summary>The axis-aligned box of the vertices, in the mesh's own space.</summary>
 		public Bounds bounds
 		{
 			get { return m_Bounds; }
 			set { m_Bounds = value; }
-		}
-
-		public int vertexCount
-		{
-			get { return m_Vertices.Length; }
-		}
-
-		public void Clear()
-		{
-			m_Vertices = new Vector3[0];
-			m_Normals = new Vector3[0];
-			m_Uv = new Vector2[0];
-			m_Triangles = new int[0];
-			m_Bounds = new Bounds(Vector3.zero, Vector3.zero);
 		}
 
 		public void RecalculateBounds()
@@ -111,19 +64,6 @@ namespace UnityEngine
 			for (int i = 0; i < sums.Length; i++)
 				sums[i] = sums[i].normalized;
 			m_Normals = sums;
-		}
-
-		/// <summary>A separate copy with the same data (MeshFilter.mesh uses it).</summary>
-		internal Mesh Copy(string copyName)
-		{
-			Mesh copy = new Mesh();
-			copy.name = copyName;
-			copy.m_Vertices = m_Vertices;
-			copy.m_Normals = m_Normals;
-			copy.m_Uv = m_Uv;
-			copy.m_Triangles = m_Triangles;
-			copy.m_Bounds = m_Bounds;
-			return copy;
 		}
 
 		/// <summary>

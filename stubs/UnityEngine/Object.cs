@@ -138,11 +138,6 @@ namespace UnityEngine
 			return Clone(original, false, Vector3.zero, Quaternion.identity);
 		}
 
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			return Clone(original, true, position, rotation);
-		}
-
 		static Object Clone(Object original, bool setPose, Vector3 position, Quaternion rotation)
 		{
 			if (!IsAlive(original))
@@ -355,11 +350,6 @@ namespace UnityEngine
 		{
 			List<Object> found = FindAll(type, false, true);
 			return found.Count > 0 ? found[0] : null;
-		}
-
-		public static T FindObjectOfType<T>() where T : Object
-		{
-			return (T)FindObjectOfType(typeof(T));
 		}
 
 		public static Object[] FindObjectsOfType(Type type)

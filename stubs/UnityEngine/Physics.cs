@@ -28,41 +28,10 @@ namespace UnityEngine
             get { return m_Collider; }
         }
 
-        public Vector3 point
-        {
-            get { return m_Point; }
-            set { m_Point = value; }
-        }
-
-        public Vector3 normal
-        {
-            get { return m_Normal; }
-            set { m_Normal = value; }
-        }
-
         public float distance
         {
             get { return m_Distance; }
             set { m_Distance = value; }
-        }
-
-        /// <summary>
-        /// The rigidbody's transform if the collider has one, else the collider's.
-        /// </summary>
-        public Transform transform
-        {
-            get
-            {
-                if (m_Collider == null)
-                    return null;
-                Rigidbody body = m_Collider.attachedRigidbody;
-                return body != null ? body.transform : m_Collider.transform;
-            }
-        }
-
-        public Rigidbody rigidbody
-        {
-            get { return m_Collider != null ? m_Collider.attachedRigidbody : null; }
         }
     }
 
@@ -203,12 +172,6 @@ namespace UnityEngine
         Vector3 m_Center = Vector3.zero;
         float m_Radius = 0.5f;
 
-        public Vector3 center
-        {
-            get { return m_Center; }
-            set { m_Center = value; }
-        }
-
         public float radius
         {
             get { return m_Radius; }
@@ -220,50 +183,6 @@ namespace UnityEngine
             float d = Math.Abs(m_Radius) * 2f;
             center = m_Center;
             size = new Vector3(d, d, d);
-            return true;
-        }
-    }
-
-    public sealed class CapsuleCollider : Collider
-    {
-        Vector3 m_Center = Vector3.zero;
-        float m_Radius = 0.5f;
-        float m_Height = 2f;
-        int m_Direction = 1;
-
-        public Vector3 center
-        {
-            get { return m_Center; }
-            set { m_Center = value; }
-        }
-
-        public float radius
-        {
-            get { return m_Radius; }
-            set { m_Radius = value; }
-        }
-
-        public float height
-        {
-            get { return m_Height; }
-            set { m_Height = value; }
-        }
-
-        /// <summary>
-        /// The axis of the capsule: 0 x, 1 y, 2 z.
-        /// </summary>
-        public int direction
-        {
-            get { return m_Direction; }
-            set { m_Direction = value; }
-        }
-
-        internal override bool TryGetLocalBox(out Vector3 center, out Vector3 size)
-        {
-            float d = Math.Abs(m_Radius) * 2f;
-            float length = Math.Max(Math.Abs(m_Height), d);
-            center = m_Center;
-            size = new Vector3(m_Direction == 0 ? length : d, m_Direction == 1 ? length : d, m_Direction == 2 ? length : d);
             return true;
         }
     }
@@ -306,20 +225,6 @@ namespace UnityEngine
 
     public sealed class Rigidbody : Component
     {
-        bool m_IsKinematic;
-        bool m_UseGravity = true;
-
-        public bool isKinematic
-        {
-            get { return m_IsKinematic; }
-            set { m_IsKinematic = value; }
-        }
-
-        public bool useGravity
-        {
-            get { return m_UseGravity; }
-            set { m_UseGravity = value; }
-        }
     }
 
     /// <summary>
@@ -334,19 +239,9 @@ namespace UnityEngine
             m_Collider = collider;
         }
 
-        public Collider collider
-        {
-            get { return m_Collider; }
-        }
-
         public Transform transform
         {
             get { return m_Collider != null ? m_Collider.transform : null; }
-        }
-
-        public GameObject gameObject
-        {
-            get { return m_Collider != null ? m_Collider.gameObject : null; }
         }
     }
 
@@ -354,7 +249,6 @@ namespace UnityEngine
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
 
         struct Pair : IEquatable<Pair>
         {

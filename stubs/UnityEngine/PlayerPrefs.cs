@@ -38,59 +38,9 @@ namespace UnityEngine
 			Write();
 		}
 
-		public static int GetInt(string key)
-		{
-			return GetInt(key, 0);
-		}
-
-		public static int GetInt(string key, int defaultValue)
-		{
-			object value;
-			if (Values.TryGetValue(key, out value) && value is int)
-				return (int)value;
-			return defaultValue;
-		}
-
-		public static void SetInt(string key, int value)
-		{
-			Values[key] = value;
-			Write();
-		}
-
-		public static float GetFloat(string key)
-		{
-			return GetFloat(key, 0f);
-		}
-
-		public static float GetFloat(string key, float defaultValue)
-		{
-			object value;
-			if (Values.TryGetValue(key, out value) && value is float)
-				return (float)value;
-			return defaultValue;
-		}
-
-		public static void SetFloat(string key, float value)
-		{
-			Values[key] = value;
-			Write();
-		}
-
 		public static bool HasKey(string key)
 		{
 			return Values.ContainsKey(key);
-		}
-
-		public static void DeleteKey(string key)
-		{
-			if (Values.Remove(key))
-				Write();
-		}
-
-		public static void DeleteAll()
-		{
-			Values.Clear();
-			Write();
 		}
 
 		public static void Save()

@@ -21,54 +21,13 @@ namespace UnityEngine
             this.w = w;
         }
 
-        public float this[int index]
-        {
-            get
-            {
-                switch (index)
-                {
-                    case 0: return x;
-                    case 1: return y;
-                    case 2: return z;
-                    case 3: return w;
-                    default: throw new IndexOutOfRangeException("Invalid Quaternion index!");
-                }
-            }
-            set
-            {
-                switch (index)
-                {
-                    case 0: x = value; break;
-                    case 1: y = value; break;
-                    case 2: z = value; break;
-                    case 3: w = value; break;
-                    default: throw new IndexOutOfRangeException("Invalid Quaternion index!");
-                }
-            }
-        }
-
         public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
-
-        public void Set(float newX, float newY, float newZ, float newW)
-        {
-            x = newX;
-            y = newY;
-            z = newZ;
-            w = newW;
-        }
 
         // Euler angles in degrees, each in [0, 360): z about forward first, then x about right, then y about up.
         public Vector3 eulerAngles
         {
             get { return ToEulerDegrees(this); }
             set { this = Euler(value); }
-        }
-
-        public Quaternion normalized { get { return Normalize(this); } }
-
-        public void Normalize()
-        {
-            this = Normalize(this);
         }
 
         public static Quaternion Normalize(Quaternion q)
@@ -98,22 +57,6 @@ namespace UnityEngine
             double half = angle * Math.PI / 360.0;
             double s = Math.Sin(half);
             return new Quaternion((float)(n.x * s), (float)(n.y * s), (float)(n.z * s), (float)Math.Cos(half));
-        }
-
-        // Angle in degrees (0..360) and unit axis; the axis is (1, 0, 0) for no rotation.
-        public void ToAngleAxis(out float angle, out Vector3 axis)
-        {
-            Quaternion q = Normalize(this);
-            double w = q.w;
-            if (w > 1.0) w = 1.0;
-            else if (w < -1.0) w = -1.0;
-            double a = 2.0 * Math.Acos(w);
-            double s = Math.Sqrt(1.0 - w * w);
-            angle = (float)(a * 180.0 / Math.PI);
-            if (s < 1e-6)
-                axis = new Vector3(1f, 0f, 0f);
-            else
-                axis = new Vector3((float)(q.x / s), (float)(q.y / s), (float)(q.z / s));
         }
 
         public static Quaternion Euler(float x, float y, float z)
@@ -159,11 +102,6 @@ namespace UnityEngine
             return Normalize(new Quaternion(c.x, c.y, c.z, (float)(1.0 + d)));
         }
 
-        public void SetFromToRotation(Vector3 fromDirection, Vector3 toDirection)
-        {
-            this = FromToRotation(fromDirection, toDirection);
-        }
-
         // The rotation whose forward is forward and whose up is as close to upwards as possible.
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
         {
@@ -176,30 +114,6 @@ namespace UnityEngine
             r.Normalize();
             Vector3 u = Vector3.Cross(f, r);
             return FromBasis(r, u, f);
-        }
-
-        public static Quaternion LookRotation(Vector3 forward)
-        {
-            return LookRotation(forward, Vector3.up);
-        }
-
-        public void SetLookRotation(Vector3 view)
-        {
-            this = LookRotation(view, Vector3.up);
-        }
-
-        public void SetLookRotation(Vector3 view, Vector3 up)
-        {
-            this = LookRotation(view, up);
-        }
-
-        // The angle in degrees (0..180) between two rotations.
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            float dot = Math.Abs(Dot(a, b));
-            if (dot > 1f - kEpsilon)
-                return 0f;
-            return (float)(Math.Acos(dot) * 2.0 * 180.0 / Math.PI);
         }
 
         // Linear blend along the shorter way, normalised; t clamped to [0, 1].
@@ -218,50 +132,6 @@ namespace UnityEngine
                 a.z + (b.z - a.z) * t,
                 a.w + (b.w - a.w) * t);
             return Normalize(r);
-        }
-
-        // Spherical blend along the shorter way; t clamped to [0, 1].
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-        {
-            return SlerpUnclamped(a, b, Mathf.Clamp01(t));
-        }
-
-        public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
-        {
-            a = Normalize(a);
-            b = Normalize(b);
-            double cos = (double)a.x * b.x + (double)a.y * b.y + (double)a.z * b.z + (double)a.w * b.w;
-            if (cos < 0.0)
-            {
-                b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-                cos = -cos;
-            }
-            double wa, wb;
-            if (cos > 1.0 - 1e-6)
-            {
-                wa = 1.0 - t;
-                wb = t;
-            }
-            else
-            {
-                double theta = Math.Acos(cos);
-                double sin = Math.Sin(theta);
-                wa = Math.Sin((1.0 - t) * theta) / sin;
-                wb = Math.Sin(t * theta) / sin;
-            }
-            return Normalize(new Quaternion(
-                (float)(wa * a.x + wb * b.x),
-                (float)(wa * a.y + wb * b.y),
-                (float)(wa * a.z + wb * b.z),
-                (float)(wa * a.w + wb * b.w)));
-        }
-
-        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-        {
-            float angle = Angle(from, to);
-            if (angle == 0f)
-                return to;
-            return SlerpUnclamped(from, to, Mathf.Min(1f, maxDegreesDelta / angle));
         }
 
         // Applies rhs first, then lhs.

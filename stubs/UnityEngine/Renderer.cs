@@ -45,39 +45,6 @@ namespace UnityEngine
 			set { m_Materials = value == null ? new Material[0] : (Material[])value.Clone(); }
 		}
 
-		/// <summary>This renderer's own copy of the first material, named "name (Instance)".</summary>
-		public Material material
-		{
-			get
-			{
-				if (m_Materials.Length == 0)
-					return null;
-				Material own = Own(m_Materials[0]);
-				if (own != m_Materials[0])
-				{
-					Material[] materials = (Material[])m_Materials.Clone();
-					materials[0] = own;
-					m_Materials = materials;
-				}
-				return own;
-			}
-			set { sharedMaterial = value; }
-		}
-
-		/// <summary>This renderer's own copies of all its materials.</summary>
-		public Material[] materials
-		{
-			get
-			{
-				Material[] materials = new Material[m_Materials.Length];
-				for (int i = 0; i < materials.Length; i++)
-					materials[i] = Own(m_Materials[i]);
-				m_Materials = materials;
-				return (Material[])materials.Clone();
-			}
-			set { sharedMaterials = value; }
-		}
-
 		/// <summary>
 		/// The world-space box around the mesh of this object's MeshFilter (its bounds' corners moved by the
 		/// transform); a zero box at the object's position when there is no mesh.
@@ -107,16 +74,6 @@ namespace UnityEngine
 				return new Bounds((min + max) * 0.5f, max - min);
 			}
 		}
-
-		Material Own(Material shared)
-		{
-			if (shared == null || shared.m_Owner == this)
-				return shared;
-			Material copy = new Material(shared);
-			copy.name = shared.name + " (Instance)";
-			copy.m_Owner = this;
-			return copy;
-		}
 	}
 
 	/// <summary>The renderer of a MeshFilter's mesh.</summary>
@@ -137,25 +94,6 @@ namespace UnityEngine
 			{
 				m_Mesh = value;
 				m_Own = false;
-			}
-		}
-
-		/// <summary>This filter's own copy of the mesh (made on first access, named "name Instance").</summary>
-		public Mesh mesh
-		{
-			get
-			{
-				if (!m_Own && m_Mesh != null)
-				{
-					m_Mesh = m_Mesh.Copy(m_Mesh.name + " Instance");
-					m_Own = true;
-				}
-				return m_Mesh;
-			}
-			set
-			{
-				m_Mesh = value;
-				m_Own = true;
 			}
 		}
 	}

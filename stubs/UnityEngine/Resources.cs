@@ -38,16 +38,6 @@ namespace UnityEngine
 			s_Prefabs[key] = prefab;
 		}
 
-		public static Object Load(string path)
-		{
-			return Load(path, typeof(Object));
-		}
-
-		public static T Load<T>(string path) where T : Object
-		{
-			return (T)Load(path, typeof(T));
-		}
-
 		/// <summary>The first asset at <paramref name="path"/> of the given type, or null.</summary>
 		public static Object Load(string path, Type systemTypeInstance)
 		{
@@ -90,11 +80,6 @@ namespace UnityEngine
 					return asset;
 			}
 			return null;
-		}
-
-		public static Object[] LoadAll(string path)
-		{
-			return LoadAll(path, typeof(Object));
 		}
 
 		/// <summary>

@@ -20,20 +20,6 @@ namespace UnityEngine
             get { return s_height; }
         }
 
-        public static float dpi
-        {
-            get { return 96f; }
-        }
-
-        /// <summary>
-        /// The host's way to size the screen (Unity's own call; fullscreen is ignored).
-        /// </summary>
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            s_width = width;
-            s_height = height;
-        }
-
         /// <summary>
         /// Back to 1024x768, for a fresh world.
         /// </summary>

@@ -60,11 +60,6 @@ namespace UnityEngine
 			Allocate(width, height);
 		}
 
-		public TextureFormat format
-		{
-			get { return m_Format; }
-		}
-
 		/// <summary>The pixel at (x, y), y counted from the bottom; coordinates outside repeat.</summary>
 		public Color GetPixel(int x, int y)
 		{
@@ -80,30 +75,9 @@ namespace UnityEngine
 			m_Pixels[Index(x, y)] = Store(color);
 		}
 
-		/// <summary>All pixels, row by row from the bottom.</summary>
-		public Color[] GetPixels()
-		{
-			return (Color[])m_Pixels.Clone();
-		}
-
-		public void SetPixels(Color[] colors)
-		{
-			if (colors == null || colors.Length != m_Pixels.Length)
-				throw new ArgumentException("SetPixels: the array size must be width * height.");
-			for (int i = 0; i < colors.Length; i++)
-				m_Pixels[i] = Store(colors[i]);
-		}
-
 		/// <summary>Nothing to upload: pixels are read back as set.</summary>
 		public void Apply()
 		{
-		}
-
-		/// <summary>A new size; the pixels become clear.</summary>
-		public bool Resize(int width, int height)
-		{
-			Allocate(width, height);
-			return true;
 		}
 
 		/// <summary>
@@ -239,31 +213,10 @@ namespace UnityEngine
 			set { s_Active = value; }
 		}
 
-		public int depth
-		{
-			get { return m_Depth; }
-			set { m_Depth = value; }
-		}
-
-		public RenderTextureFormat format
-		{
-			get { return m_Format; }
-			set { m_Format = value; }
-		}
-
 		public int antiAliasing
 		{
 			get { return m_AntiAliasing; }
 			set { m_AntiAliasing = value; }
-		}
-
-		public bool Create()
-		{
-			return true;
-		}
-
-		public void Release()
-		{
 		}
 	}
 }

@@ -16,28 +16,9 @@ namespace UnityEngine
 
 		public static float deltaTime { get { return FrameLength * s_TimeScale; } }
 
-		public static float unscaledDeltaTime { get { return FrameLength; } }
-
 		public static float time { get { return (float)s_Time; } }
 
 		public static float timeSinceLevelLoad { get { return (float)s_Time; } }
-
-		public static float realtimeSinceStartup { get { return (float)s_Realtime; } }
-
-		public static int frameCount { get { return s_FrameCount; } }
-
-		public static float timeScale
-		{
-			get { return s_TimeScale; }
-			set { s_TimeScale = value; }
-		}
-
-		// One fixed step runs per frame whatever this holds.
-		public static float fixedDeltaTime
-		{
-			get { return s_FixedDeltaTime; }
-			set { s_FixedDeltaTime = value; }
-		}
 
 		internal static void Advance()
 		{

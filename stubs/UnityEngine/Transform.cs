@@ -27,11 +27,6 @@ namespace UnityEngine
 			set { SetParent(value, true); }
 		}
 
-		public void SetParent(Transform parent)
-		{
-			SetParent(parent, true);
-		}
-
 		public void SetParent(Transform parent, bool worldPositionStays)
 		{
 			if (ReferenceEquals(parent, m_Parent))
@@ -58,17 +53,6 @@ namespace UnityEngine
 			}
 			if (wasActive != m_GameObject.activeInHierarchy)
 				GameObject.PropagateActive(m_GameObject);
-		}
-
-		public Transform root
-		{
-			get
-			{
-				Transform t = this;
-				while ((object)t.m_Parent != null)
-					t = t.m_Parent;
-				return t;
-			}
 		}
 
 		public int childCount { get { return m_Children.Count; } }
@@ -112,12 +96,6 @@ namespace UnityEngine
 					return true;
 			}
 			return false;
-		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform child in m_Children.ToArray())
-				child.parent = null;
 		}
 
 		// Over a copy of the children, so the loop may change them.
@@ -186,11 +164,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Matrix4x4 worldToLocalMatrix
-		{
-			get { return localToWorldMatrix.inverse; }
-		}
-
 		public Vector3 right { get { return rotation * Vector3.right; } }
 
 		public Vector3 up { get { return rotation * Vector3.up; } }
@@ -215,11 +188,6 @@ namespace UnityEngine
 			return rotation * direction;
 		}
 
-		public Vector3 InverseTransformDirection(Vector3 direction)
-		{
-			return Quaternion.Inverse(rotation) * direction;
-		}
-
 		static Vector3 Divide(Vector3 v, Vector3 s)
 		{
 			return new Vector3(s.x == 0f ? 0f : v.x / s.x, s.y == 0f ? 0f : v.y / s.y, s.z == 0f ? 0f : v.z / s.z);
@@ -227,32 +195,12 @@ namespace UnityEngine
 
 		// ---- Moves ---------------------------------------------------------------------------------
 
-		public void Translate(Vector3 translation)
-		{
-			Translate(translation, Space.Self);
-		}
-
 		public void Translate(Vector3 translation, Space relativeTo)
 		{
 			if (relativeTo == Space.World)
 				position = position + translation;
 			else
 				position = position + TransformDirection(translation);
-		}
-
-		public void Translate(float x, float y, float z)
-		{
-			Translate(new Vector3(x, y, z), Space.Self);
-		}
-
-		public void Translate(float x, float y, float z, Space relativeTo)
-		{
-			Translate(new Vector3(x, y, z), relativeTo);
-		}
-
-		public void Rotate(Vector3 eulerAngles)
-		{
-			Rotate(eulerAngles, Space.Self);
 		}
 
 		public void Rotate(Vector3 eulerAngles, Space relativeTo)
@@ -264,19 +212,9 @@ namespace UnityEngine
 				rotation = q * rotation;
 		}
 
-		public void Rotate(float xAngle, float yAngle, float zAngle)
-		{
-			Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
-		}
-
 		public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo)
 		{
 			Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
-		}
-
-		public void Rotate(Vector3 axis, float angle)
-		{
-			Rotate(axis, angle, Space.Self);
 		}
 
 		public void Rotate(Vector3 axis, float angle, Space relativeTo)
@@ -292,16 +230,6 @@ namespace UnityEngine
 			Quaternion q = Quaternion.AngleAxis(angle, axis);
 			position = point + q * (position - point);
 			rotation = q * rotation;
-		}
-
-		public void LookAt(Transform target)
-		{
-			LookAt(target.position, Vector3.up);
-		}
-
-		public void LookAt(Transform target, Vector3 worldUp)
-		{
-			LookAt(target.position, worldUp);
 		}
 
 		public void LookAt(Vector3 worldPosition)

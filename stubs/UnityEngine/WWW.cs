@@ -42,11 +42,6 @@ namespace UnityEngine
 			}
 		}
 
-		public string url
-		{
-			get { return m_Url; }
-		}
-
 		/// <summary>Null when the download succeeded.</summary>
 		public string error
 		{
