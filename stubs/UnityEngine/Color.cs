@@ -1,4 +1,4 @@
-// A stand-in for the Unity engine, written for this project: colours (Color in floats 0..1, Color32 in bytes).
+// A stand-in for the Unity engine, written for this project: colours (Color in floats 0..1).
 using System;
 
 namespace UnityEngine

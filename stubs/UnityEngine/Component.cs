@@ -1,5 +1,5 @@
 // A stand-in for the Unity engine, written for this project: Component, Behaviour and MonoBehaviour
-// (enabled, coroutines, Invoke).
+// (enabled, coroutines).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -100,7 +100,6 @@ namespace UnityEngine
 			{
 				mb.Disable();
 				Coroutine.StopAll(mb);
-				MonoBehaviour.CancelAllInvokes(mb);
 				if (mb.m_Awoken)
 					Messages.Call(mb, "OnDestroy");
 			}
@@ -205,54 +204,6 @@ namespace UnityEngine
 				return null;
 			}
 			return Coroutine.Start(this, routine, methodName);
-		}
-
-		// ---- Invoke --------------------------------------------------------------------------------
-
-		internal sealed class InvokeEntry
-		{
-			internal MonoBehaviour m_Owner;
-			internal string m_MethodName;
-			internal double m_Time;
-			internal float m_Rate;
-			internal bool m_Repeating;
-			internal bool m_Cancelled;
-		}
-
-		internal static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
-
-		internal static void CancelAllInvokes(MonoBehaviour owner)
-		{
-			foreach (InvokeEntry entry in s_Invokes)
-			{
-				if (ReferenceEquals(entry.m_Owner, owner))
-					entry.m_Cancelled = true;
-			}
-		}
-
-		// The frame loop's Invoke step: calls the due timers by name.
-		internal static void RunInvokes()
-		{
-			foreach (InvokeEntry entry in s_Invokes.ToArray())
-			{
-				if (entry.m_Cancelled)
-					continue;
-				if (entry.m_Owner.m_Destroyed)
-				{
-					entry.m_Cancelled = true;
-					continue;
-				}
-				if (entry.m_Time > Time.s_Time + 1e-6)
-					continue;
-				if (entry.m_Repeating)
-					entry.m_Time += entry.m_Rate;
-				else
-					entry.m_Cancelled = true;
-				if (!Messages.Call(entry.m_Owner, entry.m_MethodName))
-					Debug.LogError("Trying to Invoke method: " + entry.m_Owner.GetType().Name + "." + entry.m_MethodName +
-						" couldn't be called.");
-			}
-			s_Invokes.RemoveAll(e => e.m_Cancelled);
 		}
 	}
 }

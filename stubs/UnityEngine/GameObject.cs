@@ -345,7 +345,6 @@ namespace UnityEngine
 						continue;
 					mb.Disable();
 					Coroutine.StopAll(mb);
-					MonoBehaviour.CancelAllInvokes(mb);
 				}
 			}
 			foreach (GameObject node in nodes)

@@ -42,7 +42,6 @@ namespace UnityEngine
 			GameObject.s_All.Clear();
 			s_Behaviours.Clear();
 			Coroutine.s_Running.Clear();
-			MonoBehaviour.s_Invokes.Clear();
 			s_Destroys.Clear();
 			s_FrameIndex = 0;
 			s_QuitPending = false;
@@ -77,7 +76,6 @@ namespace UnityEngine
 				RunStarts();
 				CallAll("Update");
 				Coroutine.Run(Coroutine.WaitNextFrame);
-				MonoBehaviour.RunInvokes();
 				CallAll("LateUpdate");
 				RunGUI();
 				Coroutine.Run(Coroutine.WaitEndOfFrame);

@@ -1,6 +1,5 @@
 // A stand-in for the Unity engine, written for this project: 4x4 matrices (column vectors, m[row, col];
-// the single index counts down the columns). Perspective and Ortho follow the OpenGL clip convention
-// that Unity's projection matrices use (view space looks down -z, clip z in [-w, w]).
+// the single index counts down the columns).
 using System;
 
 namespace UnityEngine

@@ -81,11 +81,10 @@ namespace UnityEngine
 	{
 	}
 
-	/// <summary>Holds the mesh of an object. mesh hands out the object's own copy, sharedMesh the assigned one.</summary>
+	/// <summary>Holds the mesh of an object (sharedMesh).</summary>
 	public class MeshFilter : Component
 	{
 		Mesh m_Mesh;
-		bool m_Own;
 
 		public Mesh sharedMesh
 		{
@@ -93,7 +92,6 @@ namespace UnityEngine
 			set
 			{
 				m_Mesh = value;
-				m_Own = false;
 			}
 		}
 	}
