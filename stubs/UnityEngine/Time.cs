@@ -9,9 +9,8 @@ namespace UnityEngine
 		internal const float FrameLength = 1f / 60f;
 
 		internal static double s_Time;
-		static float s_TimeScale = 1f;
 
-		public static float deltaTime { get { return FrameLength * s_TimeScale; } }
+		public static float deltaTime { get { return FrameLength; } }
 
 		public static float time { get { return (float)s_Time; } }
 
@@ -19,13 +18,12 @@ namespace UnityEngine
 
 		internal static void Advance()
 		{
-			s_Time += (double)FrameLength * s_TimeScale;
+			s_Time += FrameLength;
 		}
 
 		internal static void ResetTime()
 		{
 			s_Time = 0;
-			s_TimeScale = 1f;
 		}
 	}
 }
