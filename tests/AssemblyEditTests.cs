@@ -25,15 +25,7 @@ public class AssemblyEditTests : ScreenWorld
 	/// </summary>
 	void Pick(Transform t, string mods = "")
 	{
-		Pick(t.position, mods);
-	}
-
-	void Pick(Vector3 world, string mods = "")
-	{
-		Vector3 p = s._3Dcamera.WorldToScreenPoint(world);
-		string at = p.x.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " +
-			(Screen.height - p.y).ToString(System.Globalization.CultureInfo.InvariantCulture);
-		Run("mouse " + at + " down " + mods, "mouse " + at + " up " + mods);
+		ClickAt(t.position, mods);
 	}
 
 	/// <summary>
@@ -131,8 +123,8 @@ public class AssemblyEditTests : ScreenWorld
 	{
 		Open(3);
 		Run("type ViewPopup Top");
-		Pick(new Vector3(0f, 25.5f, -10f));
-		Pick(new Vector3(-20f, 1.5f, -6f), "shift");
+		ClickAt(new Vector3(0f, 25.5f, -10f));
+		ClickAt(new Vector3(-20f, 1.5f, -6f), "shift");
 		Run("key g");
 		string grouped = Show();
 		Assert.Contains("list ObjectList: 2 rows", grouped);

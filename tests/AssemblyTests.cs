@@ -18,12 +18,6 @@ public class AssemblyTests : ScreenWorld
 	/// <summary>
 	/// The mouse line's pixels (y from the top) of a world point on the 3D camera.
 	/// </summary>
-	static string At(Vector3 world)
-	{
-		Vector3 p = Root3D.Instance.camera3D.WorldToScreenPoint(world);
-		return Mathf.RoundToInt(p.x) + " " + Mathf.RoundToInt(Screen.height - p.y);
-	}
-
 	/// <summary>
 	/// Opens the part browser with P, picks row `row` and places the part with a click at x y.
 	/// </summary>

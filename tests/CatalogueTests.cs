@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using Player;
 using UnityEngine;
@@ -25,13 +24,6 @@ public class CatalogueTests : ScreenWorld
 	/// <summary>
 	/// A left click on the 3D view where a world point shows.
 	/// </summary>
-	void ClickAt(Vector3 world)
-	{
-		Vector3 p = Root3D.Instance.camera3D.WorldToScreenPoint(world);
-		string at = "mouse " + p.x.ToString(CultureInfo.InvariantCulture) + " " + (Screen.height - p.y).ToString(CultureInfo.InvariantCulture);
-		Run(at + " move", at + " down", at + " up");
-	}
-
 	/// <summary>
 	/// Opens an example of the desktop gallery: Rover is IDEAS (category 3), robot 0.
 	/// </summary>

@@ -43,18 +43,6 @@ public class HistoryTests : ScreenWorld
 	/// <summary>
 	/// Where the user sees a point: "x y" in screen pixels from the top left.
 	/// </summary>
-	static string At(Vector3 world)
-	{
-		Vector3 s = SingletonBase<Root3D>.Instance.camera3D.WorldToScreenPoint(world);
-		return Mathf.RoundToInt(s.x) + " " + Mathf.RoundToInt(Screen.height - s.y);
-	}
-
-	void Click(Vector3 world)
-	{
-		string at = At(world);
-		Run("mouse " + at, "mouse " + at + " down", "mouse " + at + " up");
-	}
-
 	/// <summary>
 	/// Drags the gizmo's X arrow sideways by that many pixels.
 	/// </summary>
@@ -131,7 +119,7 @@ public class HistoryTests : ScreenWorld
 		Assert.Contains("events 10 ", screen);
 
 		Transform wheel = Robot.Instance.transform.Find("Wheel[5]");
-		Click(wheel.position);
+		ClickAt(wheel.position);
 		Assert.Contains("window ToEditPanel\n  Name: Wheel 40\n  Index: # --", Show());
 		Run("key M");
 		Assert.Contains("events 11 ", Show());
@@ -140,7 +128,7 @@ public class HistoryTests : ScreenWorld
 		Run("click ConfirmWindow/OK");
 		Assert.Contains("events 10 ", Show());
 
-		Click(wheel.position);
+		ClickAt(wheel.position);
 		Run("key H");
 		Assert.Contains("events 12 ", Show());
 		Run("click ExitEventEdit", "click ConfirmWindow/OK");

@@ -86,6 +86,24 @@ public abstract class ScreenWorld : World, System.IDisposable
 	}
 
 	/// <summary>
+	/// The screen pixels of a world point, as the mouse line takes them.
+	/// </summary>
+	protected static string At(Vector3 world)
+	{
+		Vector3 p = SingletonBase<Root3D>.Instance.camera3D.WorldToScreenPoint(world);
+		return Mathf.RoundToInt(p.x) + " " + Mathf.RoundToInt(Screen.height - p.y);
+	}
+
+	/// <summary>
+	/// A click on a world point, with the named keys held.
+	/// </summary>
+	protected void ClickAt(Vector3 world, string keys = "")
+	{
+		string at = At(world);
+		Run("mouse " + at, "mouse " + at + " down " + keys, "mouse " + at + " up " + keys);
+	}
+
+	/// <summary>
 	/// The screen as the player's show prints it.
 	/// </summary>
 	protected string Show()
