@@ -408,11 +408,7 @@ namespace Player
 		/// </summary>
 		static GameObject ToggleRow()
 		{
-			GameObject row = Build.Root("ToggleRow");
-			ToggleListItem item = row.AddComponent<ToggleListItem>();
-			item.label = Build.Label(row.transform, "Label", string.Empty);
-			item.texture = Build.Texture(row.transform, "Texture");
-			return row;
+			return Row<ToggleListItem>("ToggleRow");
 		}
 
 		static void Browser(SelectWindow w, GameObject target, string function, Texture defaultImage)

@@ -41,8 +41,16 @@ namespace Player
 		/// </summary>
 		static GameObject CountRow()
 		{
-			GameObject row = Build.Root("CountRow");
-			ColumnRow item = row.AddComponent<ColumnRow>();
+			return Row<ColumnRow>("CountRow");
+		}
+
+		/// <summary>
+		/// A row prefab of the item kind T, with its label and texture.
+		/// </summary>
+		static GameObject Row<T>(string name) where T : UIListItem3
+		{
+			GameObject row = Build.Root(name);
+			T item = row.AddComponent<T>();
 			item.label = Build.Label(row.transform, "Label", string.Empty);
 			item.texture = Build.Texture(row.transform, "Texture");
 			return row;
