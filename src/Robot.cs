@@ -530,8 +530,12 @@ public class Robot : SingletonBase<Robot>
 			}
 		}
 
-		// With no MeshCollider among the members, this divides by zero and the group is placed at
-		// NaN.
+		if(numOfMeshObjs == 0)
+		{
+			for(int i = 0;i < bosOfChildren.Length;i++)
+				ctr				+= bosOfChildren[i].CachedTransform.position;
+			numOfMeshObjs		= bosOfChildren.Length;
+		}
 		group.CachedTransform.position			= ctr / numOfMeshObjs;
 		for(int i = 0;i < bosOfChildren.Length;i++)
 		{

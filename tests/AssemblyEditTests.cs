@@ -145,6 +145,14 @@ public class AssemblyEditTests : ScreenWorld
 	}
 
 	[Fact]
+	public void GroupingGroupsPlacesTheNewGroupAmongThem()
+	{
+		Open(3);
+		Run("click ObjectList/Item0", "click ObjectList/Item1 shift", "key g", "click ObjectList/Item0", "click ObjectList/Item1 shift", "key g");
+		Assert.Contains("  Group Group[9] \"Group[9]\" guid 9 pos (0,3.38,0) rot (0,0,0)\n    Group Group[3] \"Group[3]\" guid 3 pos (0,0,0)", Show());
+	}
+
+	[Fact]
 	public void EditInsideAGroup()
 	{
 		Open(3);
