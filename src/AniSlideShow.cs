@@ -143,10 +143,11 @@ public class AniSlideShow : CachedComponentBase
 
 	/// <summary>
 	/// A new event at the current position, before the current one in the list (it plays just
-	/// after it); at -1 it goes to index 0.
+	/// after it, so it starts from the state the current one leaves); at -1 it goes to index 0.
 	/// </summary>
 	public AniSlideEvent InsertEvent(GameObject go, AniSlideEvent.Type type)
 	{
+		SetDone(currentEvent);
 		return MakeEvent(go, type, Mathf.Min(Mathf.Max(_currentIndex, 0), eventCount));
 	}
 

@@ -64,6 +64,7 @@ public class GUIMain2013 : GUIMainMiddle
     }
 
     private string _file_Name = string.Empty;
+    private GizmoController.Coordinate _coordinate = GizmoController.Coordinate.Global;
     private float _unitRotAngle = 90;
     private Vector3 _objectRotaion = Vector3.zero;
 
@@ -429,9 +430,11 @@ public class GUIMain2013 : GUIMainMiddle
                 AddHideEvent();
                 break;
             case MethodName.InsertMoveEvent:
+                _eventFlag = EventState.Add;
                 InsertMoveEvent();
                 break;
             case MethodName.InsertHideEvent:
+                _eventFlag = EventState.Add;
                 InsertHideEvent();
                 break;
             case MethodName.SaveEvent:
@@ -462,10 +465,10 @@ public class GUIMain2013 : GUIMainMiddle
                 StartCoroutine(ImportRobot());
                 break;
             case MethodName.TransformToWorld:
-                if (gizmo.visible) gizmo.coordinate = GizmoController.Coordinate.Global;
+                if (gizmo.visible) gizmo.coordinate = _coordinate = GizmoController.Coordinate.Global;
                 break;
             case MethodName.TransformToLocal:
-                if (gizmo.visible) gizmo.coordinate = GizmoController.Coordinate.Local;
+                if (gizmo.visible) gizmo.coordinate = _coordinate = GizmoController.Coordinate.Local;
                 break;
             case MethodName.EditEvent:
                 ResetEvent();
@@ -1582,7 +1585,8 @@ public class GUIMain2013 : GUIMainMiddle
 
     /// <summary>
     /// Gizmo modifiers are polled every frame: Alt rotates and Ctrl uses local axes. In Pivot mode,
-    /// Alt instead switches to local axes.
+    /// Alt instead switches to local axes. With no such key held, the axes are those that
+    /// TransformToWorld or TransformToLocal chose.
     /// </summary>
     protected override void OnKey()
     {
@@ -1603,12 +1607,12 @@ public class GUIMain2013 : GUIMainMiddle
                 if (Input.GetKey(KeyCode.LeftControl))
                     gizmo.coordinate = GizmoController.Coordinate.Local;
                 else
-                    gizmo.coordinate = GizmoController.Coordinate.Global;
+                    gizmo.coordinate = _coordinate;
             }
             else if (Input.GetKey(KeyCode.LeftAlt))
                 gizmo.coordinate = GizmoController.Coordinate.Local;
             else
-                gizmo.coordinate = GizmoController.Coordinate.Global;
+                gizmo.coordinate = _coordinate;
         }
 
         // All shortcuts below need a fresh key press this frame. The F5 condition is a debug-build
@@ -2571,8 +2575,7 @@ public class GUIMain2013 : GUIMainMiddle
 
         _OpenWinform("Save", () =>
         {
-            _file_Name = _fileFullPath;
-            StartCoroutine(_CheckSaveFile(_file_Name));
+            StartCoroutine(_CheckSaveFile(_fileFullPath));
         }, () =>
         {
             _FileIO = false;
@@ -2580,8 +2583,8 @@ public class GUIMain2013 : GUIMainMiddle
     }
 
     /// <summary>
-    /// Asks before replacing an existing file. Cancel releases the _FileIO guard taken by the
-    /// caller.
+    /// Asks before replacing an existing file. Cancel puts back the path that the file dialog
+    /// replaced and releases the _FileIO guard taken by the caller.
     /// </summary>
     private IEnumerator _CheckSaveFile(string _filePath)
     {
@@ -2594,6 +2597,7 @@ public class GUIMain2013 : GUIMainMiddle
             };
             confirmWindow.onCancel = () =>
             {
+                _RestoreFilePath();
                 _FileIO = false;
                 Debug.Log("Cancel save");
             };
@@ -2693,6 +2697,7 @@ public class GUIMain2013 : GUIMainMiddle
         _OpenWinform("Save", () =>
         {
             robot.Export(_fileFullPath);
+            _RestoreFilePath();
         }, null);
         yield break;
     }
@@ -4397,6 +4402,8 @@ public class GUIMain2013 : GUIMainMiddle
 
         gizmo.AddObject(e.GetComponent<BaseObject>(), false);
         _eventEdited = true;
+        DrawEventList();
+        EventSelection = SelectionType.EventEdited;
     }
 
     private void InsertHideEvent()
@@ -4417,6 +4424,8 @@ public class GUIMain2013 : GUIMainMiddle
         robot.aniSlideShow.currentEvent = e;
         SelectObject(e.GetComponent<BaseObject>(), false);
         _selectedEvent = e;
+        DrawEventList();
+        EventSelection = SelectionType.EventEdited;
     }
 
     /// <summary>

@@ -33,6 +33,7 @@ public class GUIMainBase : SingletonBase<GUIMainBase>
 	/// </summary>
 	protected string _selectedExtension = string.Empty;
 	protected bool _directlyLoading = false;
+	private string[] _filePathBeforeDialog;
 
 	//Keys
 	public static bool IsPressCtrl { get; private set; }
@@ -119,7 +120,7 @@ public class GUIMainBase : SingletonBase<GUIMainBase>
 	/// Shows the file dialog for .dgn files; mode is "Open" or "Save". On OK the chosen path fills
 	/// _fileName, _fileDirectory, _fileFullPath and _selectedExtension (a save without an
 	/// extension gets ".dgn") before ok runs; on Cancel, cancel runs. A folder chosen in the dialog
-	/// is entered and the dialog shown again.
+	/// is entered and the dialog shown again. _RestoreFilePath puts the previous file back.
 	/// </summary>
 	protected void _OpenWinform(string mode, Action ok, Action cancel)
 	{
@@ -161,6 +162,7 @@ public class GUIMainBase : SingletonBase<GUIMainBase>
 			if (save && Path.GetExtension(path).Length == 0)
 				path += ".dgn";
 
+			_filePathBeforeDialog = new string[] { _fileName, _fileDirectory, _fileFullPath, _selectedExtension };
 			_SetFilePath(path);
 			Configuration.SetValue("dialogPathKey", _fileDirectory);
 			if (ok != null)
@@ -169,6 +171,17 @@ public class GUIMainBase : SingletonBase<GUIMainBase>
 		if (save)
 			fw.CurrentSaveName = _fileName;
 		fw.Open();
+	}
+
+	/// <summary>
+	/// For a choice that did not go ahead: the current file is again the one before the dialog's OK.
+	/// </summary>
+	protected void _RestoreFilePath()
+	{
+		_fileName = _filePathBeforeDialog[0];
+		_fileDirectory = _filePathBeforeDialog[1];
+		_fileFullPath = _filePathBeforeDialog[2];
+		_selectedExtension = _filePathBeforeDialog[3];
 	}
 
 	private void _SetFilePath(string path)

@@ -252,6 +252,11 @@ public class AssemblyTests : ScreenWorld
 		Drag(new Vector3(0f, 0f, -10f), new Vector3(0f, 0f, -25f), " ctrl");
 		Assert.True(plate.position.z < -2f);
 		Assert.Equal(0f, plate.position.x, 3);
+
+		// TransformToLocal keeps the local axes with no key held.
+		Run("click Undo", "mouse 512 384 down", "mouse 512 384 up", "click TransformToLocal");
+		Drag(new Vector3(0f, 0f, -10f), new Vector3(0f, 0f, -25f), string.Empty);
+		Assert.True(plate.position.z < -2f);
 	}
 
 	[Fact]

@@ -143,6 +143,22 @@ public class DesktopFileTests : ScreenWorld, System.IDisposable
 	}
 
 	[Fact]
+	public void SaveAfterARefusedOverwriteWritesTheDesignsOwnFile()
+	{
+		Start(null);
+		Run("click NewFile");
+		Run(AddPlate);
+		Run("click SaveFile", "type FileWindow/Name b", "click FileWindow/OK", "wait 2");
+		string b = File.ReadAllText(Path.Combine(_work, "b.dgn"));
+		Run(AddPlate);
+		Run("click SaveAsFile", "type FileWindow/Name a", "click FileWindow/OK", "wait 2");
+		Run("click SaveAsFile", "type FileWindow/Name b", "click FileWindow/OK", "click ConfirmWindow/Cancel", "key s ctrl");
+		Assert.Contains("FileName: a.dgn\nRobotName: New Robot\n", Show());
+		Assert.Contains("window MessageWindow: Saved File\n  Label: a.dgn", Show());
+		Assert.Equal(b, File.ReadAllText(Path.Combine(_work, "b.dgn")));
+	}
+
+	[Fact]
 	public void OpenExampleAsksForAPickAndLoadsItWithoutAFilePath()
 	{
 		Start(null);
@@ -209,6 +225,10 @@ public class DesktopFileTests : ScreenWorld, System.IDisposable
 		Run(AddPlate);
 		Run("click Export", "type FileWindow/Name out", "click FileWindow/OK");
 		Assert.Contains("key=\"Frame_Plate\"", File.ReadAllText(Path.Combine(_work, "out.dgn")));
+		// The design keeps its own name, none yet.
+		Run("click SaveAsFile");
+		Assert.Contains("input Name: \n", Show());
+		Run("click FileWindow/Cancel");
 
 		System.IO.TextWriter console = System.Console.Out;
 		StringWriter printed = new StringWriter();

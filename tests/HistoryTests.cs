@@ -142,17 +142,20 @@ public class HistoryTests : ScreenWorld
 	{
 		MakeDesign();
 		Run("click EventList/Item1", "click InsertMoveEvent");
-		Assert.Contains("events 13 ", Show());
+		Assert.Contains("list EventList: 7 rows\n    # 13 [Wheel 40]\n    # 11 [Group[4]]\n    # 10 [Group[4]]\n", Show());
 		DragGizmoX(30);
-		Run("click SaveEvent");
-		string screen = Show();
-		Assert.Contains("list EventList: 7 rows\n    # 13 [Wheel 40]\n    # 11 [Group[4]]\n    # 10 [Group[4]]\n", screen);
-		Assert.Contains("window EventPanel\n  Name: Group\n  Index: # 11", screen);
+		Run("key V");
+		Assert.Contains("window EventPanel\n  Name: Group\n  Index: # 11", Show());
+
+		// The inserted Move plays after the one below it, so it ends where that one left the group.
+		Run("click EventList/Item0");
+		Assert.Contains("Group Group[4] \"Group[4]\" guid 4 pos (0,0,45.91)", Show());
 
 		Run("click InsertHideEvent");
-		screen = Show();
+		string screen = Show();
 		Assert.Contains("events 14 ", screen);
 		Assert.Contains("list EventList: 7 rows", screen);
+		Assert.Contains("window EditPanel", screen);
 	}
 
 	[Fact]
