@@ -125,6 +125,7 @@ public class AssemblyEditTests : ScreenWorld
 		Run("type ViewPopup Top");
 		ClickAt(new Vector3(0f, 25.5f, -10f));
 		ClickAt(new Vector3(-20f, 1.5f, -6f), "shift");
+		string history = History();
 		Run("key g");
 		string grouped = Show();
 		Assert.Contains("list ObjectList: 2 rows", grouped);
@@ -142,6 +143,9 @@ public class AssemblyEditTests : ScreenWorld
 		Assert.Contains("  Group Group[8] \"Group[8]\" guid 8 pos (0,6.75,0) rot (0,0,0)\n    Part Servo[2]", Show());
 		Run("key z ctrl");
 		Assert.Equal(ungrouped, Show());
+		Assert.Equal(history, History());
+		Run("key y ctrl");
+		Assert.Contains("  Group Group[8] \"Group[8]\" guid 8 pos (0,6.75,0) rot (0,0,0)\n    Part Servo[2]", Show());
 	}
 
 	[Fact]

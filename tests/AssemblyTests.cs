@@ -149,6 +149,7 @@ public class AssemblyTests : ScreenWorld
 		string hole = At(new Vector3(-18f, 1.5f, 0f));
 		Run("mouse " + hole + " down", "mouse " + hole + " up", "key Delete");
 		Assert.Contains("events 4", Show());
+		string history = History();
 
 		Run("mouse 712 384 down", "mouse 712 384 up", "key Delete");
 		string screen = Show();
@@ -158,6 +159,12 @@ public class AssemblyTests : ScreenWorld
 		screen = Show();
 		Assert.Contains("  Part Frame_Bar[1] \"Bar 32x8\" guid 1", screen);
 		Assert.Contains("events 4", screen);
+		// Its events are back where they were; redone, they go again.
+		Assert.Equal(history, History());
+		Run("key y ctrl");
+		screen = Show();
+		Assert.DoesNotContain("Frame_Bar", screen);
+		Assert.Contains("events 2", screen);
 	}
 
 	[Fact]
@@ -221,6 +228,7 @@ public class AssemblyTests : ScreenWorld
 		Run("mouse " + at, "mouse " + at + " down", "mouse " + at + " up", "mouse " + at + " down", "mouse " + at + " up");
 		Transform plate = Robot("Frame_Plate[1]").transform;
 		Vector3 placed = plate.position;
+		string history = History();
 
 		// Dragged by the x axis to about x = 0: its lower hole faces meet the upper ones of the
 		// first plate, and the snap seats it on them.
@@ -229,6 +237,7 @@ public class AssemblyTests : ScreenWorld
 
 		Run("click Undo");
 		Assert.True(Vector3.Distance(placed, plate.position) < 0.01f);
+		Assert.Equal(history, History());
 
 		// With the magnetic snap off, the drag leaves it where it was let go.
 		Run("mouse " + at + " down", "mouse " + at + " up", "click CheckMagnetic");

@@ -1,5 +1,4 @@
 using System.IO;
-using System.Text;
 using Player;
 using UnityEngine;
 using Xunit;
@@ -216,17 +215,6 @@ public class HistoryTests : ScreenWorld
 		Assert.Contains("step -1", screen);
 		Assert.Contains("Current: 13\n", screen);
 		Assert.DoesNotContain("window PlayInfo", screen);
-	}
-
-	/// <summary>
-	/// Each event in play order: its object, kind, saved view and poses.
-	/// </summary>
-	static string History()
-	{
-		StringBuilder text = new StringBuilder();
-		foreach (AniSlideEvent e in Robot.Instance.aniSlideShow.eventOrders)
-			text.AppendLine(e.name + " " + e.type + " " + e.viewPos + " " + e.viewLookAtPos + " " + e.startMovePos + " " + e.endMovePos + " " + e.startMoveRot.eulerAngles);
-		return text.ToString();
 	}
 
 	static string Rows(string screen)

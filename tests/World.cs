@@ -104,6 +104,17 @@ public abstract class ScreenWorld : World, System.IDisposable
 	}
 
 	/// <summary>
+	/// Each event in play order: its object, kind, saved view and poses.
+	/// </summary>
+	protected static string History()
+	{
+		System.Text.StringBuilder text = new System.Text.StringBuilder();
+		foreach (AniSlideEvent e in Robot.Instance.aniSlideShow.eventOrders)
+			text.AppendLine(e.name + " " + e.type + " " + e.viewPos + " " + e.viewLookAtPos + " " + e.startMovePos + " " + e.endMovePos + " " + e.startMoveRot.eulerAngles);
+		return text.ToString();
+	}
+
+	/// <summary>
 	/// The screen as the player's show prints it.
 	/// </summary>
 	protected string Show()
