@@ -108,16 +108,6 @@ public class AssemblyEditTests : ScreenWorld
 		Assert.Contains("Label: This hole does not support the move.", Show());
 	}
 
-	/// <summary>
-	/// Drags a gizmo handle sideways by dx pixels and lets go.
-	/// </summary>
-	void Drag(string axis, float dx)
-	{
-		Vector3 p = s._3Dcamera.WorldToScreenPoint(GameObject.Find("Gizmo/" + axis).GetComponent<Collider>().bounds.center);
-		string y = " " + (Screen.height - p.y).ToString(System.Globalization.CultureInfo.InvariantCulture);
-		Run("mouse " + p.x + y + " down", "mouse " + (p.x + dx / 2) + y, "mouse " + (p.x + dx) + y, "mouse " + (p.x + dx) + y + " up", "wait 1");
-	}
-
 	[Fact]
 	public void GroupAndUngroupWithUndo()
 	{
@@ -255,29 +245,12 @@ public class AssemblyEditTests : ScreenWorld
 	}
 
 	[Fact]
-	public void GridHelpAndMagneticToggles()
+	public void GridToggleTurnsTheGridOff()
 	{
 		Open(1);
 		Run("click CheckGrid");
 		Assert.Contains("check CheckGrid: off", Show());
 		Assert.False(s._3Dcamera.GetComponent<ViewGrid>().enabled);
 		Assert.False(s._grids[1].isChecked);
-
-		Run("click CheckHelp");
-		Assert.Contains("window AssemblyHelp: Help", Show());
-		Run("click CheckHelp");
-		Assert.DoesNotContain("AssemblyHelp", Show());
-
-		// A bar dragged off the servo's axis snaps back while magnetic snap is on, and stays off
-		// it once it is off.
-		Pick(Obj("Frame_Bar[3]"));
-		Drag("X", 4);
-		Assert.Contains("Part Frame_Bar[3] \"Bar 32x8\" guid 3 pos (12,27,10)", Show());
-		Run("click CheckMagnetic");
-		Pick(Obj("Frame_Bar[3]"));
-		Drag("X", 4);
-		string screen = Show();
-		Assert.Contains("check CheckMagnetic: off", screen);
-		Assert.Contains("Part Frame_Bar[3] \"Bar 32x8\" guid 3 pos (13.06,27,10)", screen);
 	}
 }

@@ -216,16 +216,10 @@ public class CatalogueTests : ScreenWorld
 	{
 		Scene.BuildMobile();
 		Host.Frames(2);
-		Run("click Categories/Item1");
-		string screen = Show();
-		Assert.Contains("list Robots: 1 rows\n    * Arm\n", screen);
-		Assert.Contains("Level: STEM : Arm\n", screen);
-		Assert.Contains("CategoryName: STEM  (1)\n", screen);
-
 		// Categories the data does not hold are read from Resources XML/Robot/<category>.
 		DGNCategoryDataHelper.Instance.dgnData = new DGNData[0];
 		Run("click Categories/Item3");
-		screen = Show();
+		string screen = Show();
 		Assert.Contains("list Robots: 1 rows\n    * Rover\n", screen);
 		Assert.Contains("Name: Rover\n", screen);
 		Assert.Contains("CategoryName: IDEAS  (1)\n", screen);

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The components with jobs of their own: the help, info, release and settings windows from the
+/// The components with jobs of their own: the help, release and settings windows from the
 /// desktop screen, the update check and the media player with their outside programs' stand-ins,
 /// and the components other code calls.
 /// </summary>
@@ -43,26 +43,6 @@ public class ComponentTests : ScreenWorld
 		Run("click Option", "type Language German", "click SettingWindow/OK", "click CheckHelp", "click CheckHelp");
 		Assert.True(Shown("AssemblyHelp/Help_de1"));
 		Assert.False(Shown("AssemblyHelp/Help_en1"));
-	}
-
-	[Fact]
-	public void RobotInfoTakesTheEditsOnOkRestoresThemOnCancelAndTabMovesOn()
-	{
-		Scene.BuildDesktop();
-		Host.Frames(2);
-		Run("click NewFile", "click Info");
-		Assert.Contains("Hint: Input robot name", Show());
-
-		Run("type RobotInfoWindow/Name Rover", "key Tab");
-		Assert.Same(GameObject.Find("RobotInfoWindow/Author").GetComponent<UITextEditor2>(), UITextEditor2.FocusedTextEditor);
-		Run("type RobotInfoWindow/Author Ann", "click RobotInfoWindow/OK");
-		Assert.Contains("RobotName: Rover", Show());
-		Assert.Equal("Ann", Robot.Instance.author);
-
-		Run("click Info", "type RobotInfoWindow/Name Other", "click RobotInfoWindow/Cancel", "click Info");
-		string screen = Show();
-		Assert.Contains("editor Name: Rover", screen);
-		Assert.Contains("editor Author: Ann", screen);
 	}
 
 	[Fact]

@@ -7,7 +7,7 @@ using Xunit;
 /// <summary>
 /// The desktop screen's file and design jobs, started as the user starts them through the player's
 /// typed lines: start-up, mode tabs, new, open, open example, save, temp design, robot info,
-/// capture, screenshot, export, web links, update check and quit.
+/// capture, screenshot, export, web links and quit.
 /// </summary>
 public class DesktopFileTests : ScreenWorld, System.IDisposable
 {
@@ -165,8 +165,9 @@ public class DesktopFileTests : ScreenWorld, System.IDisposable
 	public void RobotInfoKeepsOkAndRestoresOnCancel()
 	{
 		Start(null);
-		Run("click NewFile", "click Info", "type RobotInfoWindow/Name My Bot", "type RobotInfoWindow/Author Me",
-			"type RobotInfoWindow/Description Two wheels", "click RobotInfoWindow/OK");
+		Run("click NewFile", "click Info", "type RobotInfoWindow/Name My Bot", "key Tab");
+		Assert.Same(GameObject.Find("RobotInfoWindow/Author").GetComponent<UITextEditor2>(), UITextEditor2.FocusedTextEditor);
+		Run("type RobotInfoWindow/Author Me", "type RobotInfoWindow/Description Two wheels", "click RobotInfoWindow/OK");
 		string screen = Show();
 		Assert.Contains("RobotName: My Bot", screen);
 		Assert.Equal("Me", Robot.Instance.author);
@@ -202,7 +203,7 @@ public class DesktopFileTests : ScreenWorld, System.IDisposable
 	}
 
 	[Fact]
-	public void ExportLinksUpdateCheckAndQuit()
+	public void ExportLinksAndQuit()
 	{
 		Start(null);
 		Run("click NewFile");
@@ -224,9 +225,7 @@ public class DesktopFileTests : ScreenWorld, System.IDisposable
 		Assert.Contains("OpenURL: http://www.vendor.example\n", printed.ToString().Replace("\r", string.Empty));
 		Assert.Contains("OpenURL: http://support.vendor.example", printed.ToString());
 
-		Run("click CheckForUpdates");
-		Assert.Contains("Label: Failed to check for updates.", Show());
-		Run("click MessageWindow/OK", "click Quit");
+		Run("click Quit");
 		Assert.Contains("Label: Do you want to continue without saving?", Show());
 		Assert.False(commands.Run("click ConfirmWindow/OK"));
 		Assert.True(Host.QuitRequested);

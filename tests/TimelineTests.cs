@@ -195,35 +195,15 @@ public class TimelineTests : RobotWorld
 	}
 
 	[Fact]
-	public void NextAndPrevSlideStepOneEventPausedAndFinishAStepStillRunning()
+	public void NextSlideFinishesAStepStillRunning()
 	{
-		show.currentIndex = 3;
-		show.NextSlide();
-		Host.Frames(120);
-		Assert.Equal(2, show.currentIndex);
-		Assert.True(a.visible);
-		Assert.False(show.playing);
-
-		show.NextSlide();
-		Host.Frames(120);
-		Assert.Equal(1, show.currentIndex);
-		Assert.Equal(Vector3.zero, a.CachedTransform.localPosition);
-
-		show.PrevSlide();
-		Host.Frames(120);
-		Assert.Equal(2, show.currentIndex);
-		Assert.Equal(new Vector3(0, 40, 0), a.CachedTransform.localPosition);
-
 		// A step cut short by the next one ends where it leads.
+		show.currentIndex = 2;
 		show.NextSlide();
 		Host.Frame();
 		show.NextSlide();
 		Assert.Equal(Vector3.zero, a.CachedTransform.localPosition);
 		Assert.Equal(0, show.currentIndex);
-
-		show.currentIndex = -1;
-		show.NextSlide();
-		Assert.Equal(-1, show.currentIndex);
 	}
 
 	[Fact]

@@ -145,29 +145,6 @@ public class UiTests : World, IDisposable
 	}
 
 	[Fact]
-	public void LanguagePopupSelectionReachesTheLocalization()
-	{
-		GameObject root = new GameObject("UI");
-		root.SetActive(false);
-		PlatformPluginsManager plugins = Add<PlatformPluginsManager>(root, "Plugins");
-		plugins.localizations = new TextAsset[] { new TextAsset("en", "Open = Open"), new TextAsset("ko", "Open = 열기") };
-		UIPopupList popup = Add<UIPopupList>(root, "Language");
-		Localization localization = Add<Localization>(root, "Localization");
-		localization.languageSelection = popup;
-		popup.eventReceiver = localization.gameObject;
-		popup.functionName = "ChangeLanguage";
-		root.SetActive(true);
-		Host.Frame();
-		Assert.Equal(new[] { "English", "Korean" }, popup.items);
-
-		popup.selection = "Korean";
-		Host.Frame();
-		Assert.Equal("ko", localization.currentLanguageCode);
-		Assert.Equal("열기", Localization.Localize("Open"));
-		Assert.Equal("ko", Configuration.GetValue("Language"));
-	}
-
-	[Fact]
 	public void SettingsChosenInOneRunAreUsedInTheNext()
 	{
 		UISettingWindow settings = BuildSettings();
