@@ -201,10 +201,19 @@ public class CatalogueTests : ScreenWorld
 	public void CheckPartKeyLogsFilesWhoseKeyDiffersAndCountsThem()
 	{
 		Resource("XML/Fixer/Rivet_Old.xml", File.ReadAllText(Path.Combine(root, "Assets/Resources/XML/Fixer/Rivet.xml")));
-		List<string> log = new List<string>();
-		Debug.onLog += (type, message) => log.Add(message);
-		new GameObject("Check").AddComponent<CheckPartKey>().refreshAssets = true;
-		Host.Frame();
+		TextWriter console = System.Console.Out;
+		StringWriter printed = new StringWriter();
+		System.Console.SetOut(printed);
+		try
+		{
+			new GameObject("Check").AddComponent<CheckPartKey>().refreshAssets = true;
+			Host.Frame();
+		}
+		finally
+		{
+			System.Console.SetOut(console);
+		}
+		string[] log = printed.ToString().Replace("\r", string.Empty).Split('\n');
 
 		Assert.Single(log, m => m.StartsWith("The Key is not same"));
 		Assert.Contains("The Key is not same to File name : Rivet", log);

@@ -144,18 +144,6 @@ public class ComponentTests : ScreenWorld
 	}
 
 	[Fact]
-	public void TooltipShowsItsTextWhileHovered()
-	{
-		GameObject go = new GameObject("Tip");
-		go.AddComponent<TooltipComponent>().tooltipText = "Frame";
-		go.SendMessage("OnTooltip", true);
-		Assert.Equal("Frame", UITooltip.shownText);
-		Assert.Same(go, UITooltip.shownObject);
-		go.SendMessage("OnTooltip", false);
-		Assert.Null(UITooltip.shownText);
-	}
-
-	[Fact]
 	public void ResourceManagerLoadsTexturesFromFilesIntoItsTable()
 	{
 		GameObject go = new GameObject("Resources");

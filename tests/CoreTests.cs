@@ -15,7 +15,7 @@ public class CoreTests : World
 		Assert.Equal(256, servo.GoalValue);
 
 		servo.GoalValue = 512;
-		Assert.Equal(0f, Mathf.DeltaAngle(servo.transform.localEulerAngles.z, 0), 3);
+		Assert.Equal(0f, servo.transform.localEulerAngles.z, 3);
 		servo.Refresh();
 		Assert.Equal(512, servo.PresentValue);
 

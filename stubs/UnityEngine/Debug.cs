@@ -13,14 +13,10 @@ namespace UnityEngine
 	}
 
 	/// <summary>
-	/// Logs to the console (errors and exceptions to stderr) and raises <see cref="onLog"/>, which the host
-	/// or tests may subscribe to. Line drawing is inert.
+	/// Logs to the console (errors and exceptions to stderr). Line drawing is inert.
 	/// </summary>
 	public static class Debug
 	{
-		/// <summary>Raised for every logged message, after it is printed.</summary>
-		public static Action<LogType, string> onLog;
-
 		/// <summary>A release player: false.</summary>
 		public static bool isDebugBuild
 		{
@@ -74,10 +70,6 @@ namespace UnityEngine
 				Console.Out.WriteLine(text);
 				break;
 			}
-
-			Action<LogType, string> handler = onLog;
-			if (handler != null)
-				handler(type, text);
 		}
 	}
 }

@@ -24,7 +24,6 @@ namespace UnityEngine
         public static float Round(float f) { return (float)Math.Round(f, MidpointRounding.ToEven); }
         public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
-        public static float Floor(float f) { return (float)Math.Floor(f); }
 
         public static float Clamp(float value, float min, float max)
         {
@@ -43,19 +42,6 @@ namespace UnityEngine
             if (value < 0f) return 0f;
             if (value > 1f) return 1f;
             return value;
-        }
-
-        // Shortest difference between two angles in degrees, in [-180, 180].
-        public static float DeltaAngle(float current, float target)
-        {
-            float delta = Repeat(target - current, 360f);
-            if (delta > 180f) delta -= 360f;
-            return delta;
-        }
-
-        public static float Repeat(float t, float length)
-        {
-            return Clamp(t - Floor(t / length) * length, 0f, length);
         }
 
         public static bool Approximately(float a, float b)
