@@ -16,9 +16,6 @@ public class AssemblyTests : ScreenWorld
 	}
 
 	/// <summary>
-	/// The mouse line's pixels (y from the top) of a world point on the 3D camera.
-	/// </summary>
-	/// <summary>
 	/// Opens the part browser with P, picks row `row` and places the part with a click at x y.
 	/// </summary>
 	void Place(int row, string at)

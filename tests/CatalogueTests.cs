@@ -22,9 +22,6 @@ public class CatalogueTests : ScreenWorld
 	}
 
 	/// <summary>
-	/// A left click on the 3D view where a world point shows.
-	/// </summary>
-	/// <summary>
 	/// Opens an example of the desktop gallery: Rover is IDEAS (category 3), robot 0.
 	/// </summary>
 	void OpenRover()

@@ -40,9 +40,6 @@ public class HistoryTests : ScreenWorld
 	}
 
 	/// <summary>
-	/// Where the user sees a point: "x y" in screen pixels from the top left.
-	/// </summary>
-	/// <summary>
 	/// Drags the gizmo's X arrow sideways by that many pixels.
 	/// </summary>
 	void DragGizmoX(int pixels)
