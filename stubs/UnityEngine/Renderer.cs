@@ -4,9 +4,8 @@ using System;
 namespace UnityEngine
 {
 	/// <summary>
-	/// A renderer: whether it is enabled, its materials and its world bounds. As in Unity, material and materials
-	/// hand out this renderer's own copies (made on first access), sharedMaterial and sharedMaterials the
-	/// assigned ones.
+	/// A renderer: whether it is enabled, its materials (sharedMaterial and sharedMaterials, the assigned ones)
+	/// and its world bounds.
 	/// </summary>
 	public class Renderer : Component
 	{
