@@ -58,10 +58,5 @@ namespace UnityEngine
         {
             return string.Format("({0:F1}, {1:F1})", x, y);
         }
-
-        public string ToString(string format)
-        {
-            return string.Format("({0}, {1})", x.ToString(format), y.ToString(format));
-        }
     }
 }

@@ -1,4 +1,4 @@
-// A stand-in for the Unity engine, written for this project: 4D vectors (matrix rows and columns, colours as RGBA).
+// A stand-in for the Unity engine, written for this project: 4D vectors (matrix rows, colours as RGBA).
 using System;
 
 namespace UnityEngine
@@ -26,12 +26,7 @@ namespace UnityEngine
         public static float Distance(Vector4 a, Vector4 b) { return (a - b).magnitude; }
         public static float SqrMagnitude(Vector4 a) { return a.sqrMagnitude; }
 
-        public static Vector4 operator +(Vector4 a, Vector4 b) { return new Vector4(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w); }
         public static Vector4 operator -(Vector4 a, Vector4 b) { return new Vector4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w); }
-        public static Vector4 operator -(Vector4 a) { return new Vector4(-a.x, -a.y, -a.z, -a.w); }
-        public static Vector4 operator *(Vector4 a, float d) { return new Vector4(a.x * d, a.y * d, a.z * d, a.w * d); }
-        public static Vector4 operator *(float d, Vector4 a) { return new Vector4(a.x * d, a.y * d, a.z * d, a.w * d); }
-        public static Vector4 operator /(Vector4 a, float d) { return new Vector4(a.x / d, a.y / d, a.z / d, a.w / d); }
 
         // Approximate, as in Unity: equal when the squared distance is below 1e-10.
         public static bool operator ==(Vector4 lhs, Vector4 rhs)
@@ -43,11 +38,6 @@ namespace UnityEngine
         {
             return !(lhs == rhs);
         }
-
-        public static implicit operator Vector4(Vector3 v) { return new Vector4(v.x, v.y, v.z, 0f); }
-        public static implicit operator Vector3(Vector4 v) { return new Vector3(v.x, v.y, v.z); }
-        public static implicit operator Vector4(Vector2 v) { return new Vector4(v.x, v.y, 0f, 0f); }
-        public static implicit operator Vector2(Vector4 v) { return new Vector2(v.x, v.y); }
 
         public override bool Equals(object other)
         {
@@ -64,11 +54,6 @@ namespace UnityEngine
         public override string ToString()
         {
             return string.Format("({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
-        }
-
-        public string ToString(string format)
-        {
-            return string.Format("({0}, {1}, {2}, {3})", x.ToString(format), y.ToString(format), z.ToString(format), w.ToString(format));
         }
     }
 }
