@@ -57,7 +57,6 @@ namespace UnityEngine
         public KeyCode keyCode { get; set; }
         public char character { get; set; }
         public EventModifiers modifiers { get; set; }
-        public int clickCount { get; set; }
 
         public bool shift
         {

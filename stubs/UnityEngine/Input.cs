@@ -2,7 +2,6 @@
 // touches) as state that the host sets between frames; the scripts read it as Unity's Input.
 using System;
 using System.Collections.Generic;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -174,7 +173,7 @@ namespace UnityEngine
     /// <summary>
     /// Input state. The host sets it between frames with the Set* and Add* calls; the frame loop
     /// calls EndFrame after each frame, which clears what lasts one frame (the Down and Up flags,
-    /// the wheel, inputString). Each host input also becomes an IMGUI Event for the frame's OnGUI.
+    /// the wheel). Each host input also becomes an IMGUI Event for the frame's OnGUI.
     /// </summary>
     public static class Input
     {
@@ -183,8 +182,6 @@ namespace UnityEngine
         const float MouseAxisSensitivity = 0.1f;
         // The wheel axis gives 0.1 a notch, the IMGUI event 3 lines a notch.
         const float WheelLinesPerAxisUnit = 30f;
-        const float DoubleClickTime = 0.3f;
-        const float DoubleClickDistance = 4f;
 
         static Vector3 s_mousePosition;
         static Vector3 s_lastFrameMousePosition;
@@ -193,16 +190,9 @@ namespace UnityEngine
         static readonly bool[] s_buttonUp = new bool[ButtonCount];
         static readonly HashSet<KeyCode> s_keys = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> s_keysDown = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> s_keysUp = new HashSet<KeyCode>();
-        static readonly StringBuilder s_inputString = new StringBuilder();
         static float s_scroll;
         static readonly List<Touch> s_touches = new List<Touch>();
         static readonly List<Event> s_events = new List<Event>();
-
-        static float s_lastClickTime = float.NegativeInfinity;
-        static Vector2 s_lastClickPosition;
-        static int s_lastClickButton = -1;
-        static int s_clickCount;
 
         #region what the scripts read
         public static Vector3 mousePosition
@@ -333,21 +323,6 @@ namespace UnityEngine
 
             Event e = NewEvent(down ? EventType.MouseDown : EventType.MouseUp);
             e.button = button;
-            if (down)
-            {
-                float now = Time.time;
-                Vector2 pos = e.absoluteMousePosition;
-                if (button == s_lastClickButton && now - s_lastClickTime <= DoubleClickTime &&
-                    Mathf.Abs(pos.x - s_lastClickPosition.x) <= DoubleClickDistance &&
-                    Mathf.Abs(pos.y - s_lastClickPosition.y) <= DoubleClickDistance)
-                    s_clickCount++;
-                else
-                    s_clickCount = 1;
-                s_lastClickTime = now;
-                s_lastClickPosition = pos;
-                s_lastClickButton = button;
-            }
-            e.clickCount = s_clickCount;
             s_events.Add(e);
         }
 
@@ -368,7 +343,6 @@ namespace UnityEngine
             else
             {
                 s_keys.Remove(key);
-                s_keysUp.Add(key);
             }
 
             Event e = NewEvent(down ? EventType.KeyDown : EventType.KeyUp);
@@ -377,15 +351,14 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Types text: it is added to inputString, and each printable character (and '\n') becomes
-        /// an IMGUI KeyDown event carrying that character.
+        /// Types text: each printable character (and '\n') becomes an IMGUI KeyDown event carrying
+        /// that character.
         /// </summary>
         public static void AddInputString(string text)
         {
             if (string.IsNullOrEmpty(text))
                 return;
 
-            s_inputString.Append(text);
             foreach (char c in text)
             {
                 if (c == '\n' || c == '\r' || !char.IsControl(c))
@@ -433,8 +406,6 @@ namespace UnityEngine
                 s_buttonUp[i] = false;
             }
             s_keysDown.Clear();
-            s_keysUp.Clear();
-            s_inputString.Length = 0;
             s_scroll = 0f;
             s_lastFrameMousePosition = s_mousePosition;
 
@@ -467,15 +438,9 @@ namespace UnityEngine
             }
             s_keys.Clear();
             s_keysDown.Clear();
-            s_keysUp.Clear();
-            s_inputString.Length = 0;
             s_scroll = 0f;
             s_touches.Clear();
             s_events.Clear();
-            s_lastClickTime = float.NegativeInfinity;
-            s_lastClickPosition = Vector2.zero;
-            s_lastClickButton = -1;
-            s_clickCount = 0;
         }
 
         /// <summary>

@@ -135,10 +135,10 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original)
 		{
-			return Clone(original, false, Vector3.zero, Quaternion.identity);
+			return Clone(original);
 		}
 
-		static Object Clone(Object original, bool setPose, Vector3 position, Quaternion rotation)
+		static Object Clone(Object original)
 		{
 			if (!IsAlive(original))
 				throw new ArgumentException("The Object you want to instantiate is null.");
@@ -156,7 +156,7 @@ namespace UnityEngine
 				return copy;
 			}
 			Dictionary<Object, Object> map;
-			GameObject root = CloneTree(go, setPose, position, rotation, out map);
+			GameObject root = CloneTree(go, out map);
 			if ((object)component != null)
 				return map[component];
 			return root;
@@ -164,18 +164,12 @@ namespace UnityEngine
 
 		// Copies the tree: objects, transforms and components with all their fields (public and private,
 		// through base classes). References into the copied tree point at the copies; others stay.
-		static GameObject CloneTree(GameObject original, bool setPose, Vector3 position, Quaternion rotation,
-			out Dictionary<Object, Object> map)
+		static GameObject CloneTree(GameObject original, out Dictionary<Object, Object> map)
 		{
 			map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
 			List<KeyValuePair<Component, Component>> pairs = new List<KeyValuePair<Component, Component>>();
 			GameObject root = CopyNode(original, null, map, pairs);
 			root.m_Name = original.m_Name + "(Clone)";
-			if (setPose)
-			{
-				root.m_Transform.m_LocalPosition = position;
-				root.m_Transform.m_LocalRotation = rotation;
-			}
 			Dictionary<object, object> seen = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			foreach (KeyValuePair<Component, Component> pair in pairs)
 				CopyFields(pair.Key, pair.Value, map, seen);

@@ -1,7 +1,7 @@
 // A stand-in for the Unity engine, written for this project: plain physics. Colliders are their world
 // bounding boxes (from their mesh or size, through the transform); rays hit those boxes nearest first,
 // honouring layer masks; overlapping pairs with a trigger get OnTriggerEnter, OnTriggerStay and
-// OnTriggerExit once a step. Rigidbodies are inert.
+// OnTriggerExit once a step.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -50,23 +50,6 @@ namespace UnityEngine
         {
             get { return m_IsTrigger; }
             set { m_IsTrigger = value; }
-        }
-
-        /// <summary>
-        /// The Rigidbody on this object or the nearest ancestor.
-        /// </summary>
-        public Rigidbody attachedRigidbody
-        {
-            get
-            {
-                for (Transform t = transform; t != null; t = t.parent)
-                {
-                    Rigidbody body = t.GetComponent<Rigidbody>();
-                    if (body != null)
-                        return body;
-                }
-                return null;
-            }
         }
 
         /// <summary>
@@ -223,25 +206,14 @@ namespace UnityEngine
         }
     }
 
-    public sealed class Rigidbody : Component
-    {
-    }
-
     /// <summary>
     /// What OnCollisionEnter would receive. This stand-in simulates no collisions, so none is sent.
     /// </summary>
     public class Collision
     {
-        readonly Collider m_Collider;
-
-        internal Collision(Collider collider)
-        {
-            m_Collider = collider;
-        }
-
         public Transform transform
         {
-            get { return m_Collider != null ? m_Collider.transform : null; }
+            get { return null; }
         }
     }
 
@@ -511,11 +483,7 @@ namespace UnityEngine
         {
             if (self == null || other == null)
                 return;
-            GameObject target = self.gameObject;
-            target.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
-            Rigidbody body = self.attachedRigidbody;
-            if (body != null && body.gameObject != target)
-                body.gameObject.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
+            self.gameObject.SendMessage(message, other, SendMessageOptions.DontRequireReceiver);
         }
         #endregion
 

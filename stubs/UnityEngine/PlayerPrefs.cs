@@ -1,7 +1,6 @@
 // A stand-in for the Unity engine, written for this project: player preferences kept in a plain file.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Text;
 
@@ -9,14 +8,14 @@ namespace UnityEngine
 {
 	/// <summary>
 	/// Key/value preferences in the file "PlayerPrefs.txt" under Application.persistentDataPath: read on first
-	/// use (again when that path changes), written on Save and on every change. One entry a line:
-	/// kind (s, i or f), key and value, separated by tabs, with \t, \n, \r and \\ escaped.
+	/// use (again when that path changes), written on Save and on every change. Only strings are stored, one
+	/// entry a line: kind (s), key and value, separated by tabs, with \t, \n, \r and \\ escaped.
 	/// </summary>
 	public static class PlayerPrefs
 	{
 		const string FileName = "PlayerPrefs.txt";
 
-		static Dictionary<string, object> s_Values;
+		static Dictionary<string, string> s_Values;
 		static string s_LoadedFrom;
 
 		public static string GetString(string key)
@@ -26,9 +25,9 @@ namespace UnityEngine
 
 		public static string GetString(string key, string defaultValue)
 		{
-			object value;
-			if (Values.TryGetValue(key, out value) && value is string)
-				return (string)value;
+			string value;
+			if (Values.TryGetValue(key, out value))
+				return value;
 			return defaultValue;
 		}
 
@@ -53,7 +52,7 @@ namespace UnityEngine
 			get { return Path.Combine(Application.persistentDataPath, FileName); }
 		}
 
-		static Dictionary<string, object> Values
+		static Dictionary<string, string> Values
 		{
 			get
 			{
@@ -67,65 +66,29 @@ namespace UnityEngine
 			}
 		}
 
-		static Dictionary<string, object> Read(string path)
+		static Dictionary<string, string> Read(string path)
 		{
-			Dictionary<string, object> values = new Dictionary<string, object>();
+			Dictionary<string, string> values = new Dictionary<string, string>();
 			if (!File.Exists(path))
 				return values;
 
 			foreach (string line in File.ReadAllLines(path, Encoding.UTF8))
 			{
 				string[] parts = line.Split('\t');
-				if (parts.Length != 3)
+				if (parts.Length != 3 || parts[0] != "s")
 					continue;
-				string key = Unescape(parts[1]);
-				string text = Unescape(parts[2]);
-				switch (parts[0])
-				{
-				case "s":
-					values[key] = text;
-					break;
-				case "i":
-					int i;
-					if (int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out i))
-						values[key] = i;
-					break;
-				case "f":
-					float f;
-					if (float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out f))
-						values[key] = f;
-					break;
-				}
+				values[Unescape(parts[1])] = Unescape(parts[2]);
 			}
 			return values;
 		}
 
 		static void Write()
 		{
-			Dictionary<string, object> values = Values;
+			Dictionary<string, string> values = Values;
 			string path = FilePath;
 			StringBuilder sb = new StringBuilder();
-			foreach (KeyValuePair<string, object> pair in values)
-			{
-				string kind;
-				string text;
-				if (pair.Value is int)
-				{
-					kind = "i";
-					text = ((int)pair.Value).ToString(CultureInfo.InvariantCulture);
-				}
-				else if (pair.Value is float)
-				{
-					kind = "f";
-					text = ((float)pair.Value).ToString("R", CultureInfo.InvariantCulture);
-				}
-				else
-				{
-					kind = "s";
-					text = (string)pair.Value;
-				}
-				sb.Append(kind).Append('\t').Append(Escape(pair.Key)).Append('\t').Append(Escape(text)).Append('\n');
-			}
+			foreach (KeyValuePair<string, string> pair in values)
+				sb.Append("s\t").Append(Escape(pair.Key)).Append('\t').Append(Escape(pair.Value)).Append('\n');
 			string folder = Path.GetDirectoryName(path);
 			if (!string.IsNullOrEmpty(folder))
 				Directory.CreateDirectory(folder);
