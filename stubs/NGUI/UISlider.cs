@@ -2,18 +2,13 @@
 using UnityEngine;
 
 /// <summary>
-/// A value from 0 to 1, optionally in steps. When it starts, and whenever the value is moved to a
+/// A value from 0 to 1. When it starts, and whenever the value is moved to a
 /// different value, it sends functionName with the value to eventReceiver.
 /// </summary>
 public class UISlider : CachedComponentBase
 {
 	public GameObject eventReceiver;
 	public string functionName = "OnSliderChange";
-
-	/// <summary>
-	/// More than 1 makes the value snap to that many evenly spaced steps from 0 to 1.
-	/// </summary>
-	public int numberOfSteps = 0;
 
 	[SerializeField]
 	private float mValue = 0f;
@@ -29,7 +24,7 @@ public class UISlider : CachedComponentBase
 		}
 		set
 		{
-			float v = Snap(value);
+			float v = Mathf.Clamp01(value);
 			if (v == mValue)
 				return;
 			mValue = v;
@@ -49,14 +44,6 @@ public class UISlider : CachedComponentBase
 	public void MoveThumb(float current, float total)
 	{
 		mValue = total > 0f ? Mathf.Clamp01(current / total) : 0f;
-	}
-
-	private float Snap(float value)
-	{
-		float v = Mathf.Clamp01(value);
-		if (numberOfSteps > 1)
-			v = Mathf.Round(v * (numberOfSteps - 1)) / (numberOfSteps - 1);
-		return v;
 	}
 
 	private void Notify()

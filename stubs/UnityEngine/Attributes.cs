@@ -23,10 +23,7 @@ namespace UnityEngine
 	{
 		public AddComponentMenu(string menuName)
 		{
-			componentMenu = menuName;
 		}
-
-		public string componentMenu { get; private set; }
 	}
 
 	// AddComponent adds the required components first (GameObject.AddComponent reads these).
@@ -34,8 +31,6 @@ namespace UnityEngine
 	public sealed class RequireComponent : Attribute
 	{
 		public Type m_Type0;
-		public Type m_Type1;
-		public Type m_Type2;
 
 		public RequireComponent(Type requiredComponent)
 		{

@@ -191,10 +191,10 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
-			return StartChecked(routine, null);
+			return StartChecked(routine);
 		}
 
-		Coroutine StartChecked(IEnumerator routine, string methodName)
+		Coroutine StartChecked(IEnumerator routine)
 		{
 			if (routine == null)
 				throw new NullReferenceException("routine is null");
@@ -203,7 +203,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
 				return null;
 			}
-			return Coroutine.Start(this, routine, methodName);
+			return Coroutine.Start(this, routine);
 		}
 	}
 }

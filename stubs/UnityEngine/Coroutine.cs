@@ -58,7 +58,6 @@ namespace UnityEngine
 
 		internal MonoBehaviour m_Owner;
 		internal IEnumerator m_Routine;
-		internal string m_MethodName;
 		internal bool m_Done;
 		internal int m_Wait;
 		internal int m_Frame;
@@ -73,12 +72,11 @@ namespace UnityEngine
 		internal override bool KeepWaiting { get { return !m_Done; } }
 
 		// Runs the routine at once up to its first yield.
-		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
 		{
 			Coroutine c = new Coroutine();
 			c.m_Owner = owner;
 			c.m_Routine = routine;
-			c.m_MethodName = methodName;
 			s_Running.Add(c);
 			Step(c);
 			return c;
@@ -123,7 +121,7 @@ namespace UnityEngine
 			else if (yielded is Coroutine)
 				WaitFor(c, (Coroutine)yielded);
 			else if (yielded is IEnumerator)
-				WaitFor(c, Start(c.m_Owner, (IEnumerator)yielded, null));
+				WaitFor(c, Start(c.m_Owner, (IEnumerator)yielded));
 			else if (yielded is YieldInstruction)
 			{
 				YieldInstruction instruction = (YieldInstruction)yielded;

@@ -127,11 +127,9 @@ namespace UnityEngine
 		{
 			foreach (RequireComponent rc in componentType.GetCustomAttributes(typeof(RequireComponent), true))
 			{
-				foreach (Type required in new Type[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-				{
-					if (required != null && !required.IsAbstract && GetComponent(required) == null)
-						AddComponent(required);
-				}
+				Type required = rc.m_Type0;
+				if (required != null && !required.IsAbstract && GetComponent(required) == null)
+					AddComponent(required);
 			}
 			Component component = (Component)Activator.CreateInstance(componentType, true);
 			component.m_GameObject = this;

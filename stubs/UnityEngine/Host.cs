@@ -108,7 +108,7 @@ namespace UnityEngine
 					started = true;
 					object result;
 					if (Messages.TryInvoke(mb, "Start", null, false, out result) && result is IEnumerator && mb.IsLive)
-						Coroutine.Start(mb, (IEnumerator)result, "Start");
+						Coroutine.Start(mb, (IEnumerator)result);
 				}
 			}
 		}
@@ -259,7 +259,7 @@ namespace UnityEngine
 				return false;
 			IEnumerator routine = result as IEnumerator;
 			if (routine != null && !mb.m_Destroyed && mb.m_GameObject.activeInHierarchy)
-				Coroutine.Start(mb, routine, name);
+				Coroutine.Start(mb, routine);
 			return true;
 		}
 

@@ -1,5 +1,4 @@
 // A stand-in for the Unity engine, written for this project: materials and shaders (names and values only, nothing renders).
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -27,23 +26,6 @@ namespace UnityEngine
 			}
 			return shader;
 		}
-
-		/// <summary>The name in a shader source, the quoted text after "Shader" (empty when there is none).</summary>
-		internal static string NameInSource(string contents)
-		{
-			if (contents == null)
-				return "";
-			int at = contents.IndexOf("Shader", StringComparison.Ordinal);
-			if (at < 0)
-				return "";
-			int open = contents.IndexOf('"', at);
-			if (open < 0)
-				return "";
-			int close = contents.IndexOf('"', open + 1);
-			if (close < 0)
-				return "";
-			return contents.Substring(open + 1, close - open - 1);
-		}
 	}
 
 	/// <summary>A material: a shader and the colours and textures set on it. Drawing with it is inert.</summary>
@@ -51,11 +33,11 @@ namespace UnityEngine
 	{
 		Shader m_Shader;
 
-		/// <summary>A material from shader source text; its shader takes the name given in the text.</summary>
+		/// <summary>A material from shader source text; the text is not read, its shader has no name.</summary>
 		public Material(string contents)
 		{
 			name = "";
-			m_Shader = new Shader(Shader.NameInSource(contents));
+			m_Shader = new Shader("");
 		}
 
 		public Material(Shader shader)

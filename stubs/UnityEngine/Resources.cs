@@ -9,7 +9,7 @@ namespace UnityEngine
 	/// Serves assets by path without extension, relative to <c>Path.Combine(Application.dataPath, "Resources")</c>,
 	/// with '/' between folders (matched exactly first, else ignoring case):
 	/// <list type="bullet">
-	/// <item>.png (.jpg) files become a Texture2D, .obj files a Mesh, .mat files a Material (a name only);</item>
+	/// <item>.png files become a Texture2D, .obj files a Mesh, .mat files a Material (a name only);</item>
 	/// <item>any other file a TextAsset (text and bytes); ".meta" and hidden files are skipped;</item>
 	/// <item>GameObject prefabs that the host registers with <see cref="RegisterPrefab"/>: Load returns the
 	/// prefab itself, callers Instantiate it.</item>
@@ -200,8 +200,6 @@ namespace UnityEngine
 			switch (Path.GetExtension(file).ToLowerInvariant())
 			{
 			case ".png":
-			case ".jpg":
-			case ".jpeg":
 				return typeof(Texture2D);
 			case ".obj":
 				return typeof(Mesh);

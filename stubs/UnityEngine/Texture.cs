@@ -189,8 +189,6 @@ namespace UnityEngine
 	{
 		static RenderTexture s_Active;
 
-		int m_Depth;
-		RenderTextureFormat m_Format;
 		int m_AntiAliasing = 1;
 
 		public RenderTexture(int width, int height, int depth)
@@ -202,8 +200,6 @@ namespace UnityEngine
 		{
 			m_Width = width;
 			m_Height = height;
-			m_Depth = depth;
-			m_Format = format;
 		}
 
 		/// <summary>The target ReadPixels reads from; null is the screen.</summary>

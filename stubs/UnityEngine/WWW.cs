@@ -10,13 +10,11 @@ namespace UnityEngine
 	/// </summary>
 	public class WWW : YieldInstruction
 	{
-		readonly string m_Url;
 		readonly byte[] m_Bytes;
 		readonly string m_Error;
 
 		public WWW(string url)
 		{
-			m_Url = url;
 			m_Bytes = new byte[0];
 
 			string path = LocalPath(url);
@@ -28,12 +26,6 @@ namespace UnityEngine
 
 			try
 			{
-				if (!File.Exists(path))
-				{
-					string unescaped = Uri.UnescapeDataString(path);
-					if (File.Exists(unescaped))
-						path = unescaped;
-				}
 				m_Bytes = File.ReadAllBytes(path);
 			}
 			catch (Exception e)
@@ -87,13 +79,7 @@ namespace UnityEngine
 				return null;
 			const string scheme = "file://";
 			if (url.StartsWith(scheme, StringComparison.OrdinalIgnoreCase))
-			{
-				string path = url.Substring(scheme.Length);
-				// "file:///C:/x" names the Windows path "C:/x".
-				if (path.Length >= 3 && path[0] == '/' && char.IsLetter(path[1]) && path[2] == ':')
-					path = path.Substring(1);
-				return path;
-			}
+				return url.Substring(scheme.Length);
 			int colon = url.IndexOf("://", StringComparison.Ordinal);
 			if (colon > 0)
 				return null;
