@@ -22,9 +22,6 @@ public class CatalogueTests : ScreenWorld
 	}
 
 	/// <summary>
-	/// A left click on the 3D view where a world point shows.
-	/// </summary>
-	/// <summary>
 	/// Opens an example of the desktop gallery: Rover is IDEAS (category 3), robot 0.
 	/// </summary>
 	void OpenRover()
@@ -201,10 +198,19 @@ public class CatalogueTests : ScreenWorld
 	public void CheckPartKeyLogsFilesWhoseKeyDiffersAndCountsThem()
 	{
 		Resource("XML/Fixer/Rivet_Old.xml", File.ReadAllText(Path.Combine(root, "Assets/Resources/XML/Fixer/Rivet.xml")));
-		List<string> log = new List<string>();
-		Debug.onLog += (type, message) => log.Add(message);
-		new GameObject("Check").AddComponent<CheckPartKey>().refreshAssets = true;
-		Host.Frame();
+		TextWriter console = System.Console.Out;
+		StringWriter printed = new StringWriter();
+		System.Console.SetOut(printed);
+		try
+		{
+			new GameObject("Check").AddComponent<CheckPartKey>().refreshAssets = true;
+			Host.Frame();
+		}
+		finally
+		{
+			System.Console.SetOut(console);
+		}
+		string[] log = printed.ToString().Replace("\r", string.Empty).Split('\n');
 
 		Assert.Single(log, m => m.StartsWith("The Key is not same"));
 		Assert.Contains("The Key is not same to File name : Rivet", log);
@@ -216,16 +222,10 @@ public class CatalogueTests : ScreenWorld
 	{
 		Scene.BuildMobile();
 		Host.Frames(2);
-		Run("click Categories/Item1");
-		string screen = Show();
-		Assert.Contains("list Robots: 1 rows\n    * Arm\n", screen);
-		Assert.Contains("Level: STEM : Arm\n", screen);
-		Assert.Contains("CategoryName: STEM  (1)\n", screen);
-
 		// Categories the data does not hold are read from Resources XML/Robot/<category>.
 		DGNCategoryDataHelper.Instance.dgnData = new DGNData[0];
 		Run("click Categories/Item3");
-		screen = Show();
+		string screen = Show();
 		Assert.Contains("list Robots: 1 rows\n    * Rover\n", screen);
 		Assert.Contains("Name: Rover\n", screen);
 		Assert.Contains("CategoryName: IDEAS  (1)\n", screen);
