@@ -187,6 +187,25 @@ public class MobileTests : ScreenWorld
 		Assert.False(show._playDone);
 	}
 
+	/// <summary>
+	/// The examples play as the program writes a design: the first part first, each one shown
+	/// as it moves into place.
+	/// </summary>
+	[Fact]
+	public void ExamplesPlayTheFirstPartFirstEachShownAsItMoves()
+	{
+		Start();
+		foreach (string category in new string[] { "Item1", "Item3" })
+		{
+			Run("click Categories/" + category, "dclick Robots/Item0", "click OpenPlay", "wait 0.4");
+			string screen = Show();
+			string moving = System.Text.RegularExpressions.Regex.Match(screen, "PlayInfo\n    Name: (.*)\n").Groups[1].Value;
+			Assert.Matches("\"" + moving + "\" guid \\d+ pos \\([^)]*\\) rot \\([^)]*\\)\n", screen);
+			Assert.Matches("Frame_Plate\\[1\\] [^\n]*\\)\n", screen);
+			Run("click OpenGallery");
+		}
+	}
+
 	[Fact]
 	public void TheCameraOrbitsAndZooms()
 	{
