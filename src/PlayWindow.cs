@@ -227,6 +227,7 @@ public class PlayWindow : Window {
         _playButton.labelColorControllers[0].CachedGameObject.SetActive(true);
         _playButton.labelColorControllers[1].CachedGameObject.SetActive(false);
         _playInfo.Close();
+        _pauseWindow.Close();
 
         ResetView();
 

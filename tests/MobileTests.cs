@@ -207,6 +207,15 @@ public class MobileTests : ScreenWorld
 	}
 
 	[Fact]
+	public void StopClosesThePauseWindow()
+	{
+		Start();
+		OpenRover();
+		Run("click OpenPlay", "key Home", "click StopSlide");
+		Assert.DoesNotContain("PauseWindow", Show());
+	}
+
+	[Fact]
 	public void TheCameraOrbitsAndZooms()
 	{
 		Start();
