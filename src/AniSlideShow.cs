@@ -453,6 +453,8 @@ public class AniSlideShow : CachedComponentBase
 
 		if (wasPlaying)
 			_currentIndex = Mathf.Max(eventOrders.IndexOf(e) - 1, -1);
+		if (wasPlaying && messageObject != null)
+			messageObject.SendMessage("OnPlayingEventChanged", currentEvent, SendMessageOptions.DontRequireReceiver);
 	}
 
 	private static OrbitControl Orbit()

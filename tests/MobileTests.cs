@@ -216,6 +216,18 @@ public class MobileTests : ScreenWorld
 	}
 
 	[Fact]
+	public void APauseMidStepShowsTheStepTheShowIsAt()
+	{
+		Start();
+		OpenRover();
+		Run("click OpenPlay", "key Home");
+		string screen = Show();
+		Assert.Contains("step 8\n", screen);
+		Assert.Contains("slider PlaySlider: 0.2\n", screen);
+		Assert.Contains("Current: 2\n", screen);
+	}
+
+	[Fact]
 	public void TheCameraOrbitsAndZooms()
 	{
 		Start();
