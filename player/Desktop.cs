@@ -257,6 +257,8 @@ namespace Player
 				set._helps = new List<UITexture>();
 				for (int i = 1; i <= 2; i++)
 					set._helps.Add(Build.Texture(help.transform, "Help_" + code + i));
+				// The pages start hidden: the help window shows one at a time.
+				set.CloseHelpTexture();
 				help._helpset.Add(set);
 			}
 			help._prev = Build.Button(help.transform, "Prev");

@@ -74,14 +74,13 @@ public class HelpWindow : Window {
 	
 	public override void Open ()
 	{
-		// The page set is looked up again on every open, in case the language changed while the
-		// window was hidden.
-		SetHelpData();
-		
 		base.Open (); 
+		
+		// The page set is looked up again on every open, in case the language changed while the
+		// window was hidden, and after base.Open, which shows again the page shown at the close.
+		SetHelpData();
 	
-		// The page at the old _index belongs to the newly chosen set, which may not be the set
-		// that was shown.
+		// SetHelpData hid the pages of the other sets; this hides the chosen set's old page.
 		if(_index != 0) {
 			_helps[_index].CachedGameObject.SetActive(false);
 			_index = 0;

@@ -250,6 +250,26 @@ public class AssemblyEditTests : ScreenWorld
 		Assert.Contains("Part Servo[2] \"Servo\" guid 2 pos (0,13.5,0) rot (270,0,0)", Show());
 	}
 
+	/// <summary>
+	/// The pages of the help window that show.
+	/// </summary>
+	static string[] HelpPages()
+	{
+		return System.Array.ConvertAll(GameObject.Find("AssemblyHelp").GetComponentsInChildren<UITexture>(), t => t.name);
+	}
+
+	[Fact]
+	public void HelpShowsOnePageOfTheChosenLanguage()
+	{
+		Open(1);
+		Run("click CheckHelp");
+		Assert.Equal(new[] { "Help_en1" }, HelpPages());
+		Run("click CheckHelp", "click Option", "type Language German", "click SettingWindow/OK", "click CheckHelp");
+		Assert.Equal(new[] { "Help_de1" }, HelpPages());
+		Run("click Next");
+		Assert.Equal(new[] { "Help_de2" }, HelpPages());
+	}
+
 	[Fact]
 	public void GridHelpAndMagneticToggles()
 	{
