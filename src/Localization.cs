@@ -103,6 +103,7 @@ public class Localization : SingletonBase<Localization>
 
 			// Set last, so the currentLanguageCode setter only acts once the tables exist.
 			_isReady = true;
+			currentLanguageCode = Configuration.GetValue("Language") ?? "en";
 		}
 	}
 

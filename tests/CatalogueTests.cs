@@ -239,7 +239,7 @@ public class CatalogueTests : ScreenWorld
 		Run("click Option");
 		string screen = Show();
 		Assert.Contains("RobotName: Rover\n", screen);
-		Assert.Contains("popup Language\n", screen);
+		Assert.Contains("popup Language: English\n", screen);
 		Assert.Equal(new[] { "English", "French", "German" }, Localization.Instance.languageSelection.items);
 
 		Run("type Language German", "click Main");
@@ -255,5 +255,18 @@ public class CatalogueTests : ScreenWorld
 		Assert.Contains("RobotName: Rover (fr, mobile)\n", screen);
 		Assert.Contains("Name: Rover (fr, mobile)\n", screen);
 		Assert.Equal("fr", Configuration.GetValue("Language"));
+	}
+
+	[Fact]
+	public void TheChosenLanguageIsReadBackAtTheNextStart()
+	{
+		OpenRover();
+		Run("click Option", "type Language German");
+		Host.Reset();
+		OpenRover();
+		Run("click Option");
+		string screen = Show();
+		Assert.Contains("RobotName: Erkundungsfahrzeug\n", screen);
+		Assert.Contains("popup Language: German\n", screen);
 	}
 }
