@@ -26,8 +26,8 @@ public class AniSlideShow : CachedComponentBase
 	/// </summary>
 	public bool _isNext = false;
 	/// <summary>
-	/// Gets "OnPlayingEventChanged" with each event a Play starts, and "DonePlaying" when a Play
-	/// reaches the end.
+	/// Gets "OnPlayingEventChanged" with each event a Play starts or a stop during Play settles on,
+	/// and "DonePlaying" when a Play reaches the end.
 	/// </summary>
 	public GameObject messageObject;
 
