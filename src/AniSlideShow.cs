@@ -453,9 +453,11 @@ public class AniSlideShow : CachedComponentBase
 			orbit.Reset(view, lookAt);
 
 		if (wasPlaying)
+		{
 			_currentIndex = Mathf.Max(eventOrders.IndexOf(e) - 1, -1);
-		if (wasPlaying && messageObject != null)
-			messageObject.SendMessage("OnPlayingEventChanged", currentEvent, SendMessageOptions.DontRequireReceiver);
+			if (messageObject != null)
+				messageObject.SendMessage("OnPlayingEventChanged", currentEvent, SendMessageOptions.DontRequireReceiver);
+		}
 	}
 
 	private static OrbitControl Orbit()

@@ -519,10 +519,12 @@ public class Robot : SingletonBase<Robot>
         newGO.name				= group.name;
 
 		Vector3 ctr				= Vector3.zero;
+		Vector3 ctrOfAll		= Vector3.zero;
 		int numOfMeshObjs		= 0;
 
 		for(int i = 0;i < bosOfChildren.Length;i++)
 		{
+			ctrOfAll			+= bosOfChildren[i].CachedTransform.position;
 			if(bosOfChildren[i].GetComponent<MeshCollider>() != null)
 			{
 				ctr				+= bosOfChildren[i].CachedTransform.position;
@@ -530,13 +532,8 @@ public class Robot : SingletonBase<Robot>
 			}
 		}
 
-		if(numOfMeshObjs == 0)
-		{
-			for(int i = 0;i < bosOfChildren.Length;i++)
-				ctr				+= bosOfChildren[i].CachedTransform.position;
-			numOfMeshObjs		= bosOfChildren.Length;
-		}
-		group.CachedTransform.position			= ctr / numOfMeshObjs;
+		// With no MeshCollider among the members, the centre is that of all of them.
+		group.CachedTransform.position			= numOfMeshObjs > 0 ? ctr / numOfMeshObjs : ctrOfAll / bosOfChildren.Length;
 		for(int i = 0;i < bosOfChildren.Length;i++)
 		{
 			bosOfChildren[i].CachedTransform.parent		= group.CachedTransform;

@@ -7,7 +7,7 @@ using UnityEngine;
 public class UITooltip : CachedComponentBase
 {
 	/// <summary>
-	/// Shows the text as the tooltip of the object; empty or null text hides it.
+	/// The scripts' call to show the object's tooltip text; nothing is kept or drawn.
 	/// </summary>
 	public static void ShowText(GameObject owner, string text)
 	{
