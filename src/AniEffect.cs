@@ -7,6 +7,7 @@ public class AniEffect : MonoBehaviour
 	private Transform _msgRcvObject = null;
 	private Transform _animatedObject = null;
 	private float _time = 1.0f;
+	private float _groupTime = 1.0f;
 	private Vector3 _startPos = Vector3.zero;
 	private Vector3 _endPos = Vector3.zero;
 	private Quaternion _startRot = Quaternion.identity;
@@ -55,16 +56,16 @@ public class AniEffect : MonoBehaviour
 			}
 		}
 
-        // This group path shares _time, _speed and _msgRcvObject with the single-object path
-        // above.
+        // This group path has its own time, so both paths can run at once; it shares _speed and
+        // _msgRcvObject with the single-object path above.
         if (_animatedObjects != null)
         {
             for (int i = 0; i < _animatedObjects.Length; i++ )
             {
-                _animatedObjects[i].CachedTransform.position = Vector3.Lerp(_startPoss[i], _endPoss[i], _time);
+                _animatedObjects[i].CachedTransform.position = Vector3.Lerp(_startPoss[i], _endPoss[i], _groupTime);
             }
 
-            if (_time == 1.0f)
+            if (_groupTime == 1.0f)
 			{
                 for (int j = 0; j < _animatedObjects.Length; j++)
                 {
@@ -78,14 +79,14 @@ public class AniEffect : MonoBehaviour
 			}
 			else
 			{
-				if (_time > 0.7f)
-					_speed = maxSpeed * (1.0f - _time) / 0.3f;
+				if (_groupTime > 0.7f)
+					_speed = maxSpeed * (1.0f - _groupTime) / 0.3f;
 				else
 					_speed = maxSpeed;
 
 				_speed = Mathf.Max(_speed, 0.1f);
-				_time += Time.deltaTime * _speed;
-				if (_time > 1.0f) _time = 1.0f;
+				_groupTime += Time.deltaTime * _speed;
+				if (_groupTime > 1.0f) _groupTime = 1.0f;
 			}
 		}
 	}
@@ -107,7 +108,7 @@ public class AniEffect : MonoBehaviour
         if (aniBO == null || vecAttach == Vector3.zero) return;
 
         this._animatedObjects = aniBO;
-        this._time = 0;
+        this._groupTime = 0;
         this._startPoss = new Vector3[aniBO.Length];
         this._endPoss = new Vector3[aniBO.Length];
 

@@ -77,8 +77,9 @@ public class AniSlideEvent : CachedComponentBase
         {
             if (_viewMoving)
             {
-                _camera.Reset(Vector3.Lerp(_startViewPos, _endViewPos, _time),
-                              Vector3.Lerp(_startViewLookAtPos, _endViewLookAtPos, _time));
+                if (_camera != null)
+                    _camera.Reset(Vector3.Lerp(_startViewPos, _endViewPos, _time),
+                                  Vector3.Lerp(_startViewLookAtPos, _endViewLookAtPos, _time));
 
                 if (_time == 1.0f)
                 {
@@ -136,8 +137,9 @@ public class AniSlideEvent : CachedComponentBase
             if (_viewMoving)
             {
                 // Reverse swaps start and end of the view and of the move; Visible becomes Hide.
-                _camera.Reset(Vector3.Lerp(_endViewPos, _startViewPos, _time),
-                              Vector3.Lerp(_endViewLookAtPos, _startViewLookAtPos, _time));
+                if (_camera != null)
+                    _camera.Reset(Vector3.Lerp(_endViewPos, _startViewPos, _time),
+                                  Vector3.Lerp(_endViewLookAtPos, _startViewLookAtPos, _time));
 
                 if (_time == 1.0f)
                 {
@@ -579,6 +581,7 @@ public class AniSlideEvent : CachedComponentBase
 		{
             case Type.Move: LoadEndMove(); break;
             case Type.Visible: Show(); break;
+            case Type.VisibleAll: ShowAll(); break;
 		}
 	}
 

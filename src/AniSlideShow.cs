@@ -443,7 +443,7 @@ public class AniSlideShow : CachedComponentBase
 		Vector3 view = orbit != null ? orbit.CachedTransform.position : Vector3.zero;
 		Vector3 lookAt = orbit != null ? orbit.lookAtPos : Vector3.zero;
 
-		// Stop finishes forward but leaves a VisibleAll as it was, so the end state is set here.
+		// Stop finishes forward; a reversed step is put back to its start here.
 		e.Stop();
 		if (_runningReverse)
 			SetPending(e);

@@ -113,17 +113,15 @@ public class BaseObject : CachedComponentBase
     	get { return _selectable; }
 		set
 		{
-			// _selectable is assigned here before the comparison below, so that comparison always
-			// finds it equal and SelectableChanged is never sent.
-			_selectable = value;
+			// A hidden object stays unpickable: its collider and layer wait for visible.
 			if(collider != null){
-				collider.enabled = value;
+				collider.enabled = value && _visible;
 			}
 			if(!value){
 				selected = false;
 				//Layer
 				ChangeLayer();
-			} else{
+			} else if(_visible){
 				RestoreLayer();
 			}
     		if(_selectable != value){

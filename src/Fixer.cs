@@ -254,10 +254,10 @@ public class Fixer : BaseComponent {
 			if(so != null) so.Refresh() ;
 			
 			// Side-inserted holes take depth along the snap point's negative right axis using its
-			// width; others along negative up using its depth.
-			if(first.sideInsert && first.sideInsert) {
+			// width; others along negative up using its depth. A fixer with no holes has none.
+			if(first != null && first.sideInsert) {
 				depth = -first.CachedTransform.right * Mathf.Abs(first.width) ;
-			} else {
+			} else if(first != null) {
 				depth = -first.CachedTransform.up * Mathf.Abs(first.depth) ;
 			}
 			

@@ -689,9 +689,9 @@ public class GizmoController : CachedComponentBase
                     }
                     else
                     {
-                        // With more than one object the handle keeps its current rotation; with
-                        // one it copies that object's rotation.
-                        if (_movableObjects.Count > 1)
+                        // With none or more than one object the handle keeps its current
+                        // rotation; with one it copies that object's rotation.
+                        if (_movableObjects.Count != 1)
                         {
                             return;
                         }

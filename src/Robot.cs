@@ -624,8 +624,8 @@ public class Robot : SingletonBase<Robot>
 		sso.Refresh();
 		
 		groupTransform.rotation					= rotationBackup;
-		// Members are appended each time without clearing the list, so calling this again adds
-		// duplicates.
+		// The members are listed anew, so a second call keeps no stale or duplicate entries.
+		groupTransform.GetComponent<Group>().members.Clear();
 		groupTransform.GetComponent<Group>().members.AddRange(groupTransform.GetComponentsInChildren<BaseObject>());
 	}
 
@@ -1061,9 +1061,8 @@ public class Robot : SingletonBase<Robot>
 			{
 				InitCopiedLevel(t, level);
 			}
-			// isAlled is reset for each sibling, but isIndexed is not, so once any sibling has an
-			// unindexed event, every later sibling gets a level too.
 			isAlled				= false;
+			isIndexed			= true;
 		}
 	}
 

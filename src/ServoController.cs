@@ -35,8 +35,11 @@ public class ServoController : CachedComponentBase {
 	/// </summary>
 	public void Refresh()
 	{
-		// localEulerAngles.z is 0 to 360, so value runs from 0 down to -valueRange.
-		float value = -this.CachedTransform.localEulerAngles.z * valueRange / angleRange;
+		// localEulerAngles.z is 0 to 360; above 180 it is a turn the other way, so 270 reads as
+		// -90.
+		float z = this.CachedTransform.localEulerAngles.z;
+		if(z > 180f) z -= 360f;
+		float value = -z * valueRange / angleRange;
 		float m = value % 1;
 		if(m > -0.5f && m < 0.5f)
 		{

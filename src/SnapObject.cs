@@ -84,6 +84,13 @@ public class SnapObject : CachedComponentBase
 	{
 		if (soArray.Length == 0) return false;
 
+		// Each tree moves once, however many of its objects the array holds.
+		List<SnapObject> roots = new List<SnapObject>();
+		foreach (SnapObject so in soArray)
+			if (!roots.Contains(SnapObject.GetFinalParent(so, a_base)))
+				roots.Add(SnapObject.GetFinalParent(so, a_base));
+		soArray = roots.ToArray();
+
 		SnapPoint firstSnapPoint = null;
 		SnapPoint secondSnapPoint = null;
 		foreach (SnapObject so in soArray)
@@ -97,6 +104,8 @@ public class SnapObject : CachedComponentBase
 			Vector3 snapOffsetPosition = firstSnapPoint.snapOffsetPosition;
 			Vector3 snapRotationAxis = firstSnapPoint.snapRotationAxis;
 			float snapRotationAngle = firstSnapPoint.snapRotationAngle;
+			// Every tree turns about where the first point lands, whichever tree holds it.
+			Vector3 snapPivot = firstSnapPoint.CachedTransform.position + snapOffsetPosition;
 
 			foreach (SnapObject so in soArray)
 			{
@@ -105,7 +114,7 @@ public class SnapObject : CachedComponentBase
 				// A zero axis means the up vectors already line up, so no alignment rotation is
 				// made.
 				if (snapRotationAxis != Vector3.zero)
-					SnapObject.GetFinalParent(so, a_base).CachedTransform.RotateAround(firstSnapPoint.CachedTransform.position, snapRotationAxis, snapRotationAngle);
+					SnapObject.GetFinalParent(so, a_base).CachedTransform.RotateAround(snapPivot, snapRotationAxis, snapRotationAngle);
 			}
 
 			Vector3 snapJointAxis = Vector3.zero;

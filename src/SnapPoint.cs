@@ -42,11 +42,12 @@ public class SnapPoint : CachedComponentBase
 
 	void Update()
 	{
-		// Once the other side's trigger is off, this link is dropped.
+		// A moving point drops a target that is moving too; a resting target is kept for the
+		// snap on release.
 		if (snapTrigger == false) return;
 		if (snapTo == null) return;
 
-		if (snapTo.snapTrigger == false)
+		if (snapTo.snapTrigger)
 		{
 			ResetSnapTo();
 		}
@@ -129,9 +130,8 @@ public class SnapPoint : CachedComponentBase
 		if (snapTo.snapTrigger)
 			return false;
 
-		// Uses only the x and y parts of the up vectors; a value above 0.2 means the points face
-		// too much the same way to join.
-		float dot = Vector2.Dot(CachedTransform.up, snapTo.CachedTransform.up);
+		// A value above 0.2 means the points face too much the same way to join.
+		float dot = Vector3.Dot(CachedTransform.up, snapTo.CachedTransform.up);
 		if (dot > 0.2f)
 			return false;
 		return true;

@@ -64,9 +64,7 @@ public class UndoRedoBuffer {
 	public void Add( object data ) {
 		// Adding after undoing discards every redo state beyond the current one.
 		while( _Idx < _LastIndex ) {
-			// Remove deletes the first equal entry, so an equal earlier state would be removed
-			// instead of this one.
-			_buffer.Remove( _buffer[_Idx + 1] );
+			_buffer.RemoveAt( _Idx + 1 );
 		}
 		
 		_buffer.Add( data );

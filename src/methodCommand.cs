@@ -105,7 +105,6 @@ public abstract class methodCommand
 			bo.CachedTransform.parent = _gameObject.transform;
 			bo.isGrouped = true;
 		}
-		// ReGroup appends the members without clearing the list.
 		group.members.Clear();
 		robot.ReGroup(_gameObject.transform);
 	}

@@ -207,12 +207,15 @@ public class AssemblyTests : ScreenWorld
 	/// <summary>
 	/// A mouse drag from a point to another, given as offsets from the gizmo in its own size.
 	/// </summary>
-	void Drag(Vector3 from, Vector3 to, string keys)
+	void Drag(Vector3 from, Vector3 to, string keys, System.Action held = null)
 	{
 		Transform gizmo = GameObject.Find("World/Gizmo").transform;
 		float size = gizmo.localScale.x;
 		string a = At(gizmo.position + from * size), b = At(gizmo.position + (from + to) * 0.5f * size), c = At(gizmo.position + to * size);
-		Run("mouse " + a + " down" + keys, "mouse " + b + " move" + keys, "mouse " + c + " move" + keys, "mouse " + c + " up" + keys);
+		Run("mouse " + a + " down" + keys, "mouse " + b + " move" + keys, "mouse " + c + " move" + keys);
+		if (held != null)
+			held();
+		Run("mouse " + c + " up" + keys);
 	}
 
 	[Fact]
@@ -228,8 +231,9 @@ public class AssemblyTests : ScreenWorld
 		string history = History();
 
 		// Dragged by the x axis to about x = 0: its lower hole faces meet the upper ones of the
-		// first plate, and the snap seats it on them.
-		Drag(new Vector3(10f, 0f, 0f), new Vector3(10f - 40f / GameObject.Find("World/Gizmo").transform.localScale.x, 0f, 0f), string.Empty);
+		// first plate, and the snap seats it on them. Held there, a hole keeps the one it touches.
+		Drag(new Vector3(10f, 0f, 0f), new Vector3(10f - 40f / GameObject.Find("World/Gizmo").transform.localScale.x, 0f, 0f), string.Empty,
+			() => Assert.Contains(plate.GetComponentsInChildren<SnapPoint>(), p => p.IsNeedSnap()));
 		Assert.Contains("Part Frame_Plate[1] \"Plate 48x16\" guid 1 pos (0,3,0) rot (0,0,0)", Show());
 
 		Run("click Undo");

@@ -265,6 +265,14 @@ public class ComponentTests : ScreenWorld
 			Assert.Equal(saved.name, loaded.name);
 			Assert.Equal(File.ReadAllText(first), File.ReadAllText(second));
 		}
+
+		// A fixer with no holes still takes its look and name.
+		string bare = Path.Combine(root, "Bare.xml");
+		File.WriteAllText(bare, "<Fixer key=\"Bare\" name=\"Bare\" series=\"IDEAS\" author=\"Design\" image=\"\"><Render mesh=\"Bolt\" material=\"\"/></Fixer>");
+		Fixer fixer = new GameObject("fixer").AddComponent<Fixer>();
+		fixer.Load(bare, LoadOption.Design);
+		Assert.StartsWith("Bare[", fixer.gameObject.name);
+		Assert.NotNull(fixer.GetComponent<MeshFilter>().sharedMesh);
 	}
 
 	[Fact]

@@ -18,6 +18,9 @@ public class CoreTests : World
 		Assert.Equal(0f, servo.transform.localEulerAngles.z, 3);
 		servo.Refresh();
 		Assert.Equal(512, servo.PresentValue);
+		servo.GoalValue = 768;
+		servo.Refresh();
+		Assert.Equal(768, servo.PresentValue);
 
 		servo.GoalValue = 5000;
 		Assert.Equal(servo.maxValue, servo.GoalValue);

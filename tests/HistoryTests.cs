@@ -17,7 +17,7 @@ public class HistoryTests : ScreenWorld
 		"click AddPart", "click PartBrowser/Categories/Item1", "click PartBrowser/Parts/Item4", "click PartBrowser/OK",
 		"mouse 512 250", "mouse 512 250 down", "mouse 512 250 up",
 		"mouse 452 380", "mouse 452 380 down", "mouse 452 380 up", "click Attach", "click ConnectorBrowser/Parts/Item1", "click ConnectorBrowser/OK",
-		"mouse 512 270", "mouse 512 270 down", "mouse 512 270 up", "click Attach", "click ConnectorBrowser/Parts/Item0", "click ConnectorBrowser/OK",
+		"mouse 512 270", "mouse 512 270 down", "mouse 512 270 up", "click Attach", "click ConnectorBrowser/Parts/Item0", "click ConnectorBrowser/OK", "wait 1",
 		"mouse 300 100", "mouse 300 100 down", "mouse 700 500", "mouse 700 500 up", "click Grouping",
 		"mouse 512 384", "mouse 512 384 down", "mouse 512 384 up",
 		"click AddPart", "click PartBrowser/Categories/Item6", "click PartBrowser/Parts/Item5", "click PartBrowser/OK",
