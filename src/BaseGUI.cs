@@ -159,6 +159,11 @@ public class BaseGUI : MonoBehaviour
     {
         OnQuiting();
     }
+
+    void OnDestroy()
+    {
+        Destroy(_dragTexture);
+    }
     #endregion
 
     #region static function

@@ -121,12 +121,12 @@ public class GUIButtonController : CachedComponentBase
 	void Send()
 	{
 		UICommonButton commonButton = GetComponent<UICommonButton>();
-		if(commonButton.IsEnabled == false)
+		if(commonButton != null && commonButton.IsEnabled == false)
 		{
 			return;
 		}
 
-		if (commonButton.isLongTooltip)
+		if (commonButton != null && commonButton.isLongTooltip)
 		{
 			return;
 		}

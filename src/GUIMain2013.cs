@@ -5213,6 +5213,7 @@ public class GUIMain2013 : GUIMainMiddle
             Destroy(rt);
 
             byte[] bytes = screenShot.EncodeToPNG();
+            Destroy(screenShot);
 
             if (Application.isEditor)
             {

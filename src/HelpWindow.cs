@@ -33,6 +33,8 @@ public class HelpWindow : Window {
 		SingletonBase<Localization>.Instance.onChangeLanguage += language => {
 			_code = SingletonBase<Localization>.Instance.currentLanguageCode;
 			SetHelpData();
+			// An open window goes on with the first page of the new set.
+			if(IsOpened) Open();
 		};
 		
 		if(_next != null) {
@@ -86,11 +88,11 @@ public class HelpWindow : Window {
 			_index = 0;
 		}
 		
-		if(_helps.Count <= _index + 1) _next.IsEnabled = false;
-		else _next.IsEnabled = true;
+		if(_next != null && _helps.Count <= _index + 1) _next.IsEnabled = false;
+		else if(_next != null) _next.IsEnabled = true;
 		
-		if(_index - 1 < 0) _prev.IsEnabled = false;
-		else _prev.IsEnabled = true;
+		if(_prev != null && _index - 1 < 0) _prev.IsEnabled = false;
+		else if(_prev != null) _prev.IsEnabled = true;
 		
 		if(_helps.Count > 0) _helps[_index].CachedGameObject.SetActive(true);
 		
@@ -107,6 +109,8 @@ public class HelpWindow : Window {
 	
 	private void SetHelpData()
 	{
+		// Another set starts on its first page; the old set's pages are hidden below.
+		List<UITexture> shown = _helps;
 		_helps = null;
 		
 		foreach(HelpSet _set in _helpset)
@@ -125,6 +129,7 @@ public class HelpWindow : Window {
 			// set.
 			_helps = _helpset[0]._helps;
 		}
+		if(_helps != shown) _index = 0;
 	}
 }
 

@@ -86,8 +86,9 @@ public class ListView
         }
         set
         {
-            // Looks the item up in the filtered list only.
+            // Looks the item up in the filtered list only; one not there clears the selection.
             _selectedIndex = _filteredItems.IndexOf(value);
+            _selectedItem = null;
             if (_selectedIndex >= 0)
             {
                 _selectedItem = _filteredItems[_selectedIndex];
@@ -107,6 +108,7 @@ public class ListView
         set
         {
             _selectedIndex = -1;
+            _selectedItem = null;
             for (int i = 0; i < _filteredItems.Count; ++i)
             {
                 ListItem item = _filteredItems[i];
@@ -133,9 +135,10 @@ public class ListView
         set
         {
             _selectedIndex = -1;
-            for (int i = 0; i < _items.Count; ++i)
+            _selectedItem = null;
+            for (int i = 0; i < _filteredItems.Count; ++i)
             {
-                ListItem item = _items[i];
+                ListItem item = _filteredItems[i];
                 if (item.tag.Equals(value) == true)
                 {
                     _selectedIndex = i;

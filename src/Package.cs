@@ -187,9 +187,9 @@ public class PartPackage : SingletonBase<PartPackage>
             if (unit != null)
             {
                 Debug.Log("Unit name : " + unit.key);
-                // Convert.ToInt32 rounds half to even, so totals of 0.5, 1.5 and 2.5 need 0, 2 and
-                // 2 units. A remains of -1 always counts as enough.
-                if (unit.remains >= System.Convert.ToInt32(dic.Value) || unit.remains == -1)
+                // A part-used unit takes a whole one, so totals of 0.5, 1.5 and 2.5 need 1, 2 and 3
+                // units. A remains of -1 always counts as enough.
+                if (unit.remains >= Mathf.CeilToInt((float)dic.Value) || unit.remains == -1)
                 {
                     isEnough &= returnValue;
                     continue;
@@ -212,7 +212,7 @@ public class PartPackage : SingletonBase<PartPackage>
                     unit = ConnectorsData.GetPartDataUnit(dic.Key.ToString());
                 }
 
-                int use = System.Convert.ToInt32(dic.Value);
+                int use = Mathf.CeilToInt((float)dic.Value);
                 if (unit.remains != -1)
                 {
                     unit.remains -= use;

@@ -43,7 +43,7 @@ public static class RPlusPath {
 				// 네트워크 드라이브 제외시키기 
 				for( int i = drives.Count - 1; i >= 0; i-- ) {
 					// Counting down keeps the remaining indices valid while removing.
-					if( Win32.GetDriveType( drives[i] ) == 5 ) {	// 5 : Network Drive
+					if( Win32.GetDriveType( drives[i] ) == 4 ) {	// 4 : Network Drive
 						drives.Remove( drives[i] );
 					}
 				}
@@ -91,11 +91,11 @@ public static class RPlusPath {
 	public static string DefaultDirectory {
 		get {
 			if( PlatformPluginsManager.IsAndroid ) {
-				// StorageRoot ends with the separator kept before the marker, so plain
-				// concatenation gives "/x/RoboPlus".
-				return StorageRoot + roboplus;
+				// A separator is put between unless StorageRoot ends with the one kept before
+				// the marker, so both "/x/" and "/x" give "/x/RoboPlus".
+				return Path.Combine( StorageRoot, roboplus );
 			} else if( PlatformPluginsManager.IsIOS ) {
-				return StorageRoot + iosRoot;
+				return Path.Combine( StorageRoot, iosRoot );
 			} else {
 				return StorageRoot;
 			}

@@ -109,6 +109,7 @@ public class ResourceManager : SingletonBase<ResourceManager> {
 		// Must clear before restarting, otherwise the view list would hold textures from the
 		// previous pass.
 		_textures.Clear();
+		_textureTable.Clear();
 		_updateIndex = 0;
 		_doneViewUpdate = false;
 		_startedTableUpdate = true;
@@ -142,6 +143,7 @@ public class ResourceManager : SingletonBase<ResourceManager> {
 		}  else {
 			Debug.LogWarning( www.error );
 		}
+		www.Dispose();
 	}
 	
 	

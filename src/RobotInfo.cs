@@ -155,7 +155,7 @@ public class RobotInfo : SingletonBase<RobotInfo> {
     /// </summary>
     void CheckInputMessage()
     {
-        // An empty name shows the hint. The else branch requires _InputLabel to be assigned.
+        // An empty name shows the hint. Without _InputLabel nothing is shown.
         if (string.IsNullOrEmpty(_name) && _InputLabel != null)
         {
             _InputLabel.text = "Input robot name";
@@ -166,7 +166,7 @@ public class RobotInfo : SingletonBase<RobotInfo> {
                 loc.Localize();
             }
         }
-        else
+        else if (_InputLabel != null)
         {
             _InputLabel.text = "@no_text";
 

@@ -133,7 +133,6 @@ public class UITextEditor2 : UIControlBase
             if (GUI.GetNameOfFocusedControl() != _guiControlName)
             {
                 wasTabAdvance = true;
-                GUI.SetNextControlName(_guiControlName);
                 GUI.FocusControl(_guiControlName);
                 _TextEditor.MoveTextEnd();
             }
@@ -166,7 +165,8 @@ public class UITextEditor2 : UIControlBase
         #endregion
 
         // The minimum size is the measured text, so long text grows the content and the scroll
-        // view scrolls instead of clipping.
+        // view scrolls instead of clipping. The area is named on every pass, so its focus is seen.
+        GUI.SetNextControlName(_guiControlName);
         String result = GUILayout.TextArea(Text, maxLength, _style,
             GUILayout.ExpandHeight(true),
             GUILayout.ExpandWidth(true),

@@ -41,13 +41,14 @@ public class WMPlayer : SingletonBase<WMPlayer> {
 	
 	
 	public void StopExternalAudio() {
-		// With no tracked process, every running player instance is killed; a process that exits
-		// mid-check raises InvalidOperationException, which is logged and skipped.
+		// With no tracked process, every running player instance is killed; only a player is asked
+		// whether it ended, as other processes may refuse. A process that exits mid-check raises
+		// InvalidOperationException, which is logged and skipped.
 		if( _wmPlayerProcess == null ) {
 			Process[] processList = Process.GetProcesses();
 			foreach( Process process in processList ) {
 				try {
-					if(  process.HasExited == false && process.ProcessName == "wmplayer" ) {
+					if(  process.ProcessName == "wmplayer" && process.HasExited == false ) {
 						process.Kill();
 					}
 				}

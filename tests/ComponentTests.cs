@@ -39,6 +39,15 @@ public class ComponentTests : ScreenWorld
 		Run("click AssemblyHelp/Prev");
 		Assert.True(Shown("AssemblyHelp/Help_en1"));
 
+		// The language changes while the window shows its second page: it goes on with the new
+		// set's first page.
+		Run("click AssemblyHelp/Next", "click Option", "type Language German", "click SettingWindow/OK");
+		Assert.True(Shown("AssemblyHelp/Help_de1"));
+		Assert.False(Shown("AssemblyHelp/Help_en2"));
+		Run("click AssemblyHelp/Next");
+		Assert.True(Shown("AssemblyHelp/Help_de2"));
+		Run("click Option", "type Language English", "click SettingWindow/OK");
+
 		// Another language: the window opens on its own pages.
 		Run("click Option", "type Language German", "click SettingWindow/OK", "click CheckHelp", "click CheckHelp");
 		Assert.True(Shown("AssemblyHelp/Help_de1"));

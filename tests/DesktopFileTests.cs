@@ -181,7 +181,11 @@ public class DesktopFileTests : ScreenWorld, System.IDisposable
 	public void RobotInfoKeepsOkAndRestoresOnCancel()
 	{
 		Start(null);
-		Run("click NewFile", "click Info", "type RobotInfoWindow/Name My Bot", "key Tab");
+		// The caret stays where the arrow key took it.
+		Run("click NewFile", "click Info", "type RobotInfoWindow/Name My Bt", "key LeftArrow");
+		Input.AddInputString("o");
+		Host.Frame();
+		Run("key Tab");
 		Assert.Same(GameObject.Find("RobotInfoWindow/Author").GetComponent<UITextEditor2>(), UITextEditor2.FocusedTextEditor);
 		Run("type RobotInfoWindow/Author Me", "type RobotInfoWindow/Description Two wheels", "click RobotInfoWindow/OK");
 		string screen = Show();

@@ -30,6 +30,9 @@ public class ImguiTests : World
 		Assert.Equal("b", list.selectedTag);
 		list.selectedName = "Servo";
 		Assert.Equal(-1, list.selectedIndex);
+		Assert.Null(list.selectedName);
+		list.selectedTag = "b";
+		Assert.Equal(0, list.selectedIndex);
 	}
 
 	[Fact]

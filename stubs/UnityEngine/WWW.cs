@@ -67,6 +67,11 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>Nothing is held open: the bytes were read at once.</summary>
+		public void Dispose()
+		{
+		}
+
 		internal override bool KeepWaiting
 		{
 			get { return !isDone; }
