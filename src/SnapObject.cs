@@ -87,8 +87,11 @@ public class SnapObject : CachedComponentBase
 		// Each tree moves once, however many of its objects the array holds.
 		List<SnapObject> roots = new List<SnapObject>();
 		foreach (SnapObject so in soArray)
-			if (!roots.Contains(SnapObject.GetFinalParent(so, a_base)))
-				roots.Add(SnapObject.GetFinalParent(so, a_base));
+		{
+			SnapObject root = SnapObject.GetFinalParent(so, a_base);
+			if (!roots.Contains(root))
+				roots.Add(root);
+		}
 		soArray = roots.ToArray();
 
 		SnapPoint firstSnapPoint = null;
