@@ -245,6 +245,14 @@ public class AssemblyTests : ScreenWorld
 		Drag(new Vector3(10f, 0f, 0f), new Vector3(10f - 40f / GameObject.Find("World/Gizmo").transform.localScale.x, 0f, 0f), string.Empty);
 		Assert.Equal(7.5f, plate.position.y, 3);
 		Assert.True(Mathf.Abs(plate.position.x) > 0.01f && Mathf.Abs(plate.position.x) < 3f);
+
+		// Both stood on edge, their holes face along z: a hole meets the face turned towards it, not
+		// the one beside it that faces its own way.
+		Run("click CheckMagnetic", "key x", "type PosX 40", "type PosY 0", "type PosZ 0", "mouse 512 384 down", "mouse 512 384 up", "key x");
+		string edge = At(new Vector3(40f, 0f, 0f));
+		Run("mouse " + edge + " down", "mouse " + edge + " up");
+		Drag(new Vector3(10f, 0f, 0f), new Vector3(10f - 40f / GameObject.Find("World/Gizmo").transform.localScale.x, 0f, 0f), string.Empty);
+		Assert.Contains("Part Frame_Plate[1] \"Plate 48x16\" guid 1 pos (0,0,-3) rot (90,0,0)", Show());
 	}
 
 	[Fact]
