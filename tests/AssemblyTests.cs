@@ -218,6 +218,14 @@ public class AssemblyTests : ScreenWorld
 		Run("mouse " + c + " up" + keys);
 	}
 
+	/// <summary>
+	/// A drag by the gizmo's x axis of the object selected at x = 40 to about x = 0.
+	/// </summary>
+	void DragToCentre(System.Action held = null)
+	{
+		Drag(new Vector3(10f, 0f, 0f), new Vector3(10f - 40f / GameObject.Find("World/Gizmo").transform.localScale.x, 0f, 0f), string.Empty, held);
+	}
+
 	[Fact]
 	public void GizmoDragMovesAndTheMagneticSnapJoinsTouchingHolesInOneUndoStep()
 	{
@@ -232,8 +240,7 @@ public class AssemblyTests : ScreenWorld
 
 		// Dragged by the x axis to about x = 0: its lower hole faces meet the upper ones of the
 		// first plate, and the snap seats it on them. Held there, a hole keeps the one it touches.
-		Drag(new Vector3(10f, 0f, 0f), new Vector3(10f - 40f / GameObject.Find("World/Gizmo").transform.localScale.x, 0f, 0f), string.Empty,
-			() => Assert.Contains(plate.GetComponentsInChildren<SnapPoint>(), p => p.IsNeedSnap()));
+		DragToCentre(() => Assert.Contains(plate.GetComponentsInChildren<SnapPoint>(), p => p.IsNeedSnap()));
 		Assert.Contains("Part Frame_Plate[1] \"Plate 48x16\" guid 1 pos (0,3,0) rot (0,0,0)", Show());
 
 		Run("click Undo");
@@ -242,7 +249,7 @@ public class AssemblyTests : ScreenWorld
 
 		// With the magnetic snap off, the drag leaves it where it was let go.
 		Run("mouse " + at + " down", "mouse " + at + " up", "click CheckMagnetic");
-		Drag(new Vector3(10f, 0f, 0f), new Vector3(10f - 40f / GameObject.Find("World/Gizmo").transform.localScale.x, 0f, 0f), string.Empty);
+		DragToCentre();
 		Assert.Equal(7.5f, plate.position.y, 3);
 		Assert.True(Mathf.Abs(plate.position.x) > 0.01f && Mathf.Abs(plate.position.x) < 3f);
 
@@ -251,7 +258,7 @@ public class AssemblyTests : ScreenWorld
 		Run("click CheckMagnetic", "key x", "type PosX 40", "type PosY 0", "type PosZ 0", "mouse 512 384 down", "mouse 512 384 up", "key x");
 		string edge = At(new Vector3(40f, 0f, 0f));
 		Run("mouse " + edge + " down", "mouse " + edge + " up");
-		Drag(new Vector3(10f, 0f, 0f), new Vector3(10f - 40f / GameObject.Find("World/Gizmo").transform.localScale.x, 0f, 0f), string.Empty);
+		DragToCentre();
 		Assert.Contains("Part Frame_Plate[1] \"Plate 48x16\" guid 1 pos (0,0,-3) rot (90,0,0)", Show());
 	}
 
