@@ -212,10 +212,10 @@ namespace Player
 				slider.sliderValue = Number(text);
 				return;
 			}
-			UIAngleSlider angle = go.GetComponent<UIAngleSlider>();
-			if (angle != null)
+			UIAngleSlider angleSlider = go.GetComponent<UIAngleSlider>();
+			if (angleSlider != null)
 			{
-				go.SendMessage("OnDrag", new Vector2(Number(text) - angle.Degree, 0f), SendMessageOptions.DontRequireReceiver);
+				go.SendMessage("OnDrag", new Vector2(Number(text) - angleSlider.Degree, 0f), SendMessageOptions.DontRequireReceiver);
 				return;
 			}
 			UITextEditor2 editor = go.GetComponent<UITextEditor2>();

@@ -176,8 +176,7 @@ namespace Player
 		static GizmoController Gizmo(Transform world)
 		{
 			GizmoController gizmo = Build.Add<GizmoController>(world, "Gizmo");
-			int layer = LayerMask.NameToLayer("Gizmo");
-			gizmo.gameObject.layer = layer;
+			gizmo.gameObject.layer = LayerMask.NameToLayer("Gizmo");
 			gizmo.pivot = Build.Node(gizmo.transform, "Pivot");
 			gizmo.pivot.AddComponent<MeshRenderer>();
 			Material normal = Build.Material("GizmoNormal");
@@ -422,8 +421,7 @@ namespace Player
 			w._totalCount = Build.Label(w.transform, "Total", string.Empty);
 			w._defaultTexture = defaultImage;
 			Build.OkCancel(w, true);
-			UICommonButton ok = w.okButton;
-			Build.Controller(ok, target, function, GUIButtonController.Trigger.OnDelegate);
+			Build.Controller(w.okButton, target, function, GUIButtonController.Trigger.OnDelegate);
 		}
 
 		static PartSelectWindow PartBrowser(Transform ui, GameObject target, PartDataHelper data, Texture defaultImage)

@@ -482,7 +482,7 @@ namespace UnityEngine
         }
 
         const float WheelPixelsPerLine = 20f;
-        const float DefaultScrollHeight = 100f;
+        const float DefaultScrollSize = 100f;
         static readonly Rect NoClip = new Rect(-1e9f, -1e9f, 2e9f, 2e9f);
 
         // The pass under way.
@@ -865,11 +865,11 @@ namespace UnityEngine
 
             float width, height;
             if (!Option(options, GUILayoutOption.Type.Width, out width))
-                width = parent.horizontal ? DefaultScrollHeight : parent.width;
+                width = parent.horizontal ? DefaultScrollSize : parent.width;
             if (!Option(options, GUILayoutOption.Type.Height, out height))
             {
                 if (parent.horizontal || float.IsInfinity(parent.height))
-                    height = DefaultScrollHeight;
+                    height = DefaultScrollSize;
                 else
                     height = Mathf.Max(0f, parent.height - parent.cursor);
             }

@@ -28,7 +28,7 @@ namespace UnityEngine
 		public static bool QuitRequested { get { return s_QuitRequested; } }
 
 		// A fresh, empty world: everything destroyed (OnDisable, OnDestroy); the loop's state, Time, Input,
-		// Screen, GUI and Physics reset.
+		// GUI and Physics reset.
 		public static void Reset()
 		{
 			s_InFrame = false;
@@ -50,7 +50,6 @@ namespace UnityEngine
 			Event.current = null;
 			Time.ResetTime();
 			Input.ResetState();
-			Screen.ResetState();
 			GUI.ResetState();
 			Physics.ResetState();
 		}

@@ -11,15 +11,11 @@ namespace UnityEngine
     public struct RaycastHit
     {
         Collider m_Collider;
-        Vector3 m_Point;
-        Vector3 m_Normal;
         float m_Distance;
 
-        internal RaycastHit(Collider collider, Vector3 point, Vector3 normal, float distance)
+        internal RaycastHit(Collider collider, float distance)
         {
             m_Collider = collider;
-            m_Point = point;
-            m_Normal = normal;
             m_Distance = distance;
         }
 
@@ -77,10 +73,9 @@ namespace UnityEngine
                 return false;
 
             float distance;
-            Vector3 normal;
-            if (!Physics.RayBox(ray, min, max, maxDistance, out distance, out normal))
+            if (!Physics.RayBox(ray, min, max, maxDistance, out distance))
                 return false;
-            hitInfo = new RaycastHit(this, ray.origin + ray.direction * distance, normal, distance);
+            hitInfo = new RaycastHit(this, distance);
             return true;
         }
 
@@ -295,13 +290,12 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// The slab test of a ray against an axis-aligned box: the entry distance and the face's
-        /// normal. A ray that starts inside the box does not hit it.
+        /// The slab test of a ray against an axis-aligned box: the entry distance.
+        /// A ray that starts inside the box does not hit it.
         /// </summary>
-        internal static bool RayBox(Ray ray, Vector3 min, Vector3 max, float maxDistance, out float distance, out Vector3 normal)
+        internal static bool RayBox(Ray ray, Vector3 min, Vector3 max, float maxDistance, out float distance)
         {
             distance = 0f;
-            normal = Vector3.zero;
             float[] o = { ray.origin.x, ray.origin.y, ray.origin.z };
             float[] d = { ray.direction.x, ray.direction.y, ray.direction.z };
             float[] lo = { min.x, min.y, min.z };
@@ -310,7 +304,6 @@ namespace UnityEngine
             float tNear = float.NegativeInfinity;
             float tFar = float.PositiveInfinity;
             int axis = -1;
-            float side = 0f;
             for (int i = 0; i < 3; ++i)
             {
                 if (Math.Abs(d[i]) < 1e-12f)
@@ -327,7 +320,6 @@ namespace UnityEngine
                 {
                     tNear = enter;
                     axis = i;
-                    side = d[i] > 0f ? -1f : 1f;
                 }
                 if (exit < tFar)
                     tFar = exit;
@@ -338,7 +330,6 @@ namespace UnityEngine
                 return false;
 
             distance = tNear;
-            normal = new Vector3(axis == 0 ? side : 0f, axis == 1 ? side : 0f, axis == 2 ? side : 0f);
             return true;
         }
         #endregion

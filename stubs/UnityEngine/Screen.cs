@@ -1,5 +1,4 @@
-// A stand-in for the Unity engine, written for this project: the screen, whose size the host sets
-// (1024x768 until it does).
+// A stand-in for the Unity engine, written for this project: the screen, a fixed 1024x768.
 namespace UnityEngine
 {
     public static class Screen
@@ -7,26 +6,14 @@ namespace UnityEngine
         const int DefaultWidth = 1024;
         const int DefaultHeight = 768;
 
-        static int s_width = DefaultWidth;
-        static int s_height = DefaultHeight;
-
         public static int width
         {
-            get { return s_width; }
+            get { return DefaultWidth; }
         }
 
         public static int height
         {
-            get { return s_height; }
-        }
-
-        /// <summary>
-        /// Back to 1024x768, for a fresh world.
-        /// </summary>
-        internal static void ResetState()
-        {
-            s_width = DefaultWidth;
-            s_height = DefaultHeight;
+            get { return DefaultHeight; }
         }
     }
 }
