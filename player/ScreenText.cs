@@ -17,7 +17,7 @@ namespace Player
 	{
 		public static void Write(TextWriter w)
 		{
-			GUIMainBase screen = SingletonBase<GUIMainBase>.Instance;
+			GUIMainBase screen = GUIMainBase.Instance;
 			GUIMobile mobile = screen as GUIMobile;
 			if (mobile != null)
 				w.WriteLine("mode: " + mobile.CurrentMode);

@@ -114,7 +114,7 @@ public class ComponentTests : ScreenWorld
 	{
 		Scene.BuildDesktop();
 		Host.Frames(2);
-		WMPlayer player = SingletonBase<WMPlayer>.Instance;
+		WMPlayer player = WMPlayer.Instance;
 		Process[] before = Process.GetProcessesByName("wmplayer.exe");
 		player.PlayExternalAudio(Path.Combine(root, "a b.wav"));
 		Process[] playing = Process.GetProcessesByName("wmplayer.exe");

@@ -36,7 +36,7 @@ public class HistoryTests : ScreenWorld
 
 	static Vector3 Camera3D
 	{
-		get { return SingletonBase<Root3D>.Instance.camera3D.transform.position; }
+		get { return Root3D.Instance.camera3D.transform.position; }
 	}
 
 	/// <summary>

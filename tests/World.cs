@@ -90,7 +90,7 @@ public abstract class ScreenWorld : World, System.IDisposable
 	/// </summary>
 	protected static string At(Vector3 world)
 	{
-		Vector3 p = SingletonBase<Root3D>.Instance.camera3D.WorldToScreenPoint(world);
+		Vector3 p = Root3D.Instance.camera3D.WorldToScreenPoint(world);
 		return Mathf.RoundToInt(p.x) + " " + Mathf.RoundToInt(Screen.height - p.y);
 	}
 
