@@ -5,7 +5,7 @@ using UnityEngine;
 
 public class GUIMain2013 : GUIMainMiddle
 {
-    public new enum Mode
+    public enum Mode
     {
         Main, Preview, Assembly, History, Play
     }
@@ -63,7 +63,7 @@ public class GUIMain2013 : GUIMainMiddle
         }
     }
 
-    private string _file_Name = string.Empty;
+    private string _currentFilePath = string.Empty;
     private GizmoController.Coordinate _coordinate = GizmoController.Coordinate.Global;
     private float _unitRotAngle = 90;
     private Vector3 _objectRotaion = Vector3.zero;
@@ -536,8 +536,7 @@ public class GUIMain2013 : GUIMainMiddle
 
     protected override void OnClickQuit()
     {
-        System.Action quit = new System.Action(base.OnClickQuit);
-        OnNotSave(quit, null);
+        OnNotSave(base.OnClickQuit, null);
     }
 
     #endregion
@@ -578,15 +577,15 @@ public class GUIMain2013 : GUIMainMiddle
                 return;
         }
 
-        SingletonBase<UpdateCheck>.Instance.CheckUpdate();
+        UpdateCheck.Instance.CheckUpdate();
         Configuration.SetValue("LastUpdateCheckTime", now.ToString());
-        if (SingletonBase<UpdateCheck>.Instance.Update == UpdateCheck.UpdateCondition.UpdateAvailable)
+        if (UpdateCheck.Instance.Update == UpdateCheck.UpdateCondition.UpdateAvailable)
         {
-            confirmWindow.textViewer.Text = string.Format("A newer version of R+Design is available. Would you like to update?");
+            confirmWindow.textViewer.Text = "A newer version of R+Design is available. Would you like to update?";
             confirmWindow.onOK = () =>
             {
                 if (!Application.isEditor)
-                    SingletonBase<UpdateCheck>.Instance.ExcuteUpdate();
+                    UpdateCheck.Instance.ExcuteUpdate();
                 else
                     Debug.Log("Start Update");
             };
@@ -600,17 +599,17 @@ public class GUIMain2013 : GUIMainMiddle
 
     private void CheckForUpdates()
     {
-        SingletonBase<UpdateCheck>.Instance.CheckUpdate();
+        UpdateCheck.Instance.CheckUpdate();
         string message = string.Empty;
-        switch (SingletonBase<UpdateCheck>.Instance.Update)
+        switch (UpdateCheck.Instance.Update)
         {
             case UpdateCheck.UpdateCondition.UpdateAvailable:
-                message = string.Format("A newer version of R+Design is available. Would you like to update?");
+                message = "A newer version of R+Design is available. Would you like to update?";
                 confirmWindow.textViewer.Text = message;
                 confirmWindow.onOK = () =>
                 {
                     if (!Application.isEditor)
-                        SingletonBase<UpdateCheck>.Instance.ExcuteUpdate();
+                        UpdateCheck.Instance.ExcuteUpdate();
                     else
                         Debug.Log("Start Update");
                 };
@@ -618,16 +617,16 @@ public class GUIMain2013 : GUIMainMiddle
                     confirmWindow.Open();
                 return;
             case UpdateCheck.UpdateCondition.NoUpdate:
-                message = string.Format("You already have the latest version.");
+                message = "You already have the latest version.";
                 break;
             case UpdateCheck.UpdateCondition.NotExistUpdator:
-                message = string.Format("Failed to check for updates.");
+                message = "Failed to check for updates.";
                 break;
             default:
-                message = string.Format("Failed to check for updates.");
+                message = "Failed to check for updates.";
                 break;
         }
-        messageWindow.titleText.text = string.Format("Confirm Window");
+        messageWindow.titleText.text = "Confirm Window";
         messageWindow.textViewer.Text = message;
         messageWindow.Open();
     }
@@ -641,9 +640,9 @@ public class GUIMain2013 : GUIMainMiddle
         base.OnStartUI();
 
         if (_3Dcamera == null)
-            _3Dcamera = SingletonBase<Root3D>.Instance.camera3D;
+            _3Dcamera = Root3D.Instance.camera3D;
         if (_2Dcamera == null)
-            _2Dcamera = SingletonBase<Root3D>.Instance.cameraUI;
+            _2Dcamera = Root3D.Instance.cameraUI;
 
         _selectedObjects = new List<BaseObject>();
         _coSelectedObjects = new List<BaseObject>();
@@ -1027,7 +1026,7 @@ public class GUIMain2013 : GUIMainMiddle
                 }
                 else if (_selectedGroup != null)
                 {
-                    _BottomHistory._image = (Texture2D)groupIcon;
+                    _BottomHistory._image = groupIcon;
                     _BottomHistory._name = "Group";
                 }
 
@@ -1133,18 +1132,15 @@ public class GUIMain2013 : GUIMainMiddle
 
     private bool MousePositionCheck(string a_Layer)
     {
-        bool result = false;
         RaycastHit hit;
         Ray ray = _2Dcamera.ScreenPointToRay(Input.mousePosition);
         // The mask assumes the layer exists; NameToLayer returns -1 for an unknown name.
         int mask = 1 << LayerMask.NameToLayer(a_Layer);
-        result = Physics.Raycast(ray, out hit, float.PositiveInfinity, mask);
-        return result;
+        return Physics.Raycast(ray, out hit, float.PositiveInfinity, mask);
     }
 
     private bool MousePositionCheck(string[] a_Layers)
     {
-        bool result = false;
         RaycastHit hit;
         Ray ray = _2Dcamera.ScreenPointToRay(Input.mousePosition);
         // The mask starts at 1, so the Default layer is always tested as well. Masking with 31
@@ -1153,8 +1149,7 @@ public class GUIMain2013 : GUIMainMiddle
         foreach (string layer in a_Layers)
             mask |= 1 << (LayerMask.NameToLayer(layer) & 31);
 
-        result = Physics.Raycast(ray, out hit, float.PositiveInfinity, mask);
-        return result;
+        return Physics.Raycast(ray, out hit, float.PositiveInfinity, mask);
     }
 
     /// <summary>
@@ -1512,9 +1507,6 @@ public class GUIMain2013 : GUIMainMiddle
 
     protected override void OnMouseDrag()
     {
-        Vector2 mousePos = Input.mousePosition;
-        mousePos.y = Screen.height - mousePos.y;
-
         if (Input.GetMouseButton(0))
         {
             if (gizmo.mouseDrag)
@@ -1667,7 +1659,7 @@ public class GUIMain2013 : GUIMainMiddle
         }
         if (GUIMainBase.IsPressCtrl && Input.GetKeyDown(KeyCode.G) && _menuTab != null)
         {
-            _menuTab.Tab(0);
+            _menuTab.Tab((int)Mode.Main);
             if (_mainTab != null)
                 _mainTab.Tab(0);
         }
@@ -1790,7 +1782,7 @@ public class GUIMain2013 : GUIMainMiddle
                 if (_selectedPart != null || _selectedGroup != null)
                 {
                     SetState(UndoStatus.From);
-                    gizmo.RotateOffset(FindRotateObject(KeyCode.UpArrow), _unitRotAngle);
+                    gizmo.RotateOffset(FindRotateAxis(KeyCode.UpArrow), _unitRotAngle);
                     gizmo.SaveTransform();
                     SetState(UndoStatus.To);
                     GetTransform(_selectedObjects);
@@ -1801,7 +1793,7 @@ public class GUIMain2013 : GUIMainMiddle
                 if (_selectedPart != null || _selectedGroup != null)
                 {
                     SetState(UndoStatus.From);
-                    gizmo.RotateOffset(FindRotateObject(KeyCode.DownArrow), _unitRotAngle);
+                    gizmo.RotateOffset(FindRotateAxis(KeyCode.DownArrow), _unitRotAngle);
                     gizmo.SaveTransform();
                     SetState(UndoStatus.To);
                     GetTransform(_selectedObjects);
@@ -1812,7 +1804,7 @@ public class GUIMain2013 : GUIMainMiddle
                 if (_selectedPart != null || _selectedGroup != null)
                 {
                     SetState(UndoStatus.From);
-                    gizmo.RotateOffset(FindRotateObject(KeyCode.LeftArrow), _unitRotAngle);
+                    gizmo.RotateOffset(FindRotateAxis(KeyCode.LeftArrow), _unitRotAngle);
                     gizmo.SaveTransform();
                     SetState(UndoStatus.To);
                     GetTransform(_selectedObjects);
@@ -1823,7 +1815,7 @@ public class GUIMain2013 : GUIMainMiddle
                 if (_selectedPart != null || _selectedGroup != null)
                 {
                     SetState(UndoStatus.From);
-                    gizmo.RotateOffset(FindRotateObject(KeyCode.RightArrow), _unitRotAngle);
+                    gizmo.RotateOffset(FindRotateAxis(KeyCode.RightArrow), _unitRotAngle);
                     gizmo.SaveTransform();
                     SetState(UndoStatus.To);
                     GetTransform(_selectedObjects);
@@ -1929,7 +1921,7 @@ public class GUIMain2013 : GUIMainMiddle
     {
         if (Edited)
         {
-            confirmWindow.textViewer.Text = string.Format("Do you want to continue without saving?");
+            confirmWindow.textViewer.Text = "Do you want to continue without saving?";
             confirmWindow.onOK = () =>
             {
                 if (File.Exists(tempFileName))
@@ -1957,7 +1949,7 @@ public class GUIMain2013 : GUIMainMiddle
     {
         if (Edited)
         {
-            confirmWindow.textViewer.Text = string.Format("Do you want to continue without saving?");
+            confirmWindow.textViewer.Text = "Do you want to continue without saving?";
             confirmWindow.onOK = () =>
             {
                 if (File.Exists(tempFileName))
@@ -1988,7 +1980,7 @@ public class GUIMain2013 : GUIMainMiddle
     {
         if (_eventEdited)
         {
-            confirmWindow.textViewer.Text = string.Format("Do you want to continue without saving edited event?");
+            confirmWindow.textViewer.Text = "Do you want to continue without saving edited event?";
             confirmWindow.onOK = () =>
             {
                 if (_ok != null)
@@ -2369,7 +2361,7 @@ public class GUIMain2013 : GUIMainMiddle
     /// </summary>
     private IEnumerator NewFile()
     {
-        _file_Name = string.Empty;
+        _currentFilePath = string.Empty;
         _fileName = string.Empty;
         robot.New();
         _InitData("New Robot", true);
@@ -2387,7 +2379,7 @@ public class GUIMain2013 : GUIMainMiddle
         if (_groupEditWindow != null && _groupEditWindow.IsOpened)
             _groupEditWindow.Close();
 
-        _menuTab.Tab(2);
+        _menuTab.Tab((int)Mode.Assembly);
         if (currentMode == Mode.Assembly)
             currentMode = Mode.Assembly;
     }
@@ -2398,11 +2390,10 @@ public class GUIMain2013 : GUIMainMiddle
     /// </summary>
     private IEnumerator OpenExample()
     {
-        TextAsset m_asset = null;
-        m_asset = _galleryWindow.selectedAsset;
+        TextAsset m_asset = _galleryWindow.selectedAsset;
         if (m_asset == null)
         {
-            confirmWindow.textViewer.Text = string.Format("You have not selected anything.");
+            confirmWindow.textViewer.Text = "You have not selected anything.";
             confirmWindow.onOK = null;
             confirmWindow.onCancel = null;
             if (!confirmWindow.IsOpened)
@@ -2415,7 +2406,7 @@ public class GUIMain2013 : GUIMainMiddle
         StartCoroutine(ProgressUI("Loading Robot..."));
         yield return null;
 
-        _file_Name = string.Empty;
+        _currentFilePath = string.Empty;
         Edited = false;
         robot.Load(m_asset, LoadOption.Design);
         yield return new WaitForEndOfFrame();
@@ -2423,7 +2414,7 @@ public class GUIMain2013 : GUIMainMiddle
         _InitData(m_asset.name, true);
         yield return new WaitForEndOfFrame();
 
-        _menuTab.Tab(1);
+        _menuTab.Tab((int)Mode.Preview);
         if (currentMode == Mode.Preview)
             currentMode = Mode.Preview;
 
@@ -2461,8 +2452,8 @@ public class GUIMain2013 : GUIMainMiddle
         if (RedoCount > 0)
             ClearRedoList();
 
-        SingletonBase<RobotInfo>.Instance.ResetData();
-        string robotName = SingletonBase<RobotInfo>.Instance.RobotName;
+        RobotInfo.Instance.ResetData();
+        string robotName = RobotInfo.Instance.RobotName;
         if (_isExample)
             _robotName.text = _name;
         else if (robotName.Equals("Input robot name"))
@@ -2477,7 +2468,7 @@ public class GUIMain2013 : GUIMainMiddle
     {
         if (_menuTab != null)
         {
-            _menuTab.Tab(0);
+            _menuTab.Tab((int)Mode.Main);
             if (_mainTab != null)
                 _mainTab.Tab(0);
         }
@@ -2504,8 +2495,8 @@ public class GUIMain2013 : GUIMainMiddle
             _OpenWinform("Open", () =>
             {
                 Debug.Log("Open - " + _fileName + " : " + _fileDirectory + " : " + _fileFullPath);
-                _file_Name = _fileFullPath;
-                StartCoroutine(_OpenFile(_file_Name));
+                _currentFilePath = _fileFullPath;
+                StartCoroutine(_OpenFile(_currentFilePath));
             }, () =>
             {
                 _FileIO = false;
@@ -2513,8 +2504,8 @@ public class GUIMain2013 : GUIMainMiddle
         }
         else
         {
-            _file_Name = fileName;
-            StartCoroutine(_OpenFile(_file_Name));
+            _currentFilePath = fileName;
+            StartCoroutine(_OpenFile(_currentFilePath));
         }
     }
 
@@ -2526,7 +2517,7 @@ public class GUIMain2013 : GUIMainMiddle
         robot.Load(_filePath, LoadOption.Design);
         yield return new WaitForEndOfFrame();
 
-        _menuTab.Tab(1);
+        _menuTab.Tab((int)Mode.Preview);
         if (currentMode == Mode.Preview)
             currentMode = Mode.Preview;
 
@@ -2554,7 +2545,7 @@ public class GUIMain2013 : GUIMainMiddle
         if (_FileIO) yield break;
         _FileIO = true;
 
-        if (_file_Name.Length == 0)
+        if (_currentFilePath.Length == 0)
         {
             _OpenWinform("Save", () =>
             {
@@ -2565,7 +2556,7 @@ public class GUIMain2013 : GUIMainMiddle
             });
         }
         else
-            StartCoroutine(_SaveDGN(_file_Name));
+            StartCoroutine(_SaveDGN(_currentFilePath));
     }
 
     private IEnumerator SaveAsFile()
@@ -2590,7 +2581,7 @@ public class GUIMain2013 : GUIMainMiddle
     {
         if (File.Exists(_filePath))
         {
-            confirmWindow.textViewer.Text = string.Format("File already exists. Overwrite?");
+            confirmWindow.textViewer.Text = "File already exists. Overwrite?";
             confirmWindow.onOK = () =>
             {
                 StartCoroutine(_SaveDGN(_filePath));
@@ -2619,7 +2610,7 @@ public class GUIMain2013 : GUIMainMiddle
     /// </summary>
     private IEnumerator _SaveDGN(string _filePath)
     {
-        _file_Name = _filePath;
+        _currentFilePath = _filePath;
         robot.Save(_filePath);
         Edited = false;
 
@@ -2628,7 +2619,7 @@ public class GUIMain2013 : GUIMainMiddle
 
         _FileIO = false;
 
-        messageWindow.titleText.text = string.Format("Saved File");
+        messageWindow.titleText.text = "Saved File";
         messageWindow.textViewer.Text = string.Format("{0}.{1}", _fileName, _selectedExtension);
         messageWindow.Open();
         yield return new WaitForSeconds(1.5f);
@@ -2661,7 +2652,7 @@ public class GUIMain2013 : GUIMainMiddle
 
         if (File.Exists(tempFileName))
         {
-            confirmWindow.textViewer.Text = string.Format("A Temp file is found. Would you like to restore it?");
+            confirmWindow.textViewer.Text = "A Temp file is found. Would you like to restore it?";
             confirmWindow.onOK = () =>
             {
                 // A restored temp file replaces the file that was passed in for direct loading.
@@ -2721,17 +2712,17 @@ public class GUIMain2013 : GUIMainMiddle
     private IEnumerator EditRobotInfo()
     {
         if (robot.image != null)
-            SingletonBase<RobotInfo>.Instance._image.mainTexture = robot.image;
+            RobotInfo.Instance._image.mainTexture = robot.image;
         else
-            SingletonBase<RobotInfo>.Instance._image.mainTexture = defaultImage;
+            RobotInfo.Instance._image.mainTexture = defaultImage;
 
         _robotInfoWindow.Open();
         while (_robotInfoWindow.IsOpened)
             yield return new WaitForEndOfFrame();
 
-        if (SingletonBase<RobotInfo>.Instance._changed)
+        if (RobotInfo.Instance._changed)
         {
-            string rName = SingletonBase<RobotInfo>.Instance.RobotName;
+            string rName = RobotInfo.Instance.RobotName;
             if (string.IsNullOrEmpty(rName))
                 _robotName.text = "Input robot name";
             else
@@ -2801,7 +2792,7 @@ public class GUIMain2013 : GUIMainMiddle
     #endregion
 
     #region Animation
-    private bool first = true;
+    private bool _isFirstSliderChange = true;
 
     #region Camera
 
@@ -2840,9 +2831,9 @@ public class GUIMain2013 : GUIMainMiddle
                 Vector3 vMax = new Vector3(-1000000, -1000000, -1000000);
                 Vector3 vMin = new Vector3(1000000, 1000000, 1000000);
                 Vector3 vCenter = Vector3.zero;
-                foreach (BaseObject go in _selectedObjects)
+                foreach (BaseObject bo in _selectedObjects)
                 {
-                    Transform trans = go.CachedTransform;
+                    Transform trans = bo.CachedTransform;
                     vCenter += trans.position;
 
                     MeshFilter mesh = trans.GetComponent<MeshFilter>();
@@ -2868,8 +2859,8 @@ public class GUIMain2013 : GUIMainMiddle
             }
             else
             {
-                BaseObject a = _selectedObjects[0];
-                _orbitControl.AnimateReset(a.CachedTransform.position);
+                BaseObject selected = _selectedObjects[0];
+                _orbitControl.AnimateReset(selected.CachedTransform.position);
             }
         }
         _viewPopupAssembly.selection = "Free";
@@ -3242,8 +3233,8 @@ public class GUIMain2013 : GUIMainMiddle
         Vector2 pos = new Vector2(0.86f, 0.68f);
         viewGizmo.SetGizmoPosition(pos);
 
-        Group a_bo = a_base.GetComponent<Group>();
-        if (a_bo == null) return;
+        Group group = a_base.GetComponent<Group>();
+        if (group == null) return;
 
         _BaseTransform = a_base;
 
@@ -3335,17 +3326,17 @@ public class GUIMain2013 : GUIMainMiddle
             if (bo != null && bo.CachedGameObject.activeSelf)
             {
                 DataListItem item = new DataListItem(2);
-                Part _tmp_p = bo.GetComponent<Part>();
-                Group _tmp_g = bo.GetComponent<Group>();
-                if (_tmp_p != null)
+                Part part = bo.GetComponent<Part>();
+                Group group = bo.GetComponent<Group>();
+                if (part != null)
                 {
-                    item.attributes[0] = _tmp_p.image;
-                    debugName = _tmp_p.name;
+                    item.attributes[0] = part.image;
+                    debugName = part.name;
                 }
-                else if (_tmp_g != null)
+                else if (group != null)
                 {
                     item.attributes[0] = groupIcon;
-                    debugName = _tmp_g.name;
+                    debugName = group.name;
                 }
                 else debugName = string.Empty;
                 item.attributes[1] = bo;
@@ -3368,9 +3359,9 @@ public class GUIMain2013 : GUIMainMiddle
         {
             foreach (BaseObject bo in _selectedObjects)
             {
-                Part _tmp_p = bo.GetComponent<Part>();
-                Group _tmp_g = bo.GetComponent<Group>();
-                if (_tmp_p != null || _tmp_g != null)
+                Part part = bo.GetComponent<Part>();
+                Group group = bo.GetComponent<Group>();
+                if (part != null || group != null)
                     for (int i = 0; i < _ObjectList.items.Count; i++)
                     {
                         DataListItem data = _ObjectList.items[i].GetData();
@@ -3520,7 +3511,7 @@ public class GUIMain2013 : GUIMainMiddle
                     // holes are still tried.
                     if (fixer == null)
                     {
-                        confirmWindow.textViewer.Text = string.Format("Fixer can not connect. Fixer is larger in diameter than the hole.");
+                        confirmWindow.textViewer.Text = "Fixer can not connect. Fixer is larger in diameter than the hole.";
                         if (!confirmWindow.IsOpened)
                             confirmWindow.Open();
                         else
@@ -3632,7 +3623,7 @@ public class GUIMain2013 : GUIMainMiddle
         UINumericInput2 uinput = a_object.GetComponent<UINumericInput2>();
         if (uinput == null) return;
 
-        string _buttonName = a_object.name;
+        string _fieldName = a_object.name;
         BaseObject bo = _selectedObjects[0];
         float value = 0;
         if (!string.IsNullOrEmpty(uinput.text))
@@ -3648,23 +3639,23 @@ public class GUIMain2013 : GUIMainMiddle
             }
         }
 
-        if (_buttonName.Contains("Pos"))
+        if (_fieldName.Contains("Pos"))
         {
             SetState(UndoStatus.From, bo);
 
             Vector3 _pos = bo.CachedTransform.position;
-            if (_buttonName.Contains("X"))
+            if (_fieldName.Contains("X"))
                 bo.CachedTransform.position = new Vector3(value, _pos.y, _pos.z);
-            else if (_buttonName.Contains("Y"))
+            else if (_fieldName.Contains("Y"))
                 bo.CachedTransform.position = new Vector3(_pos.x, value, _pos.z);
-            else if (_buttonName.Contains("Z"))
+            else if (_fieldName.Contains("Z"))
                 bo.CachedTransform.position = new Vector3(_pos.x, _pos.y, value);
         }
-        else if (_buttonName.Contains("Rot"))
+        else if (_fieldName.Contains("Rot"))
         {
             SetState(UndoStatus.From, bo);
             float degree = 0;
-            if (_buttonName.Contains("X"))
+            if (_fieldName.Contains("X"))
             {
                 // Rotation is applied as the difference from the displayed Euler value through the
                 // gizmo. For example, 30 typed over 90 turns the object by -60 degrees around the
@@ -3673,13 +3664,13 @@ public class GUIMain2013 : GUIMainMiddle
                 _objectRotaion.x += degree;
                 gizmo.RotateOffset(gizmo.xAxis, degree);
             }
-            else if (_buttonName.Contains("Y"))
+            else if (_fieldName.Contains("Y"))
             {
                 degree = value - _objectRotaion.y;
                 _objectRotaion.y += degree;
                 gizmo.RotateOffset(gizmo.yAxis, degree);
             }
-            else if (_buttonName.Contains("Z"))
+            else if (_fieldName.Contains("Z"))
             {
                 degree = value - _objectRotaion.z;
                 _objectRotaion.z += degree;
@@ -3768,7 +3759,7 @@ public class GUIMain2013 : GUIMainMiddle
 
         BaseObject bo = a_go.GetComponent<BaseObject>();
         SetState(UndoStatus.From, bo);
-        Vector3 axis = FindRotateObject(a_code);
+        Vector3 axis = FindRotateAxis(a_code);
         float angle = 90f;
         bo.CachedTransform.Rotate(axis, angle, Space.World);
         bo.rotation = bo.CachedTransform.localRotation;
@@ -3779,11 +3770,10 @@ public class GUIMain2013 : GUIMainMiddle
     /// Screen-relative rotation axes. The camera yaw is split into 90-degree sectors centred on 0,
     /// 90, 180 and 270, so Up and Down always tip the object away from or toward the viewer.
     /// </summary>
-    private Vector3 FindRotateObject(KeyCode a_code)
+    private Vector3 FindRotateAxis(KeyCode a_code)
     {
         Vector3 axis = new Vector3();
-        Camera cam = _3Dcamera;
-        float cameraAngle = cam.transform.rotation.eulerAngles.y;
+        float cameraAngle = _3Dcamera.transform.rotation.eulerAngles.y;
 
         if (a_code == KeyCode.RightArrow)
             axis = Vector3.up;
@@ -3830,13 +3820,13 @@ public class GUIMain2013 : GUIMainMiddle
         {
             SetState(UndoStatus.From);
             if (a_num == 1)
-                gizmo.RotateOffset(FindRotateObject(KeyCode.UpArrow), _unitRotAngle);
+                gizmo.RotateOffset(FindRotateAxis(KeyCode.UpArrow), _unitRotAngle);
             else if (a_num == 2)
-                gizmo.RotateOffset(FindRotateObject(KeyCode.DownArrow), _unitRotAngle);
+                gizmo.RotateOffset(FindRotateAxis(KeyCode.DownArrow), _unitRotAngle);
             else if (a_num == 3)
-                gizmo.RotateOffset(FindRotateObject(KeyCode.LeftArrow), _unitRotAngle);
+                gizmo.RotateOffset(FindRotateAxis(KeyCode.LeftArrow), _unitRotAngle);
             else if (a_num == 4)
-                gizmo.RotateOffset(FindRotateObject(KeyCode.RightArrow), _unitRotAngle);
+                gizmo.RotateOffset(FindRotateAxis(KeyCode.RightArrow), _unitRotAngle);
             gizmo.SaveTransform();
             SetState(UndoStatus.To);
             GetTransform(_selectedObjects);
@@ -3906,7 +3896,7 @@ public class GUIMain2013 : GUIMainMiddle
         holeCheck = CheckHolesToMove();
         if (holeCheck == HoleCondition.NotMovable)
         {
-            confirmWindow.textViewer.Text = string.Format("Hall is not movable. After selecting 2/4 holes of different part, Press Move button.");
+            confirmWindow.textViewer.Text = "Hall is not movable. After selecting 2/4 holes of different part, Press Move button.";
             if (!confirmWindow.IsOpened)
                 confirmWindow.Open();
             else
@@ -3919,7 +3909,7 @@ public class GUIMain2013 : GUIMainMiddle
 
         if (holeCheck == HoleCondition.WrongNumber)
         {
-            confirmWindow.textViewer.Text = string.Format("2 or 4 holes should be selected.");
+            confirmWindow.textViewer.Text = "2 or 4 holes should be selected.";
             if (!confirmWindow.IsOpened)
                 confirmWindow.Open();
             else
@@ -3937,7 +3927,7 @@ public class GUIMain2013 : GUIMainMiddle
 
         if (holeCheck == HoleCondition.WrongPart)
         {
-            confirmWindow.textViewer.Text = string.Format("This hole does not support the move.");
+            confirmWindow.textViewer.Text = "This hole does not support the move.";
             if (!confirmWindow.IsOpened)
                 confirmWindow.Open();
             else
@@ -3950,7 +3940,7 @@ public class GUIMain2013 : GUIMainMiddle
 
         if (holeCheck == HoleCondition.SamePart)
         {
-            confirmWindow.textViewer.Text = string.Format("You can not move between the same parts.");
+            confirmWindow.textViewer.Text = "You can not move between the same parts.";
             if (!confirmWindow.IsOpened)
                 confirmWindow.Open();
             else
@@ -3972,7 +3962,7 @@ public class GUIMain2013 : GUIMainMiddle
             sp4 = _object.CachedTransform.parent.GetComponent<SnapPoint>();
             if (holeCheck == HoleCondition.WrongOrder)
             {
-                confirmWindow.textViewer.Text = string.Format("1st and 3rd hole are same part.(2nd, 4th too)");
+                confirmWindow.textViewer.Text = "1st and 3rd hole are same part.(2nd, 4th too)";
                 if (!confirmWindow.IsOpened)
                     confirmWindow.Open();
                 else
@@ -4012,7 +4002,7 @@ public class GUIMain2013 : GUIMainMiddle
                 goTrans = go != null ? go.transform : null;
                 if (go == null)
                 {
-                    confirmWindow.textViewer.Text = string.Format("Failed to move the selected hole.");
+                    confirmWindow.textViewer.Text = "Failed to move the selected hole.";
                     if (!confirmWindow.IsOpened)
                         confirmWindow.Open();
                     else
@@ -4091,7 +4081,7 @@ public class GUIMain2013 : GUIMainMiddle
 
     #region EVENTS
 
-    public new enum EventState
+    public enum EventState
     {
         Add, Edit, None
     }
@@ -4125,7 +4115,7 @@ public class GUIMain2013 : GUIMainMiddle
         if (robot.aniSlideShow.eventCount > 0)
         {
             bool _ok = false;
-            confirmWindow.textViewer.Text = string.Format("Are you sure you want to delete all events?");
+            confirmWindow.textViewer.Text = "Are you sure you want to delete all events?";
             confirmWindow.onOK = () =>
             {
                 _ok = true;
@@ -4163,7 +4153,7 @@ public class GUIMain2013 : GUIMainMiddle
         if (robot.aniSlideShow.eventCount > 0)
         {
             bool _ok = false;
-            confirmWindow.textViewer.Text = string.Format("Are you sure you want to delete event?");
+            confirmWindow.textViewer.Text = "Are you sure you want to delete event?";
             confirmWindow.onOK = () =>
             {
                 _ok = true;
@@ -4216,29 +4206,29 @@ public class GUIMain2013 : GUIMainMiddle
             if (aniEvent == null) continue;
             if(aniEvent.type == AniSlideEvent.Type.Visible) continue;
             if(aniEvent.type == AniSlideEvent.Type.VisibleAll) continue;
-            Part _tmp_p = aniEvent.GetComponent<Part>();
-            Group _tmp_g = aniEvent.GetComponent<Group>();
-            Fixer _tmp_f = aniEvent.GetComponent<Fixer>();
-            Cable _tmp_c = aniEvent.GetComponent<Cable>();
-            if (_tmp_g != null)
+            Part part = aniEvent.GetComponent<Part>();
+            Group group = aniEvent.GetComponent<Group>();
+            Fixer fixer = aniEvent.GetComponent<Fixer>();
+            Cable cable = aniEvent.GetComponent<Cable>();
+            if (group != null)
             {
                 texture = groupIcon;
-                debugName = _tmp_g.name;
+                debugName = group.name;
             }
-            else if (_tmp_p != null)
+            else if (part != null)
             {
-                texture = _tmp_p.image;
-                debugName = _tmp_p.name;
+                texture = part.image;
+                debugName = part.name;
             }
-            else if (_tmp_f != null)
+            else if (fixer != null)
             {
-                texture = _tmp_f.image;
-                debugName = _tmp_f.name;
+                texture = fixer.image;
+                debugName = fixer.name;
             }
-            else if (_tmp_c != null)
+            else if (cable != null)
             {
-                texture = _tmp_c.image;
-                debugName = _tmp_c.name;
+                texture = cable.image;
+                debugName = cable.name;
             }
             else
             {
@@ -4327,38 +4317,38 @@ public class GUIMain2013 : GUIMainMiddle
         if (objectToAdd == null) return;
 
         AniSlideEvent[] events = objectToAdd.GetComponents<AniSlideEvent>();
-        AniSlideEvent e1 = null;
-        AniSlideEvent e2 = null;
+        AniSlideEvent hideEvent = null;
+        AniSlideEvent moveEvent = null;
         foreach (AniSlideEvent evt in events)
         {
             if (evt.type == AniSlideEvent.Type.Visible)
             {
-                e1 = evt;
+                hideEvent = evt;
                 evt.SaveView();
             }
             if (evt.type == AniSlideEvent.Type.VisibleAll)
             {
-                e1 = evt;
+                hideEvent = evt;
                 evt.SaveView();
             }
             if (evt.type == AniSlideEvent.Type.Move)
-                e2 = evt;
+                moveEvent = evt;
         }
 
-        if (e1 == null)
+        if (hideEvent == null)
         {
-            e1 = robot.aniSlideShow.AddEvent(objectToAdd, AniSlideEvent.Type.Visible);
+            hideEvent = robot.aniSlideShow.AddEvent(objectToAdd, AniSlideEvent.Type.Visible);
             _eventEdited = true;
         }
-        if (e2 == null && !a_auto)
+        if (moveEvent == null && !a_auto)
         {
-            e2 = robot.aniSlideShow.AddEvent(objectToAdd, AniSlideEvent.Type.Move);
+            moveEvent = robot.aniSlideShow.AddEvent(objectToAdd, AniSlideEvent.Type.Move);
             _eventEdited = true;
         }
 
         if (!a_auto)
         {
-            _selectedEvent = e1;
+            _selectedEvent = hideEvent;
             robot.aniSlideShow.currentEvent = _selectedEvent;
         }
 
@@ -4372,11 +4362,11 @@ public class GUIMain2013 : GUIMainMiddle
             objectToAdd = _selectedGroup.CachedGameObject;
 
         if (objectToAdd == null) return;
-        AniSlideEvent e1 = robot.aniSlideShow.AddEvent(objectToAdd, AniSlideEvent.Type.VisibleAll);
+        AniSlideEvent hideEvent = robot.aniSlideShow.AddEvent(objectToAdd, AniSlideEvent.Type.VisibleAll);
 
-        robot.aniSlideShow.currentEvent = e1;
-        SelectObject(e1.GetComponent<BaseObject>(), false);
-        _selectedEvent = e1;
+        robot.aniSlideShow.currentEvent = hideEvent;
+        SelectObject(hideEvent.GetComponent<BaseObject>(), false);
+        _selectedEvent = hideEvent;
         _eventEdited = true;
         DrawEventList();
     }
@@ -4441,8 +4431,8 @@ public class GUIMain2013 : GUIMainMiddle
         for (int i = 0; i < _EventList.items.Count; i++)
         {
             DataListItem data = _EventList.items[i].GetData();
-            AniSlideEvent a_event = (AniSlideEvent)data.attributes[1];
-            if (a_event == null)
+            AniSlideEvent listEvent = (AniSlideEvent)data.attributes[1];
+            if (listEvent == null)
             {
                 Debug.Log("m_event is null");
                 continue;
@@ -4468,9 +4458,9 @@ public class GUIMain2013 : GUIMainMiddle
             for (int j = 0; j < count; j++)
             {
                 AniSlideEvent evt = robot.aniSlideShow.eventOrders[j];
-                if (a_event.type == AniSlideEvent.Type.Move && a_event == evt)
+                if (listEvent.type == AniSlideEvent.Type.Move && listEvent == evt)
                 {
-                    BaseObject a_bo = a_event.GetComponent<BaseObject>();
+                    BaseObject owner = listEvent.GetComponent<BaseObject>();
                     eventOrder.Add(evt);
                     robot.aniSlideShow.eventOrders.Remove(evt);
                     if (j < robot.aniSlideShow.eventCount)
@@ -4479,7 +4469,7 @@ public class GUIMain2013 : GUIMainMiddle
                         if (evt.type == AniSlideEvent.Type.Visible ||
                             evt.type == AniSlideEvent.Type.VisibleAll)
                         {
-                            if (evt.GetComponent<BaseObject>() == a_bo)
+                            if (evt.GetComponent<BaseObject>() == owner)
                             {
                                 eventOrder.Add(robot.aniSlideShow.eventOrders[j]);
                                 robot.aniSlideShow.eventOrders.RemoveAt(j);
@@ -4489,7 +4479,7 @@ public class GUIMain2013 : GUIMainMiddle
                     break;
                 }
             }
-            AniSlideEvent[] events = a_event.CachedGameObject.GetComponents<AniSlideEvent>();
+            AniSlideEvent[] events = listEvent.CachedGameObject.GetComponents<AniSlideEvent>();
             AniSlideEvent lastHideEvent = null;
             int lastMoveEventPos = -1;
             foreach (AniSlideEvent evt in events)
@@ -4559,15 +4549,15 @@ public class GUIMain2013 : GUIMainMiddle
 
             _selectedEvent.SaveStartMove();
 
-            Group _selectedGroup = _selectedEvent.GetComponent<Group>();
+            Group eventGroup = _selectedEvent.GetComponent<Group>();
 
-            if (_selectedGroup != null)
+            if (eventGroup != null)
             {
                 Vector3 deltapos = _selectedEvent.startMovePos - _old;
-                AniSlideEvent[] _events = _selectedGroup.GetComponentsInChildren<AniSlideEvent>();
+                AniSlideEvent[] _events = eventGroup.GetComponentsInChildren<AniSlideEvent>();
                 foreach (AniSlideEvent evt in _events)
                 {
-                    if (evt.CachedTransform == _selectedGroup.CachedTransform ||
+                    if (evt.CachedTransform == eventGroup.CachedTransform ||
                         evt.Index < _selectedEvent.Index) continue;
                     evt.SaveViewMove(deltapos);
                 }
@@ -4708,8 +4698,8 @@ public class GUIMain2013 : GUIMainMiddle
                 if (eventIndex >= 0)
                     if (_events[0].type == AniSlideEvent.Type.VisibleAll || _events[0].type == AniSlideEvent.Type.Visible)
                     {
-                        AniSlideEvent _new = robot.aniSlideShow.AddEvent(bo.CachedGameObject, AniSlideEvent.Type.Move, _events[0].Index);
-                        _new.ViewAlign(_events[0]);
+                        AniSlideEvent moveEvent = robot.aniSlideShow.AddEvent(bo.CachedGameObject, AniSlideEvent.Type.Move, _events[0].Index);
+                        moveEvent.ViewAlign(_events[0]);
                     }
             }
         }
@@ -4725,40 +4715,40 @@ public class GUIMain2013 : GUIMainMiddle
     /// </summary>
     private void ViewAlign(bool a_prev)
     {
-        AniSlideEvent _next = null;
+        AniSlideEvent target = null;
         if (a_prev)
         {
-            _next = robot.aniSlideShow.prevEvent;
+            target = robot.aniSlideShow.prevEvent;
 
-            if (_next == null)
+            if (target == null)
                 return;
-            while (_next.type == AniSlideEvent.Type.Visible || _next.type == AniSlideEvent.Type.VisibleAll)
+            while (target.type == AniSlideEvent.Type.Visible || target.type == AniSlideEvent.Type.VisibleAll)
             {
-                _next = robot.aniSlideShow.PrevEvent(_next);
+                target = robot.aniSlideShow.PrevEvent(target);
 
-                if (_next == null)
+                if (target == null)
                     break;
             }
         }
         else
         {
-            _next = robot.aniSlideShow.nextEvent;
+            target = robot.aniSlideShow.nextEvent;
 
-            if (_next == null)
+            if (target == null)
                 return;
-            while (_next.type == AniSlideEvent.Type.Visible || _next.type == AniSlideEvent.Type.VisibleAll)
+            while (target.type == AniSlideEvent.Type.Visible || target.type == AniSlideEvent.Type.VisibleAll)
             {
-                _next = robot.aniSlideShow.NextEvent(_next);
+                target = robot.aniSlideShow.NextEvent(target);
 
-                if (_next == null)
+                if (target == null)
                     break;
             }
         }
 
-        if (_next != null)
-            _next.LoadView();
+        if (target != null)
+            target.LoadView();
         
-        Debug.Log("align index : " + _selectedEvent.Index + " , next : " + (_next != null ? _next.Index : -1));
+        Debug.Log("align index : " + _selectedEvent.Index + " , next : " + (target != null ? target.Index : -1));
     }
 
     private void AddDefaultEvent(GameObject a_go)
@@ -4858,26 +4848,26 @@ public class GUIMain2013 : GUIMainMiddle
         else 
             evt = robot.aniSlideShow.MakeEvent(a_go, AniSlideEvent.Type.Move, a_index);
 
-        Fixer _tmp_f = a_go.GetComponent<Fixer>();
-        Cable _tmp_c = a_go.GetComponent<Cable>();
-        Part _tmp_p = a_go.GetComponent<Part>();
+        Fixer fixer = a_go.GetComponent<Fixer>();
+        Cable cable = a_go.GetComponent<Cable>();
+        Part part = a_go.GetComponent<Part>();
 
         evt.SaveViewMove(deltaPos);
 
-        if (_tmp_p != null)
+        if (part != null)
         {
-            SnapPoint _sp = _tmp_p.GetComponentInChildren<SnapPoint>();
+            SnapPoint _sp = part.GetComponentInChildren<SnapPoint>();
             if (_sp != null && _sp.snapType == SnapPoint.SnapType.Axis)
                 evt.SaveDefaultMove("LoNeY");
-            else if (_tmp_p.key.Contains("idea_CM10Horn"))
+            else if (part.key.Contains("idea_CM10Horn"))
                 evt.SaveDefaultMove("LoNeZ");
             else
                 evt.SaveDefaultMove();
         }
-        else if (_tmp_f != null)
-            evt.SaveDefaultMove(_tmp_f.Depth * 40f);
-        else if (_tmp_c != null)
-            evt.SaveDefaultMove(_tmp_c.Depth * 40f);
+        else if (fixer != null)
+            evt.SaveDefaultMove(fixer.Depth * 40f);
+        else if (cable != null)
+            evt.SaveDefaultMove(cable.Depth * 40f);
         else
             evt.SaveDefaultMove();
 
@@ -4899,38 +4889,36 @@ public class GUIMain2013 : GUIMainMiddle
         BaseObject[] bodies = a_go.GetComponentsInChildren<BaseObject>();
         if (bodies == null) return;
 
-        Hashtable _hashTable = new Hashtable();
-        List<GameObject> _dummyList = new List<GameObject>();
+        Hashtable _objectsByGuid = new Hashtable();
+        List<GameObject> _duplicateGuidObjects = new List<GameObject>();
         int _maxGUID = 0;
         int _currGUID = -1;
-        int _count = 0;
         foreach (BaseObject bo in bodies)
         {
             if (bo.CachedTransform == robot.CachedTransform) continue;
 
-            Part _tmp_p = bo.GetComponent<Part>();
-            Fixer _tmp_f = bo.GetComponent<Fixer>();
-            Cable _tmp_c = bo.GetComponent<Cable>();
-            Group _tmp_g = bo.GetComponent<Group>();
+            Part part = bo.GetComponent<Part>();
+            Fixer fixer = bo.GetComponent<Fixer>();
+            Cable cable = bo.GetComponent<Cable>();
+            Group group = bo.GetComponent<Group>();
 
-            if (_tmp_p != null)
-                _currGUID = _tmp_p.guid;
-            if (_tmp_f != null)
-                _currGUID = _tmp_f.guid;
-            if (_tmp_c != null)
-                _currGUID = _tmp_c.guid;
-            if (_tmp_g != null)
-                _currGUID = _tmp_g.guid;
+            if (part != null)
+                _currGUID = part.guid;
+            if (fixer != null)
+                _currGUID = fixer.guid;
+            if (cable != null)
+                _currGUID = cable.guid;
+            if (group != null)
+                _currGUID = group.guid;
 
-            if (!_hashTable.ContainsKey(_currGUID))
+            if (!_objectsByGuid.ContainsKey(_currGUID))
             {
-                _hashTable.Add(_currGUID, bo.CachedGameObject);
-                ++_count;
+                _objectsByGuid.Add(_currGUID, bo.CachedGameObject);
             }
-            else if (_currGUID != -1 && _hashTable.ContainsKey(_currGUID))
+            else if (_currGUID != -1 && _objectsByGuid.ContainsKey(_currGUID))
             {
                 Debug.Log("ID 중복");
-                _dummyList.Add(bo.CachedGameObject);
+                _duplicateGuidObjects.Add(bo.CachedGameObject);
             }
 
             if (_currGUID > _maxGUID) _maxGUID = _currGUID;
@@ -4941,12 +4929,12 @@ public class GUIMain2013 : GUIMainMiddle
         // loop.
         for (int i = 0; i <= _maxGUID; i++)
         {
-            if (_hashTable.ContainsKey(i))
-                AddDefaultEvent((GameObject)_hashTable[i], a_index);
+            if (_objectsByGuid.ContainsKey(i))
+                AddDefaultEvent((GameObject)_objectsByGuid[i], a_index);
         }
 
-        for (int i = 0; i < _dummyList.Count; i++)
-            AddDefaultEvent(_dummyList[i], a_index);
+        for (int i = 0; i < _duplicateGuidObjects.Count; i++)
+            AddDefaultEvent(_duplicateGuidObjects[i], a_index);
     }
 
     private void RefreshHistoryEvents()
@@ -5010,9 +4998,9 @@ public class GUIMain2013 : GUIMainMiddle
 
     private void OnSliderChange(float a_step)
     {
-        if (first)
+        if (_isFirstSliderChange)
         {
-            first = false;
+            _isFirstSliderChange = false;
             StopSlideShow();
             return;
         }
@@ -5302,12 +5290,12 @@ public class GUIMain2013 : GUIMainMiddle
     private void SetStatePrev(UndoStatus a_status, BaseObject a_bo)
     {
         if (a_bo == null) return;
-        BaseObject[] bia = new BaseObject[1];
-        bia[0] = a_bo;
+        BaseObject[] bos = new BaseObject[1];
+        bos[0] = a_bo;
 
         // Used for Add and Delete, where children must be recorded. SetState with a single object
         // records only that object.
-        SetStatePrev(a_status, bia);
+        SetStatePrev(a_status, bos);
     }
     /// <summary>
     /// Expands each object to its whole subtree, without duplicates, so Add and Delete commands can
@@ -5337,10 +5325,10 @@ public class GUIMain2013 : GUIMainMiddle
     private void SetState(UndoStatus a_status, BaseObject a_bo)
     {
         if (a_bo == null) return;
-        BaseObject[] bia = new BaseObject[1];
-        bia[0] = a_bo;
+        BaseObject[] bos = new BaseObject[1];
+        bos[0] = a_bo;
 
-        SetState(a_status, bia);
+        SetState(a_status, bos);
     }
 
     /// <summary>
@@ -5367,8 +5355,8 @@ public class GUIMain2013 : GUIMainMiddle
             for (int i = 0; i < a_bos.Length; i++)
             {
                 _transform = a_bos[i].CachedTransform;
-                _fromPosition = new Vector3(_transform.position.x, _transform.position.y, _transform.position.z);
-                _fromRotation = new Quaternion(_transform.rotation.x, _transform.rotation.y, _transform.rotation.z, _transform.rotation.w);
+                _fromPosition = _transform.position;
+                _fromRotation = _transform.rotation;
                 _army[i] = new Soldier(a_bos[i], _fromPosition, _fromRotation);
             }
         }
@@ -5381,14 +5369,14 @@ public class GUIMain2013 : GUIMainMiddle
 
             bool _move = false;
             Vector3 _fPos = Vector3.zero;
-            Vector3 _fRot = Vector3.zero;
+            Vector3 _fLookAt = Vector3.zero;
             Vector3 _tPos = Vector3.zero;
-            Vector3 _tRot = Vector3.zero;
+            Vector3 _tLookAt = Vector3.zero;
             for (int i = 0; i < a_bos.Length; i++)
             {
                 _transform = a_bos[i].CachedTransform;
-                _toPosition = new Vector3(_transform.position.x, _transform.position.y, _transform.position.z);
-                _toRotation = new Quaternion(_transform.rotation.x, _transform.rotation.y, _transform.rotation.z, _transform.rotation.w);
+                _toPosition = _transform.position;
+                _toRotation = _transform.rotation;
                 _move |= _army[i].SetDestination(_toPosition, _toRotation);
 
                 if (a_status == UndoStatus.To)
@@ -5424,7 +5412,7 @@ public class GUIMain2013 : GUIMainMiddle
                         if (evt.CachedTransform == a_bos[i].CachedTransform)
                         {
                             _fPos = evt.viewPos;
-                            _fRot = evt.viewLookAtPos;
+                            _fLookAt = evt.viewLookAtPos;
                             // With a single object, the view is re-saved from the current camera.
                             // With several, each view is shifted by the object's own delta so
                             // their relative framing is kept.
@@ -5448,12 +5436,12 @@ public class GUIMain2013 : GUIMainMiddle
                             evt.SaveViewMove(_groupMoveDelta);
                         }
                         _tPos = evt.viewPos;
-                        _tRot = evt.viewLookAtPos;
+                        _tLookAt = evt.viewLookAtPos;
                     }
                     _army[i]._fromViewPosition = _fPos;
-                    _army[i]._fromLookAtPosition = _fRot;
+                    _army[i]._fromLookAtPosition = _fLookAt;
                     _army[i]._toViewPosition = _tPos;
-                    _army[i]._toLookAtPosition = _tRot;
+                    _army[i]._toLookAtPosition = _tLookAt;
                 }
             }
 
