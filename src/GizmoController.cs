@@ -75,7 +75,7 @@ public class GizmoController : CachedComponentBase
         // 600 with ratioViewSize 300 the scale is 2.
         if (pivot.activeInHierarchy == true)
         {
-            float dist = Mathf.Abs(Vector3.Distance((SingletonBase<GUIMainBase>.Instance as GUIMain2013)._3Dcamera.transform.position, CachedTransform.position));
+            float dist = Mathf.Abs(Vector3.Distance((GUIMainBase.Instance as GUIMain2013)._3Dcamera.transform.position, CachedTransform.position));
             if (dist != _prevDistance)
             {
                 _prevDistance = dist;
@@ -133,9 +133,9 @@ public class GizmoController : CachedComponentBase
 
         Vector2 newDragPos = Input.mousePosition;
 
-        Vector3 camDirection = (SingletonBase<Root3D>.Instance.Camera3DTransform.position - CachedTransform.position);
-        Vector3 prevPos = SingletonBase<Root3D>.Instance.camera3D.ScreenToWorldPoint(new Vector3(_dragPrevPos.x, _dragPrevPos.y, camDirection.magnitude));
-        Vector3 newPos = SingletonBase<Root3D>.Instance.camera3D.ScreenToWorldPoint(new Vector3(newDragPos.x, newDragPos.y, camDirection.magnitude));
+        Vector3 camDirection = (Root3D.Instance.Camera3DTransform.position - CachedTransform.position);
+        Vector3 prevPos = Root3D.Instance.camera3D.ScreenToWorldPoint(new Vector3(_dragPrevPos.x, _dragPrevPos.y, camDirection.magnitude));
+        Vector3 newPos = Root3D.Instance.camera3D.ScreenToWorldPoint(new Vector3(newDragPos.x, newDragPos.y, camDirection.magnitude));
 
         switch (_mode)
         {
@@ -332,7 +332,7 @@ public class GizmoController : CachedComponentBase
             }
             // Other modes centre the handle at the average position, so objects at (0,0,0) and
             // (2,0,4) give (1,0,2).
-            avg /= (float)_movableObjects.Count;
+            avg /= _movableObjects.Count;
             CachedTransform.position = avg;
         }
     }
@@ -582,7 +582,7 @@ public class GizmoController : CachedComponentBase
             if (_visible == true)
             {
                 // Sizes the handle at once, since Update skips scaling while the pivot is hidden.
-                float dist = Mathf.Abs(Vector3.Distance((SingletonBase<GUIMainBase>.Instance as GUIMain2013)._3Dcamera.transform.position, CachedTransform.position));
+                float dist = Mathf.Abs(Vector3.Distance((GUIMainBase.Instance as GUIMain2013)._3Dcamera.transform.position, CachedTransform.position));
                 CachedTransform.localScale = new Vector3(1.0f, 1.0f, 1.0f) * (dist / ratioViewSize);
 
                 switch (_mode)

@@ -460,10 +460,10 @@ public class Part : BaseComponent {
 			}
 
 			// The part's own SnapObject is refreshed after its ports so it sees the new children.
-			SnapObject snapObject1 = GetComponent<SnapObject>();
-			if(snapObject1 != null)
+			SnapObject ownSnapObject = GetComponent<SnapObject>();
+			if(ownSnapObject != null)
 			{
-				snapObject1.Refresh();
+				ownSnapObject.Refresh();
 			}
 		}
 
@@ -546,7 +546,7 @@ public class Part : BaseComponent {
 		}
 		if(material != null)
 		{
-			MeshRenderer mf = GetComponent<MeshRenderer>();
+			MeshRenderer mr = GetComponent<MeshRenderer>();
 			// Slot 0 holds the main material and sub-materials follow, so 2 sub-materials give 3
 			// slots matched to mesh submeshes in that order.
 			Material[] materials = new Material[subMaterials.Length + 1];
@@ -555,7 +555,7 @@ public class Part : BaseComponent {
 			{
 				materials[1 + i] = subMaterials[i];
 			}
-			mf.sharedMaterials = materials;
+			mr.sharedMaterials = materials;
 		}
 		CtrlTable ctrlTable = GetComponent<CtrlTable>();
 		if(ctrlTable != null)
@@ -701,8 +701,7 @@ public class Part : BaseComponent {
 			doc.Load(XmlReader.Create(sr));
 			
 			XmlElement element = (XmlElement)doc.SelectSingleNode("/Part/Render");
-			string path = element.Attributes["mesh"].Value;
-			return path;
+			return element.Attributes["mesh"].Value;
 		}catch(System.Exception)
 		{
 			return "";
@@ -724,9 +723,9 @@ public class Part : BaseComponent {
 			doc.Load(XmlReader.Create(sr));
 			
 			XmlElement eroot = (XmlElement)doc.SelectSingleNode("/Part");
-			string path = eroot.Attributes["use"].Value;
-			if(string.IsNullOrEmpty(path)) return false;
-			return Boolean.Parse(path);
+			string useText = eroot.Attributes["use"].Value;
+			if(string.IsNullOrEmpty(useText)) return false;
+			return Boolean.Parse(useText);
 		}catch(System.Exception)
 		{
 			return false;

@@ -71,14 +71,10 @@ public class Robot : SingletonBase<Robot>
 		BaseObject[] cloneBOs	= new BaseObject[bos.Length];
 		List<BaseComponent> sortedObjects	= new List<BaseComponent>();
 
-		int oldEventIndex		= 0;
 		bool copyGroup			= false;
 		if(bos.Length == 1 && bos[0].GetComponent<Group>() != null)
 		{
 			copyGroup			= true;
-			AniSlideEvent ase	= bos[0].GetComponent<AniSlideEvent>();
-			if(ase != null)
-				oldEventIndex	= ase.Index;
 		}
 
 		// 1. copying original
@@ -168,11 +164,11 @@ public class Robot : SingletonBase<Robot>
 		}
 
 		// 4. check inhercity copy
-		Group copyGroup2	= cloneGOs[0].GetComponent<Group>();
-		if(cloneGOs.Length > 1 || copyGroup2 == null)
+		Group resultGroup	= cloneGOs[0].GetComponent<Group>();
+		if(cloneGOs.Length > 1 || resultGroup == null)
 		{
-			copyGroup2	= CreateGroup(cloneBOs);
-			AniSlideEvent[] ases	= copyGroup2.GetComponentsInChildren<AniSlideEvent>();
+			resultGroup	= CreateGroup(cloneBOs);
+			AniSlideEvent[] ases	= resultGroup.GetComponentsInChildren<AniSlideEvent>();
 			foreach(AniSlideEvent ase in ases)
 			{
 				ase.SaveGroupView();
@@ -182,7 +178,7 @@ public class Robot : SingletonBase<Robot>
 		{
 			// Calculate Move distance
 			Vector3 totalMove	= Vector3.zero;
-			AniSlideEvent[] ases	= copyGroup2.GetComponents<AniSlideEvent>();
+			AniSlideEvent[] ases	= resultGroup.GetComponents<AniSlideEvent>();
 			foreach(AniSlideEvent ase in ases)
 			{
 				if(ase != null && ase.type == AniSlideEvent.Type.Move)
@@ -190,11 +186,11 @@ public class Robot : SingletonBase<Robot>
 			}
 
 			// Group 에 속한 모든 이벤트 처리
-			ases	= copyGroup2.GetComponentsInChildren<AniSlideEvent>();
+			ases	= resultGroup.GetComponentsInChildren<AniSlideEvent>();
 			foreach(AniSlideEvent ase in ases)
 			{
 				// The group's own events are skipped here because they are destroyed below.
-				if(ase.CachedTransform == copyGroup2.CachedTransform)
+				if(ase.CachedTransform == resultGroup.CachedTransform)
 					continue;
 				ase.SaveViewMove(totalMove);
 				ase.SaveGroupView();
@@ -202,14 +198,14 @@ public class Robot : SingletonBase<Robot>
 
 			cloneGOs[0].layer	= LayerMask.NameToLayer("Part");
 
-			AniSlideEvent[] sessions	= copyGroup2.GetComponents<AniSlideEvent>();
-			for(int i = 0;i < sessions.Length;i++)
+			AniSlideEvent[] groupEvents	= resultGroup.GetComponents<AniSlideEvent>();
+			for(int i = 0;i < groupEvents.Length;i++)
 			{
-				Destroy(sessions[i]);
+				Destroy(groupEvents[i]);
 			}
 		}
 
-		return copyGroup2;
+		return resultGroup;
 	}
 
 	public Part CopyObject(BaseObject a_bo)
@@ -237,10 +233,10 @@ public class Robot : SingletonBase<Robot>
 
 		// remove ani slide events
 		cloneGO.layer			= LayerMask.NameToLayer("Part");
-		AniSlideEvent[] session	= cloneGO.GetComponentsInChildren<AniSlideEvent>();
-		for(int i = 0;i < session.Length;i++)
+		AniSlideEvent[] ases	= cloneGO.GetComponentsInChildren<AniSlideEvent>();
+		for(int i = 0;i < ases.Length;i++)
 		{
-			Destroy(session[i]);
+			Destroy(ases[i]);
 		}
 		
 		return cloneObj;
@@ -276,8 +272,8 @@ public class Robot : SingletonBase<Robot>
 		coll.sharedMesh			= fixer.mesh;
 		ShapeObject shape		= goFixer.AddComponent<ShapeObject>();
 		shape.UpdateShape(fixer.mesh != null, null);
-		BaseObject clonefixer	= goFixer.AddComponent<BaseObject>();
-		clonefixer.SaveLayer();
+		BaseObject fixerBO		= goFixer.AddComponent<BaseObject>();
+		fixerBO.SaveLayer();
 
 		SnapPoint fsp			= null;
 		float maxDiameter		= 0f;
@@ -312,13 +308,13 @@ public class Robot : SingletonBase<Robot>
 
 		if(snapDiameter < maxDiameter)
 		{
-			clonefixer.CachedTransform.parent	= snapPoint.CachedTransform.parent.parent;
+			fixerBO.CachedTransform.parent		= snapPoint.CachedTransform.parent.parent;
 			Destroy(goFixer);
 			return null;
 		}
 
 		// Rotate Fixer
-		clonefixer.CachedTransform.rotation	= Quaternion.FromToRotation(fsp.CachedTransform.up, -snapPoint.CachedTransform.up) * clonefixer.CachedTransform.rotation;
+		fixerBO.CachedTransform.rotation	= Quaternion.FromToRotation(fsp.CachedTransform.up, -snapPoint.CachedTransform.up) * fixerBO.CachedTransform.rotation;
 		Vector3 newSnapCross	= Vector3.Cross(fsp.CachedTransform.forward, snapPoint.CachedTransform.forward);
 		if(newSnapCross == Vector3.zero)
 		{
@@ -329,25 +325,25 @@ public class Robot : SingletonBase<Robot>
 			newSnapCross.Normalize();
 		}
 		float newSnapAngle		= Vector3.Angle(fsp.CachedTransform.forward, snapPoint.CachedTransform.forward);
-		clonefixer.CachedTransform.Rotate(newSnapCross, newSnapAngle, Space.World);
+		fixerBO.CachedTransform.Rotate(newSnapCross, newSnapAngle, Space.World);
 		
 		// Move Fixer
-		clonefixer.CachedTransform.position += snapPoint.CachedTransform.position - fsp.CachedTransform.position;
+		fixerBO.CachedTransform.position += snapPoint.CachedTransform.position - fsp.CachedTransform.position;
 		
 		// Snap Depth
-		float sumDepth		= snapPoint.snapDepth - fsp.snapDepth;
+		float depthDiff		= snapPoint.snapDepth - fsp.snapDepth;
 		
 		// The fixer is moved by the depth difference only when the fixer's snap depth is greater.
 		// For an open snap point this happens only when the fixer is not fully inserted.
-		if(sumDepth < 0)
+		if(depthDiff < 0)
 		{
 			if(snapPoint.snapToOpen == false)
-				clonefixer.CachedTransform.position	+= fsp.CachedTransform.up * sumDepth;
+				fixerBO.CachedTransform.position	+= fsp.CachedTransform.up * depthDiff;
 			else if(fully == false)
-				clonefixer.CachedTransform.position += fsp.CachedTransform.up * sumDepth;
+				fixerBO.CachedTransform.position += fsp.CachedTransform.up * depthDiff;
 		}
 		
-		clonefixer.CachedTransform.parent	= snapPoint.CachedTransform.parent.parent;
+		fixerBO.CachedTransform.parent		= snapPoint.CachedTransform.parent.parent;
 
 		if(snapPoint.sideInsert && fsp.sideInsert)
 		{
@@ -362,13 +358,13 @@ public class Robot : SingletonBase<Robot>
 
 		// A temporary transform turns the world-space depth offset into the parent's local space
 		// for Depth. It is destroyed right after.
-		GameObject gotg			= new GameObject();
-		Transform tg			= gotg.transform;
-		tg.position				= snapDepth + fxTrans.parent.position;
-		tg.rotation				= fxTrans.parent.rotation;
-		tg.parent				= fxTrans.parent;
-		fixer.Depth				= tg.localPosition;
-		Destroy(gotg);
+		GameObject tempGO		= new GameObject();
+		Transform tempTrans		= tempGO.transform;
+		tempTrans.position		= snapDepth + fxTrans.parent.position;
+		tempTrans.rotation		= fxTrans.parent.rotation;
+		tempTrans.parent		= fxTrans.parent;
+		fixer.Depth				= tempTrans.localPosition;
+		Destroy(tempGO);
 
 		return fixer;
 	}
@@ -428,13 +424,13 @@ public class Robot : SingletonBase<Robot>
 		// Snap Depth
 		m_snapDepth			= tsp.CachedTransform.up * -tsp.depth;
 		
-		GameObject	gotg	= new GameObject();
-		Transform tg		= gotg.transform;
-		tg.position			= m_snapDepth + bo.CachedTransform.parent.position;
-		tg.rotation			= bo.CachedTransform.parent.rotation;
-		tg.parent			= bo.CachedTransform.parent;
-		cable.Depth			= tg.localPosition;
-		Destroy(gotg);
+		GameObject	tempGO	= new GameObject();
+		Transform tempTrans	= tempGO.transform;
+		tempTrans.position	= m_snapDepth + bo.CachedTransform.parent.position;
+		tempTrans.rotation	= bo.CachedTransform.parent.rotation;
+		tempTrans.parent	= bo.CachedTransform.parent;
+		cable.Depth			= tempTrans.localPosition;
+		Destroy(tempGO);
 
 		return cable;
 	}
@@ -449,17 +445,17 @@ public class Robot : SingletonBase<Robot>
 		if(CachedTransform.childCount == 0)
 			return;
 
-		Vector3 ctr	= new Vector3(-1e+06f, -1e+06f, -1e+06f);
-		Vector3 cff	= new Vector3(1e+06f, 1e+06f, 1e+06f);
+		Vector3 boundsMax	= new Vector3(-1e+06f, -1e+06f, -1e+06f);
+		Vector3 boundsMin	= new Vector3(1e+06f, 1e+06f, 1e+06f);
 
-		Vector3 div	= Vector3.zero;
+		Vector3 meanPos	= Vector3.zero;
 
 		foreach(Transform child in CachedTransform)
 		{
 			if(child.gameObject.activeSelf == false)
 				continue;
 
-			div		+= child.position;
+			meanPos	+= child.position;
 
 			MeshFilter	mf	= child.GetComponent<MeshFilter>();
 			if(mf == null)
@@ -470,22 +466,22 @@ public class Robot : SingletonBase<Robot>
 				continue;
 			
 			Vector3 max	= child.position + child.rotation * mesh.bounds.max;
-			if(ctr.x < max.x) ctr.x	= max.x;
-			if(ctr.y < max.y) ctr.y	= max.y;
-			if(ctr.z < max.z) ctr.z	= max.z;
+			if(boundsMax.x < max.x) boundsMax.x	= max.x;
+			if(boundsMax.y < max.y) boundsMax.y	= max.y;
+			if(boundsMax.z < max.z) boundsMax.z	= max.z;
 			
 			Vector3 min	= child.position + child.rotation * mesh.bounds.min;
-			if(cff.x > min.x) cff.x	= min.x;
-			if(cff.y > min.y) cff.y	= min.y;
-			if(cff.z > min.z) cff.z	= min.z;
+			if(boundsMin.x > min.x) boundsMin.x	= min.x;
+			if(boundsMin.y > min.y) boundsMin.y	= min.y;
+			if(boundsMin.z > min.z) boundsMin.z	= min.z;
 		}
 
 		// With all children inactive, the bounds stay at ±1e6. Their midpoint is still zero, so
-		// the shift then comes only from div.
-		div					/= CachedTransform.childCount;
+		// the shift then comes only from meanPos.
+		meanPos				/= CachedTransform.childCount;
 
-		Vector3 pos			= (ctr + cff) * 0.5f;
-		pos					= (pos + div) * 0.5f;
+		Vector3 pos			= (boundsMax + boundsMin) * 0.5f;
+		pos					= (pos + meanPos) * 0.5f;
 		pos					-= CachedTransform.position;
 
 		foreach(Transform child in CachedTransform)
@@ -613,15 +609,15 @@ public class Robot : SingletonBase<Robot>
 			groupTransform.rotation	= new Quaternion(0, 0, 0, 0);
 		}
 		
-		ShapeObject so	= groupTransform.GetComponent<ShapeObject>();
-		so.UpdateShape(true, null);
+		ShapeObject shape	= groupTransform.GetComponent<ShapeObject>();
+		shape.UpdateShape(true, null);
 		foreach(BaseObject bo in bos)
 		{
 			bo.SaveTransform();
 		}
 				
-		SnapObject sso	= groupTransform.GetComponent<SnapObject>();
-		sso.Refresh();
+		SnapObject so	= groupTransform.GetComponent<SnapObject>();
+		so.Refresh();
 		
 		groupTransform.rotation					= rotationBackup;
 		// The members are listed anew, so a second call keeps no stale or duplicate entries.
@@ -735,7 +731,7 @@ public class Robot : SingletonBase<Robot>
 		}
 		if(hole != null || port != null)
 		{
-			go.gameObject.SetActive(true);
+			go.SetActive(true);
 		}
 				
 		foreach(Transform trans in go.transform)
@@ -849,9 +845,9 @@ public class Robot : SingletonBase<Robot>
 			{
 				bool isContinue				= false;
 				
-				foreach(XmlElement xmlRobot in xmlNodes)
+				foreach(XmlElement xmlObject in xmlNodes)
 				{
-					LoadObject(xmlRobot, CachedTransform, events, option);
+					LoadObject(xmlObject, CachedTransform, events, option);
 					
 					// LoadDirect repeats the toggle, but with no yield here the continue has no
 					// effect and every object loads in one call.
@@ -993,12 +989,12 @@ public class Robot : SingletonBase<Robot>
 		{
 			bool isContinue				= false;
 			
-			foreach(XmlElement xmlRobot in xmlNodes)
+			foreach(XmlElement xmlObject in xmlNodes)
 			{
 				// In Play mode isContinue toggles on each object, so the loop yields only after
 				// every second object. Other modes yield after each object, spreading the build
 				// over frames.
-				LoadObject(xmlRobot, CachedTransform, events, option);
+				LoadObject(xmlObject, CachedTransform, events, option);
 				
 				if(option == LoadOption.Play)
 				{
@@ -1210,24 +1206,24 @@ public class Robot : SingletonBase<Robot>
 		
 		if(option == LoadOption.Design || option == LoadOption.Full || option == LoadOption.Play)
 		{
-			XmlNodeList sessions	= xmlObject.SelectNodes("event");
-			foreach(XmlElement session in sessions)
+			XmlNodeList eventNodes	= xmlObject.SelectNodes("event");
+			foreach(XmlElement eventNode in eventNodes)
 			{
-				int index						= int.Parse(session.Attributes["index"].Value);
+				int index						= int.Parse(eventNode.Attributes["index"].Value);
 				AniSlideEvent ase				= thisGO.AddComponent<AniSlideEvent>();
 				ase.master						= aniSlideShow;
 				
-				ase.viewPos						= Common.StringToVector(session.Attributes["viewPos"].Value);
-				ase.viewLookAtPos				= Common.StringToVector(session.Attributes["viewLookAtPos"].Value);
+				ase.viewPos						= Common.StringToVector(eventNode.Attributes["viewPos"].Value);
+				ase.viewLookAtPos				= Common.StringToVector(eventNode.Attributes["viewLookAtPos"].Value);
 				
-				string eventType				= session.Attributes["type"].Value;
+				string eventType				= eventNode.Attributes["type"].Value;
 				if(eventType.Equals("move"))
 				{
 					ase.type					= AniSlideEvent.Type.Move;
-					ase.startMovePos			= Common.StringToVector(session.Attributes["startPos"].Value);
-					ase.startMoveRot			= Common.StringToQuaternion(session.Attributes["startRot"].Value);
-					ase.endMovePos				= Common.StringToVector(session.Attributes["endPos"].Value);
-					ase.endMoveRot				= Common.StringToQuaternion(session.Attributes["endRot"].Value);
+					ase.startMovePos			= Common.StringToVector(eventNode.Attributes["startPos"].Value);
+					ase.startMoveRot			= Common.StringToQuaternion(eventNode.Attributes["startRot"].Value);
+					ase.endMovePos				= Common.StringToVector(eventNode.Attributes["endPos"].Value);
+					ase.endMoveRot				= Common.StringToQuaternion(eventNode.Attributes["endRot"].Value);
 				}
 				else if(eventType.Equals("visible"))
 				{
@@ -1255,8 +1251,8 @@ public class Robot : SingletonBase<Robot>
 					{
 						// Control defaults are applied only when loading the part has already
 						// added a CtrlTable. Items are matched by address.
-						CtrlItem i		= ctrlTable.GetItem(int.Parse(item.Attributes["address"].Value));
-						i.initValue		= int.Parse(item.Attributes["default"].Value);
+						CtrlItem ctrlItem	= ctrlTable.GetItem(int.Parse(item.Attributes["address"].Value));
+						ctrlItem.initValue	= int.Parse(item.Attributes["default"].Value);
 					}
 				}
 			}
@@ -1491,61 +1487,61 @@ public class Robot : SingletonBase<Robot>
 				}
 			}
 
-			AniSlideEvent[] sessions	= obj.GetComponents<AniSlideEvent>();
-			foreach(AniSlideEvent session in sessions)
+			AniSlideEvent[] ases		= obj.GetComponents<AniSlideEvent>();
+			foreach(AniSlideEvent ase in ases)
 			{
 				XmlElement child	= xmldoc.CreateElement("event");
 				attr				= xmldoc.CreateAttribute("index");
 				// The position in the live show order takes priority over the stored Index, so
 				// saving writes the current ordering. The stored Index is used only for events
 				// that are not in the order.
-				int eventOrderIndex	= aniSlideShow.eventOrders.IndexOf(session);
+				int eventOrderIndex	= aniSlideShow.eventOrders.IndexOf(ase);
 				if(eventOrderIndex != -1)
 				{
 					attr.Value		= eventOrderIndex.ToString();
 				}
 				else
 				{
-					attr.Value		= session.Index.ToString();
+					attr.Value		= ase.Index.ToString();
 				}
 				child.Attributes.Append(attr);
 				
 				attr	= xmldoc.CreateAttribute("viewPos");
-				attr.Value	= Common.VectorToString(session.viewPos);
+				attr.Value	= Common.VectorToString(ase.viewPos);
 				child.Attributes.Append(attr);
 				
 				attr	= xmldoc.CreateAttribute("viewLookAtPos");
-				attr.Value	= Common.VectorToString(session.viewLookAtPos);
+				attr.Value	= Common.VectorToString(ase.viewLookAtPos);
 				child.Attributes.Append(attr);
 				
 				attr	= xmldoc.CreateAttribute("type");
-				if(session.type == AniSlideEvent.Type.Move)
+				if(ase.type == AniSlideEvent.Type.Move)
 				{
 					attr.Value	= "move";
 					child.Attributes.Append(attr);
 
 					attr	= xmldoc.CreateAttribute("startPos");
-					attr.Value	= Common.VectorToString(session.startMovePos);
+					attr.Value	= Common.VectorToString(ase.startMovePos);
 					child.Attributes.Append(attr);
 					
 					attr	= xmldoc.CreateAttribute("startRot");
-					attr.Value	= Common.QuaternionToString(session.startMoveRot);
+					attr.Value	= Common.QuaternionToString(ase.startMoveRot);
 					child.Attributes.Append(attr);
 					
 					attr	= xmldoc.CreateAttribute("endPos");
-					attr.Value	= Common.VectorToString(session.endMovePos);
+					attr.Value	= Common.VectorToString(ase.endMovePos);
 					child.Attributes.Append(attr);
 					
 					attr	= xmldoc.CreateAttribute("endRot");
-					attr.Value	= Common.QuaternionToString(session.endMoveRot);
+					attr.Value	= Common.QuaternionToString(ase.endMoveRot);
 					child.Attributes.Append(attr);
 				}
-				else if(session.type == AniSlideEvent.Type.Visible)
+				else if(ase.type == AniSlideEvent.Type.Visible)
 				{
 					attr.Value	= "visible";
 					child.Attributes.Append(attr);
 				}
-				else if(session.type == AniSlideEvent.Type.VisibleAll)
+				else if(ase.type == AniSlideEvent.Type.VisibleAll)
 				{
 					attr.Value	= "visibleAll";
 					child.Attributes.Append(attr);
@@ -1554,18 +1550,18 @@ public class Robot : SingletonBase<Robot>
 				xmlElem.AppendChild(child);
 			}
 			
-			CtrlTable ctrlDisplay		= obj.GetComponent<CtrlTable>();
-			if(ctrlDisplay != null)
+			CtrlTable ctrlTable			= obj.GetComponent<CtrlTable>();
+			if(ctrlTable != null)
 			{
-				for(int i = 0;i < ctrlDisplay.items.Length;i++)
+				for(int i = 0;i < ctrlTable.items.Length;i++)
 				{
 					XmlElement item		= xmldoc.CreateElement("item");
 					attr				= xmldoc.CreateAttribute("address");
-					attr.Value			= ctrlDisplay.items[i].address.ToString();
+					attr.Value			= ctrlTable.items[i].address.ToString();
 					item.Attributes.Append(attr);
 
 					attr				= xmldoc.CreateAttribute("default");
-					attr.Value			= ctrlDisplay.items[i].initValue.ToString();
+					attr.Value			= ctrlTable.items[i].initValue.ToString();
 					item.Attributes.Append(attr);
 
 					xmlElem.AppendChild(item);
@@ -1753,8 +1749,7 @@ public class Robot : SingletonBase<Robot>
 		try
 		{
 			System.IO.StringReader reader	= new StringReader(asset.text);
-			XmlReader xreader	= XmlReader.Create(reader);
-			xmldoc.Load(xreader);
+			xmldoc.Load(XmlReader.Create(reader));
 			
 			XmlElement xmlImage	= (XmlElement)xmldoc.SelectSingleNode("/Robot/General/Image");
 			if(xmlImage != null && xmlImage.InnerXml != null)
@@ -1829,27 +1824,25 @@ public class Robot : SingletonBase<Robot>
 	/// </summary>
 	public int CompareParent(Transform trans1, Transform trans2)
 	{
-		int ret	= 0;
 		if(trans1 == trans2)
 			return 0;
 		if(trans1 == trans2.parent)
-			return ret += 1;
+			return 1;
 
 		if(trans1.parent == trans2)
-			return ret -= 1;
+			return -1;
 
 		// The walk stops at the robot root, so the robot itself never counts as an ancestor.
 		for(Transform parent = trans1.parent;parent != null && parent != CachedTransform;parent = parent.parent)
 		{
 			if(parent == trans2)
-				return ret -= 1;
+				return -1;
 		}
 
-		ret		= 0;
 		for(Transform parent = trans2.parent;parent != null && parent != CachedTransform;parent = parent.parent)
 		{
 			if(parent == trans1)
-				return ret += 1;
+				return 1;
 		}
 
 		return 0;
