@@ -64,7 +64,7 @@ public class AniSlideEvent : CachedComponentBase
 
     void Start()
     {
-        if (_camera == null) _camera = (SingletonBase<GUIMainBase>.Instance as GUIMain2013)._3Dcamera.GetComponent<OrbitControl>();
+        if (_camera == null) _camera = (GUIMainBase.Instance as GUIMain2013)._3Dcamera.GetComponent<OrbitControl>();
     }
 
 	void Update()
@@ -89,9 +89,9 @@ public class AniSlideEvent : CachedComponentBase
                 else
                 {
                     // Same easing as AniEffect with a fixed top rate of 2, scaled by _playSpeed.
-                    float time = _time > 0.7f ? 2.0f * (1.0f - _time) / 0.3f : 2.0f;
-                    time = Mathf.Max(time, 0.1f);
-                    _time += Time.deltaTime * time * _playSpeed;
+                    float rate = _time > 0.7f ? 2.0f * (1.0f - _time) / 0.3f : 2.0f;
+                    rate = Mathf.Max(rate, 0.1f);
+                    _time += Time.deltaTime * rate * _playSpeed;
                     if (_time > 1.0f) _time = 1.0f;
                 }
             }
@@ -125,9 +125,9 @@ public class AniSlideEvent : CachedComponentBase
                 }
                 else
                 {
-                    float time = _time > 0.7f ? 2.0f * (1.0f - _time) / 0.3f : 2.0f;
-                    time = Mathf.Max(time, 0.1f);
-                    _time += Time.deltaTime * time * _playSpeed;
+                    float rate = _time > 0.7f ? 2.0f * (1.0f - _time) / 0.3f : 2.0f;
+                    rate = Mathf.Max(rate, 0.1f);
+                    _time += Time.deltaTime * rate * _playSpeed;
                     if (_time > 1.0f) _time = 1.0f;
                 }
             }
@@ -148,9 +148,9 @@ public class AniSlideEvent : CachedComponentBase
                 }
                 else
                 {
-                    float time = _time > 0.7f ? 2.0f * (1.0f - _time) / 0.3f : 2.0f;
-                    time = Mathf.Max(time, 0.1f);
-                    _time += Time.deltaTime * time * _playSpeed;
+                    float rate = _time > 0.7f ? 2.0f * (1.0f - _time) / 0.3f : 2.0f;
+                    rate = Mathf.Max(rate, 0.1f);
+                    _time += Time.deltaTime * rate * _playSpeed;
                     if (_time > 1.0f) _time = 1.0f;
                 }
             }
@@ -183,9 +183,9 @@ public class AniSlideEvent : CachedComponentBase
                 }
                 else
                 {
-                    float time = _time > 0.7f ? 2.0f * (1.0f - _time) / 0.3f : 2.0f;
-                    time = Mathf.Max(time, 0.1f);
-                    _time += Time.deltaTime * time * _playSpeed;
+                    float rate = _time > 0.7f ? 2.0f * (1.0f - _time) / 0.3f : 2.0f;
+                    rate = Mathf.Max(rate, 0.1f);
+                    _time += Time.deltaTime * rate * _playSpeed;
                     if (_time > 1.0f) _time = 1.0f;
                 }
             }
@@ -224,7 +224,6 @@ public class AniSlideEvent : CachedComponentBase
         GL.Color(Color.red);
 
         Vector3 startPos = target.CachedTransform.position;
-        Quaternion startRot = target.CachedTransform.rotation;
 
         GL.Vertex3(startPos.x, startPos.y, startPos.z);
         // endMovePos is local, so it is mapped through the parent; an object without a parent
@@ -445,17 +444,17 @@ public class AniSlideEvent : CachedComponentBase
         BaseObject[] childBase = base.GetComponentsInChildren<BaseObject>();
         foreach (var item in childBase)
         {
-            AniSlideEvent[] temp = item.GetComponents<AniSlideEvent>();
+            AniSlideEvent[] events = item.GetComponents<AniSlideEvent>();
             // 왜 Count가 0인게 없는지 몰라서 addion 이 0인건 오브젝트 취급 안하기로
             BaseComponent baseCom = item.GetComponent<BaseComponent>();
             // Objects without a BaseComponent are skipped.
             if (baseCom == null)
                 continue;
 
-            foreach (var temp1 in temp)
+            foreach (var slideEvent in events)
             {
                 // An object that owns any real step stays hidden, since that step will show it.
-                if (temp1.Index >= 0)
+                if (slideEvent.Index >= 0)
                     vis = false;
             }
 
@@ -479,17 +478,17 @@ public class AniSlideEvent : CachedComponentBase
         BaseObject[] childBase = base.GetComponentsInChildren<BaseObject>();
         foreach (var item in childBase)
         {
-            AniSlideEvent[] temp = item.GetComponents<AniSlideEvent>();
+            AniSlideEvent[] events = item.GetComponents<AniSlideEvent>();
             // 왜 Count가 0인게 없는지 몰라서 addion 이 0인건 오브젝트 취급 안하기로
             BaseComponent baseCom = item.GetComponent<BaseComponent>();
             if (baseCom == null)
                 continue;
 
-            foreach (var temp1 in temp)
+            foreach (var slideEvent in events)
             {
                 // An object that owns any real step keeps its visibility, since that step controls
                 // it.
-                if (temp1.Index >= 0)
+                if (slideEvent.Index >= 0)
                     vis = true;
             }
 
@@ -543,12 +542,12 @@ public class AniSlideEvent : CachedComponentBase
             _endViewPos = this.viewPos + master.CachedTransform.position;
             _endViewLookAtPos = this.viewLookAtPos + master.CachedTransform.position;
 
-            Vector3 s = _endViewPos - _startViewPos;
-            Vector3 d = _endViewLookAtPos - _startViewLookAtPos;
+            Vector3 viewDelta = _endViewPos - _startViewPos;
+            Vector3 lookAtDelta = _endViewLookAtPos - _startViewLookAtPos;
 
             // Within 0.1 of the target on both points the camera phase is skipped by starting at
             // _time 1.
-            if (s.magnitude < 0.1f && d.magnitude < 0.1f)
+            if (viewDelta.magnitude < 0.1f && lookAtDelta.magnitude < 0.1f)
             {
                 _time = 1.0f;
             }
@@ -607,44 +606,44 @@ public class AniSlideEvent : CachedComponentBase
     public void SaveDefaultMove(string a_direct)
     {
         // The default offset is along positive Y; text naming no axis gives no offset.
-        Vector3 a = new Vector3(0, m_dis, 0);
+        Vector3 offset = new Vector3(0, m_dis, 0);
 
         if (a_direct.Contains("X"))
         {
             if (a_direct.Contains("Po"))
             {
-                a = new Vector3(m_dis, 0, 0);
+                offset = new Vector3(m_dis, 0, 0);
             }
             else if (a_direct.Contains("Ne"))
             {
-                a = new Vector3(-m_dis, 0, 0);
+                offset = new Vector3(-m_dis, 0, 0);
             }
         }
         else if (a_direct.Contains("Y"))
         {
             if (a_direct.Contains("Po"))
             {
-                a = new Vector3(0, m_dis, 0);
+                offset = new Vector3(0, m_dis, 0);
             }
             else if (a_direct.Contains("Ne"))
             {
-                a = new Vector3(0, -m_dis, 0);
+                offset = new Vector3(0, -m_dis, 0);
             }
         }
         else if (a_direct.Contains("Z"))
         {
             if (a_direct.Contains("Po"))
             {
-                a = new Vector3(0, 0, m_dis);
+                offset = new Vector3(0, 0, m_dis);
             }
             else if (a_direct.Contains("Ne"))
             {
-                a = new Vector3(0, 0, -m_dis);
+                offset = new Vector3(0, 0, -m_dis);
             }
         }
         else
         {
-            a = Vector3.zero;
+            offset = Vector3.zero;
         }
 
         // "Lo" applies the offset along the object's own axes through a temporary copy that is
@@ -653,14 +652,14 @@ public class AniSlideEvent : CachedComponentBase
         {
             GameObject l_obj = (GameObject)GameObject.Instantiate(this.CachedGameObject);
             Transform l_trans = l_obj.transform;
-            l_trans.Translate(a, Space.Self);
+            l_trans.Translate(offset, Space.Self);
 
             startMovePos = l_trans.localPosition;
             GameObject.Destroy(l_obj);
         }
         else
         {
-            startMovePos = CachedTransform.localPosition + a;
+            startMovePos = CachedTransform.localPosition + offset;
         }
         startMoveRot = CachedTransform.localRotation;
         endMovePos = CachedTransform.localPosition;

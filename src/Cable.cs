@@ -265,9 +265,9 @@ public class Cable : BaseComponent
 			for(int i=0; i<children.Count; i++){
 				string portKey = children[i].Attributes["key"].Value;
 				if(portKey.Length > 0){
-					GameObject prefab = (GameObject)GameObject.Instantiate(
+					GameObject portObject = (GameObject)GameObject.Instantiate(
 							Resources.Load("Prefab/Port/" + portKey, typeof(GameObject)));
-					Port port = prefab.GetComponent<Port>();
+					Port port = portObject.GetComponent<Port>();
                     port.CachedTransform.parent = CachedTransform;
                     port.CachedTransform.localPosition = Common.StringToVector(children[i].Attributes["p"].Value);
                     port.CachedTransform.localRotation = Common.StringToQuaternion(children[i].Attributes["q"].Value);
@@ -275,7 +275,7 @@ public class Cable : BaseComponent
 					port.name = children[i].Attributes["name"].Value;
 					ports.Add(port);
 					
-					SnapObject portSnap = prefab.GetComponent<SnapObject>();
+					SnapObject portSnap = portObject.GetComponent<SnapObject>();
 					if(portSnap != null){
 						portSnap.Refresh();
 					}
@@ -299,13 +299,13 @@ public class Cable : BaseComponent
 			if(CachedTransform.parent != null){
 				// A temporary child converts the world offset into the parent's local space, and
 				// it is destroyed at the end of the frame.
-				GameObject prefab = new GameObject();
-				Transform temp = prefab.transform;
+				GameObject tempObject = new GameObject();
+				Transform temp = tempObject.transform;
 				temp.position = depth + CachedTransform.parent.position;
 				temp.rotation = CachedTransform.parent.rotation;
 				temp.parent = CachedTransform.parent;
 				Depth = temp.localPosition;
-				Destroy(prefab);
+				Destroy(tempObject);
 			}
 		}
 		
@@ -451,8 +451,7 @@ public class Cable : BaseComponent
 
             XmlElement root = (XmlElement)xmldoc.SelectSingleNode("/Cable/Render");
 
-            string mesh = root.Attributes["mesh"].Value;
-			return mesh;
+            return root.Attributes["mesh"].Value;
         }
         catch (Exception)
         {

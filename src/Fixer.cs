@@ -372,7 +372,7 @@ public class Fixer : BaseComponent {
 			guiContext.tooltip = root.Attributes["series"].Value ;
 			
 			string str = root.Attributes["image"].Value ;
-			if(str.Length > 0) guiContext.image = (Texture)(Texture2D)Resources.Load("Texture/" + str, typeof(Texture2D)) ;
+			if(str.Length > 0) guiContext.image = (Texture2D)Resources.Load("Texture/" + str, typeof(Texture2D)) ;
 			return guiContext ;
 		}
 		catch(System.Exception) {
@@ -388,8 +388,7 @@ public class Fixer : BaseComponent {
 			xmldoc.Load(XmlReader.Create(sr)) ;
 			
 			XmlElement xmlrender = (XmlElement)xmldoc.SelectSingleNode("/Fixer/Render") ;
-			string str = xmlrender.Attributes["mesh"].Value ;
-			return str ;
+			return xmlrender.Attributes["mesh"].Value ;
 		}
 		catch(System.Exception) {
 			// A parse failure returns empty while a null asset returns null.

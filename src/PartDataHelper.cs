@@ -256,15 +256,15 @@ public class PartDataHelper : MonoBehaviour {
     /// Gets the image.
     /// </summary>
     /// <returns>The image.</returns>
-    /// <param name="key">Key.</param>
-    public Texture2D GetImage(string key)
+    /// <param name="partName">Part name.</param>
+    public Texture2D GetImage(string partName)
     {
         foreach (PartData category in partData)
         {
             foreach (PartDataUnit data in category.unit)
             {
                 // Compares against the display name, not unit.key.
-                if (key.Equals(data.name))
+                if (partName.Equals(data.name))
                 {
                     return data.texture;
                 }   

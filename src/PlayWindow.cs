@@ -400,21 +400,21 @@ public class PlayWindow : Window {
     /// <summary>
     /// Raises the slider change event.
     /// </summary>
-    /// <param name="a_step">The step.</param>
-    void OnSliderChange(float a_step)
+    /// <param name="a_value">The slider value.</param>
+    void OnSliderChange(float a_value)
     {
-        // a_step is the slider fraction. With 10 events, 0.3 gives index 3 and currentIndex 7.
-        // Index 0 gives value 10, which the range check rejects, so only indexes 1..eventCount are
+        // a_value is the slider fraction. With 10 events, 0.3 gives step 3 and currentIndex 7.
+        // Step 0 gives newIndex 10, which the range check rejects, so only steps 1..eventCount are
         // applied.
-        int index = Mathf.RoundToInt(a_step * robot.aniSlideShow.eventCount);
-        int prevIndex = robot.aniSlideShow.eventCount - robot.aniSlideShow.currentIndex;
+        int step = Mathf.RoundToInt(a_value * robot.aniSlideShow.eventCount);
+        int currentStep = robot.aniSlideShow.eventCount - robot.aniSlideShow.currentIndex;
 
         // Slider values that round to the step already shown are ignored.
-        if (index != prevIndex)
+        if (step != currentStep)
         {
-            int value = robot.aniSlideShow.eventCount - index;
+            int newIndex = robot.aniSlideShow.eventCount - step;
 
-            if (value >= 0 && value < robot.aniSlideShow.eventCount)
+            if (newIndex >= 0 && newIndex < robot.aniSlideShow.eventCount)
             {
                 // Dragging pauses playback and opens the pause window before jumping.
                 _playing = false;
@@ -424,7 +424,7 @@ public class PlayWindow : Window {
                 _playButton.labelColorControllers[1].CachedGameObject.SetActive(false);
                 _pauseWindow.Open();
                 
-                robot.aniSlideShow.currentIndex = value;
+                robot.aniSlideShow.currentIndex = newIndex;
 
                 OnPlayingEventChanged(robot.aniSlideShow.currentEvent);
             }

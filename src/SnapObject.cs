@@ -232,7 +232,7 @@ public class SnapObject : CachedComponentBase
 
 		float snapJointAngle = Vector3.Angle(handle1, handle2); 
 		Vector3 snapJointAxis = Vector3.Cross(handle1, handle2);
-		Vector3 tr1 = snapPoint1.CachedTransform.position;
+		Vector3 pivot = snapPoint1.CachedTransform.position;
 
 		SnapObject so = SnapObject.GetFinalParent(snapPoint1.GetComponent<SnapObject>(), a_base);
 		GameObject goNew = new GameObject();
@@ -240,7 +240,7 @@ public class SnapObject : CachedComponentBase
 		trNew.position = so.CachedTransform.position;
 		trNew.rotation = so.CachedTransform.rotation;
 		trNew.parent = so.CachedTransform.parent;
-		trNew.RotateAround(tr1, snapJointAxis, snapJointAngle);
+		trNew.RotateAround(pivot, snapJointAxis, snapJointAngle);
 
 		return goNew;
 	}

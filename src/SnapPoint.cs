@@ -246,24 +246,24 @@ public class SnapPoint : CachedComponentBase
 				{
 					// Follows snapTo and otherSnapPoint links through the chain until a point with
 					// the same step is found.
-					SnapPoint linkedJointAngle = this;
+					SnapPoint linkedPoint = this;
 					while (true)
 					{
-						linkedJointAngle = linkedJointAngle.snapTo;
-						if (linkedJointAngle == null)
+						linkedPoint = linkedPoint.snapTo;
+						if (linkedPoint == null)
 							break;
 
-						if (linkedJointAngle.unitJointAngle == unitJointAngle)
+						if (linkedPoint.unitJointAngle == unitJointAngle)
 						{
 							unitAngle = unitJointAngle;
 							break;
 						}
 
-						linkedJointAngle = linkedJointAngle.otherSnapPoint;
-						if (linkedJointAngle == null)
+						linkedPoint = linkedPoint.otherSnapPoint;
+						if (linkedPoint == null)
 							break;
 
-						if (linkedJointAngle.unitJointAngle == unitJointAngle)
+						if (linkedPoint.unitJointAngle == unitJointAngle)
 						{
 							unitAngle = unitJointAngle;
 							break;
