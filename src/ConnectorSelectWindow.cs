@@ -134,7 +134,7 @@ public class ConnectorSelectWindow : SelectWindow
 				foreach(UIItemBase ib in _List_01.PickedItems)
 				{
 					DataListItem item = ib.GetData();
-					_selectedFilters.Add((string)item.attributes[0]);
+					_selectedFilters.Add((string)item.attributes[(int)CategoryCollum.Name]);
 				}
 				ReloadMainList();
 			};
@@ -227,9 +227,9 @@ public class ConnectorSelectWindow : SelectWindow
 				{
 					if(!pd.unit[i].tooltip.Contains(str)) continue;
 
-					item.attributes[0] = pd.unit[i].texture;
-					item.attributes[1] = pd.unit[i].asset;
-					item.attributes[2] = pd.unit[i].tooltip;
+					item.attributes[(int)PartCollum.Image] = pd.unit[i].texture;
+					item.attributes[(int)PartCollum.Textasset] = pd.unit[i].asset;
+					item.attributes[(int)PartCollum.Tooltip] = pd.unit[i].tooltip;
 
 					_MainList.AddItem();
 					_MainList.Bind(index, item);
@@ -280,8 +280,7 @@ public class ConnectorSelectWindow : SelectWindow
 		}
 
 		DataListItem item = _MainList.PickedFirst.GetData();
-		TextAsset xml = (TextAsset)item.attributes[1];
-		_selectedPart = xml;
+		_selectedPart = (TextAsset)item.attributes[(int)PartCollum.Textasset];
 
 		var guic = default(GUIContent);
 		if(_connectType == ConnectType.Fixer)
@@ -303,41 +302,41 @@ public class ConnectorSelectWindow : SelectWindow
 		if(_search != null && _search.selected)
 			return;
 
-		var tmpPart = default(TextAsset);
+		var recalledPart = default(TextAsset);
 		// Key n recalls the n-th most recent pick, 1 being the newest; other keys do nothing.
 		if(Input.GetKeyDown(KeyCode.Alpha1) || Input.GetKeyDown(KeyCode.Keypad1))
 		{
 			if(_recentPart[(int)_connectType].Count > 0)
 			{
-				tmpPart = _recentPart[(int)_connectType][_recentPart[(int)_connectType].Count - 1];
+				recalledPart = _recentPart[(int)_connectType][_recentPart[(int)_connectType].Count - 1];
 			}
 		}
 		else if(Input.GetKeyDown(KeyCode.Alpha2) || Input.GetKeyDown(KeyCode.Keypad2))
 		{
 			if(_recentPart[(int)_connectType].Count > 1)
 			{
-				tmpPart = _recentPart[(int)_connectType][_recentPart[(int)_connectType].Count - 2];
+				recalledPart = _recentPart[(int)_connectType][_recentPart[(int)_connectType].Count - 2];
 			}
 		}
 		else if(Input.GetKeyDown(KeyCode.Alpha3) || Input.GetKeyDown(KeyCode.Keypad3))
 		{
 			if(_recentPart[(int)_connectType].Count > 2)
 			{
-				tmpPart = _recentPart[(int)_connectType][_recentPart[(int)_connectType].Count - 3];
+				recalledPart = _recentPart[(int)_connectType][_recentPart[(int)_connectType].Count - 3];
 			}
 		}
 		else if(Input.GetKeyDown(KeyCode.Alpha4) || Input.GetKeyDown(KeyCode.Keypad4))
 		{
 			if(_recentPart[(int)_connectType].Count > 3)
 			{
-				tmpPart = _recentPart[(int)_connectType][_recentPart[(int)_connectType].Count - 4];
+				recalledPart = _recentPart[(int)_connectType][_recentPart[(int)_connectType].Count - 4];
 			}
 		}
 		else if(Input.GetKeyDown(KeyCode.Alpha5) || Input.GetKeyDown(KeyCode.Keypad5))
 		{
 			if(_recentPart[(int)_connectType].Count > 4)
 			{
-				tmpPart = _recentPart[(int)_connectType][_recentPart[(int)_connectType].Count - 5];
+				recalledPart = _recentPart[(int)_connectType][_recentPart[(int)_connectType].Count - 5];
 			}
 		}
 		else
@@ -345,11 +344,11 @@ public class ConnectorSelectWindow : SelectWindow
 			return;
 		}
 
-		if(tmpPart == null)
+		if(recalledPart == null)
 			return ;
 
-		Debug.Log("selected index : " + _recentPart[(int)_connectType].IndexOf(tmpPart));
-		_selectedPart = tmpPart;
+		Debug.Log("selected index : " + _recentPart[(int)_connectType].IndexOf(recalledPart));
+		_selectedPart = recalledPart;
 		// Confirming also moves the recalled part to the newest slot.
 		okButton.onClick();
 	}

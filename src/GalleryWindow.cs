@@ -38,7 +38,7 @@ public class GalleryWindow : Window {
 	public UIList3 _robotList;
 
 	public LocalizedLabel levelLabel;
-	public int selectedCategoryIndex;
+	public int selectedRobotIndex;
 	
 	public UITexture _image;
 	public UILabel _label;
@@ -68,11 +68,11 @@ public class GalleryWindow : Window {
 		_robotList.onPick = (UIItemBase itembase) => {
 			Debug.Log("index!! : " + itembase.ItemIndex.ToString() + " and : " + itembase.SelectedState);
 			
-			// selectedCategoryIndex holds the index of the last picked robot row, despite its
-			// name. A pick that returns the row to Normal keeps the old index.
+			// selectedRobotIndex holds the index of the last picked robot row. A pick that returns
+			// the row to Normal keeps the old index.
 			if(itembase.SelectedState != SelectedState.Normal)
 			{
-				selectedCategoryIndex = itembase.ItemIndex;	
+				selectedRobotIndex = itembase.ItemIndex;	
 			}
 			
 			DrawSelectedRobot();
@@ -80,7 +80,7 @@ public class GalleryWindow : Window {
 		
 		// A double click hands off to whichever object handles "MethodHandle"; if none does,
 		// nothing happens.
-		_robotList.onDoublePick = item => SingletonBase<GUIMainBase>.Instance.SendMessage( "MethodHandle", MethodName.Gallery, SendMessageOptions.DontRequireReceiver);
+		_robotList.onDoublePick = item => GUIMainBase.Instance.SendMessage( "MethodHandle", MethodName.Gallery, SendMessageOptions.DontRequireReceiver);
 	}
 	
 	protected override void Start()
@@ -160,16 +160,16 @@ public class GalleryWindow : Window {
 				
 				if(_dgnData != null)
 				{
-					DataListItem _data2= new DataListItem(3);
+					DataListItem _robotItem= new DataListItem(3);
 					
 					for(int j = 0; j < _dgnData.unit.Length; j++)
 					{
-						_data2.attributes[(int)RobotCollum.Name] = _dgnData.unit[j].name;
-						_data2.attributes[(int)RobotCollum.Textasset] = _dgnData.unit[j].asset;
-						_data2.attributes[(int)RobotCollum.Image] = _dgnData.unit[j].texture;
+						_robotItem.attributes[(int)RobotCollum.Name] = _dgnData.unit[j].name;
+						_robotItem.attributes[(int)RobotCollum.Textasset] = _dgnData.unit[j].asset;
+						_robotItem.attributes[(int)RobotCollum.Image] = _dgnData.unit[j].texture;
 						
 						_robotList.AddItem();
-						_robotList.Bind( _index, _data2 );
+						_robotList.Bind( _index, _robotItem );
 						// Tooltips are set only on this branch. Rows from the Resources branch
 						// have no tooltip for DrawSelectedRobot to show.
 						_robotList.items[_index++].tooltipText = _dgnData.unit[j].asset.name;
@@ -177,22 +177,21 @@ public class GalleryWindow : Window {
 					
 				}else{
 					
-					// Reads the Path slot through a SeriesCollum index. Both enums put Path at 1.
-					string _path = "XML/Robot/" + _data.attributes[(int)SeriesCollum.Path];
+					string _path = "XML/Robot/" + _data.attributes[(int)CategotyCollum.Path];
 					UnityEngine.Object[] _robotAssets = Resources.LoadAll(_path, typeof(TextAsset)) ;
 					
-					DataListItem _data2= new DataListItem(3);
+					DataListItem _robotItem= new DataListItem(3);
 					
 					for(int j = 0; j < _robotAssets.Length; j++)
 					{
 						TextAsset ta = (TextAsset) _robotAssets[j];
 						
-						_data2.attributes[(int)RobotCollum.Image] = Robot.SmallImageFromAsset(ta);
-						_data2.attributes[(int)RobotCollum.Name] = Robot.PreviewNameFromAsset(ta);
-						_data2.attributes[(int)RobotCollum.Textasset] = ta;
+						_robotItem.attributes[(int)RobotCollum.Image] = Robot.SmallImageFromAsset(ta);
+						_robotItem.attributes[(int)RobotCollum.Name] = Robot.PreviewNameFromAsset(ta);
+						_robotItem.attributes[(int)RobotCollum.Textasset] = ta;
 						
 						_robotList.AddItem();
-						_robotList.Bind( _index++, _data2 );
+						_robotList.Bind( _index++, _robotItem );
 					}
 				}
 				
@@ -206,8 +205,7 @@ public class GalleryWindow : Window {
 		_robotList.AutoScroll();
 		
 		if(_examCount != null) {
-			string _totalvalue = _robotList.items.Count.ToString();
-			_examCount.text = _totalvalue;
+			_examCount.text = _robotList.items.Count.ToString();
 		}
 	}
 	
@@ -221,9 +219,9 @@ public class GalleryWindow : Window {
 		// empty.
 		string _category = _categoryList.PickedItems.Count == 1 ? _categoryList.PickedFirst.GetData<string>((int)CategotyCollum.Name) : string.Empty;
 		
-		// Uses selectedCategoryIndex, not the picked row, so the label can lag behind the image
+		// Uses selectedRobotIndex, not the picked row, so the label can lag behind the image
 		// until a pick updates the index.
-		levelLabel.text = _robotList.items[selectedCategoryIndex].tooltipText;
+		levelLabel.text = _robotList.items[selectedRobotIndex].tooltipText;
 		
 		levelLabel.text = _category + " : " + levelLabel.text;
 		

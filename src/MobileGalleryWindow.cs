@@ -10,9 +10,9 @@ public class MobileGalleryWindow : GalleryWindow
         // (12)"; otherwise it is left unchanged.
         if (_categoryList.PickedItems.Count > 0)
         {
-            string local = _categoryList.PickedFirst.GetData<string>(0);
-            local = local + "  (" + _robotList.items.Count.ToString() + ")";
-            categoryName.text = local;
+            string text = _categoryList.PickedFirst.GetData<string>((int)CategotyCollum.Name);
+            text = text + "  (" + _robotList.items.Count.ToString() + ")";
+            categoryName.text = text;
         }
     }
 }

@@ -142,9 +142,7 @@ public class PartList : SingletonBase<PartList>
 		{
 			float _num = CountNumber( _tables[i] );
 			
-			// A format string with no arguments, so the name comes back as it is, unless it
-			// contains braces.
-			_categoryItem.attributes[(int)CategotyCollum.Name ] = string.Format( _categoryNames[i]);
+			_categoryItem.attributes[(int)CategotyCollum.Name ] = _categoryNames[i];
 			_categoryItem.attributes[(int)CategotyCollum.Path ] = _categoryNames[i];
 			
 			// Fractional totals are cut off. For example, 3 half-counted cables give 1.5, shown as
@@ -179,7 +177,7 @@ public class PartList : SingletonBase<PartList>
 			return;
 		}
 		
-		Transform child = go.transform;
+		Transform trans = go.transform;
 		
 		Part part = go.GetComponent<Part>();
 		
@@ -251,7 +249,7 @@ public class PartList : SingletonBase<PartList>
 		}
 		
 		// Recurses through the whole hierarchy, so parts nested under other parts are counted too.
-		foreach( Transform tr in child )
+		foreach( Transform tr in trans )
 		{
 			InspectObject( tr.gameObject);
 		}
@@ -275,7 +273,7 @@ public class PartList : SingletonBase<PartList>
 					{
 						foreach( KeyValuePair<string, float> data in _tables[j] )
 						{
-							GUIContent img;
+							GUIContent content;
 							string _path;
 							
 							// The resource folder depends on the category: fixers and cables have
@@ -283,23 +281,21 @@ public class PartList : SingletonBase<PartList>
 							if(_categoryNames[j].Equals("Fixer") )
 							{
 								_path = "XML/Fixer/"+ data.Key;
-								img = Fixer.GUIContentsFromAsset( (TextAsset) Resources.Load( _path, typeof( TextAsset )));
+								content = Fixer.GUIContentsFromAsset( (TextAsset) Resources.Load( _path, typeof( TextAsset )));
 							}else if(_categoryNames[j].Equals("Cable")){
 								_path = "XML/Cable/" + data.Key;
-								img = Cable.GUIContentsFromAsset( (TextAsset) Resources.Load( _path, typeof( TextAsset )) );
+								content = Cable.GUIContentsFromAsset( (TextAsset) Resources.Load( _path, typeof( TextAsset )) );
 							}else{
 								_path = "XML/Part/"+ (string) _data.attributes[(int)CategotyCollum.Path]  +"/" + data.Key;
-								img = Part.GUIContentsFromAsset( (TextAsset) Resources.Load( _path, typeof( TextAsset )));
+								content = Part.GUIContentsFromAsset( (TextAsset) Resources.Load( _path, typeof( TextAsset )));
 							}
-							
-							float _count = data.Value;
 							
 							DataListItem _item = new DataListItem(3);
 							
-							_item.attributes[(int)PartCollum.Image] = img.image;
-							_item.attributes[(int)PartCollum.Name] = img.text;
+							_item.attributes[(int)PartCollum.Image] = content.image;
+							_item.attributes[(int)PartCollum.Name] = content.text;
 							// The float is shown as it is, so a count of 1.5 reads "x 1.5".
-							_item.attributes[(int)PartCollum.Count] = "x " + _count;
+							_item.attributes[(int)PartCollum.Count] = "x " + data.Value;
 							
 							_partsList.AddItem();
 							_partsList.Bind( _index++, _item );

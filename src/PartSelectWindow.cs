@@ -9,7 +9,7 @@ public class PartSelectWindow : SelectWindow
 {	
 	public PartDataHelper _dataSet;
 	private List<TextAsset> _recentPart;
-	private int _recentCount; 
+	private int _recentMaxCount; 
 	public string _partPath = "XML/Part/";
 	
     protected override void Awake()
@@ -49,13 +49,13 @@ public class PartSelectWindow : SelectWindow
 			if(_selectedPart != null)
 			{
 				// A repicked part is moved to the end rather than duplicated; when the list is
-				// full, the oldest entry at index 0 is dropped, so at most _recentCount (5)
+				// full, the oldest entry at index 0 is dropped, so at most _recentMaxCount (5)
 				// entries remain.
 				if(_recentPart.Contains(_selectedPart))
 				{
 					_recentPart.Remove(_selectedPart);
 				}
-				else if(_recentPart.Count >= _recentCount)
+				else if(_recentPart.Count >= _recentMaxCount)
 				{
 					_recentPart.RemoveAt(0);
 				}
@@ -74,7 +74,7 @@ public class PartSelectWindow : SelectWindow
 		filters = _dataSet.m_series;
 		_searchName = string.Empty;
 		_recentPart = new List<TextAsset>();
-		_recentCount = 5;
+		_recentMaxCount = 5;
 		
 		if(_List_01 != null)
 		{
@@ -154,15 +154,15 @@ public class PartSelectWindow : SelectWindow
 		{
 			// Remains true unless the previously selected part is found and still available, in
 			// which case the selection is kept instead of reset.
-			bool isInFilter = true;
+			bool resetSelection = true;
 			int count = 0;
 			for(int i=0; i<_List_01.PickedItems.Count;++i)
 			{
 				DataListItem data = _List_01.PickedItems[i].GetData();
 				PartData datas = null;
 				
-				string _path = (string)data.attributes[(int)CategoryCollum.Name];
-				datas = _dataSet.GetPartData(_path);
+				string category = (string)data.attributes[(int)CategoryCollum.Name];
+				datas = _dataSet.GetPartData(category);
 				// One item buffer is reused for every row; Bind is called right after each fill,
 				// before the next fill overwrites it.
 				DataListItem itemData = new DataListItem(4);
@@ -204,7 +204,7 @@ public class PartSelectWindow : SelectWindow
 								{
 									if( (_selectedPart == datas.unit[j].asset) && (datas.unit[j].remains != 0) )
 									{
-										isInFilter = false;
+										resetSelection = false;
 										_MainList.ForceMultiPick(count-1);
 									}	
 								}
@@ -216,7 +216,7 @@ public class PartSelectWindow : SelectWindow
 			}
 			
 			_MainList.UpdateItems();
-			if(isInFilter)
+			if(resetSelection)
 			{
 				_ResetSelectedPart();
 			}
@@ -266,10 +266,7 @@ public class PartSelectWindow : SelectWindow
 		
 		DataListItem data = _MainList.PickedFirst.GetData();
 		
-		TextAsset texAsset = (TextAsset)data.attributes[(int)PartCollum.Textasset];
-				
-		
-		_selectedPart = texAsset;
+		_selectedPart = (TextAsset)data.attributes[(int)PartCollum.Textasset];
 		
 		GUIContent gui = Part.GUIContentsFromAsset(_selectedPart);
 		_image.mainTexture = gui.image;
@@ -290,42 +287,42 @@ public class PartSelectWindow : SelectWindow
 		if(_search != null && _search.selected)
 			return;
 		
-		TextAsset _newText = null;
+		TextAsset recalledPart = null;
 		// Key 1 is the most recent confirmed part, key 5 the fifth most recent; a key with no
 		// stored entry does nothing.
 		if (Input.GetKeyDown(KeyCode.Alpha1) || Input.GetKeyDown(KeyCode.Keypad1))
 			{
 				if(_recentPart.Count > 0)
 				{
-				_newText = _recentPart[_recentPart.Count-1];
+				recalledPart = _recentPart[_recentPart.Count-1];
 				}
 			}
 		else if (Input.GetKeyDown(KeyCode.Alpha2) || Input.GetKeyDown(KeyCode.Keypad2))
 			{
 				if(_recentPart.Count > 1)
 				{
-				_newText = _recentPart[_recentPart.Count-2];
+				recalledPart = _recentPart[_recentPart.Count-2];
 				}
 			}
 		else if (Input.GetKeyDown(KeyCode.Alpha3) || Input.GetKeyDown(KeyCode.Keypad3))
 			{
 				if(_recentPart.Count > 2)
 				{
-				_newText = _recentPart[_recentPart.Count-3];
+				recalledPart = _recentPart[_recentPart.Count-3];
 				}
 			}
 		else if (Input.GetKeyDown(KeyCode.Alpha4) || Input.GetKeyDown(KeyCode.Keypad4))
 			{
 				if(_recentPart.Count > 3)
 				{
-				_newText = _recentPart[_recentPart.Count-4];
+				recalledPart = _recentPart[_recentPart.Count-4];
 				}
 			}
 		else if (Input.GetKeyDown(KeyCode.Alpha5) || Input.GetKeyDown(KeyCode.Keypad5))
 			{
 				if(_recentPart.Count > 4)
 				{
-				_newText = _recentPart[_recentPart.Count-5];
+				recalledPart = _recentPart[_recentPart.Count-5];
 				}
 			}
 		else
@@ -333,12 +330,12 @@ public class PartSelectWindow : SelectWindow
 			return;
 		}
 		
-		if(_newText == null)
+		if(recalledPart == null)
 		{
 			return;
 		}
 		
-		_selectedPart = _newText;
+		_selectedPart = recalledPart;
 		// Confirming also moves this part to the end of the recent list, so key 1 then refers to
 		// it.
 		okButton.onClick();

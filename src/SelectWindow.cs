@@ -158,9 +158,9 @@ public class SelectWindow : Window
 		}
 	}
 	
-	public virtual void Open(string _change)
+	public virtual void Open(string _meshName)
 	{
-		_meshNameToChange = _change;
+		_meshNameToChange = _meshName;
         base.Open();
 	}
 	
@@ -173,18 +173,18 @@ public class SelectWindow : Window
 	
 	#region commonized methods
 	
-	protected void _LoadList(UIList3 _list, string[] _base)
+	protected void _LoadList(UIList3 _list, string[] _names)
 	{
-		if(_list == null || _base == null)
+		if(_list == null || _names == null)
 			return;
 
         _list.Clear();
 		// One buffer is reused for all rows; each is bound right after being filled.
 		DataListItem temp = new DataListItem(3);
-		for(int i=0; i<_base.Length; ++i)
+		for(int i=0; i<_names.Length; ++i)
 		{
-			temp.attributes[(int)CategoryCollum.Name] 	= _base [i];
-			temp.attributes[(int)CategoryCollum.Path] 	= _base [i];
+			temp.attributes[(int)CategoryCollum.Name] 	= _names [i];
+			temp.attributes[(int)CategoryCollum.Path] 	= _names [i];
 			temp.attributes[(int)CategoryCollum.IsCheck] = false;
 			
 			_list.AddItem();
@@ -236,13 +236,13 @@ public class SelectWindow : Window
 		if(_list == null)
 			return false;
 		
-		bool flag = true;
+		bool allChecked = true;
 		for (int i = 0; i < _list.items.Count; ++i)
 		{
-			flag &= (bool)_list.items[i].GetData().attributes[(int)CategoryCollum.IsCheck];
+			allChecked &= (bool)_list.items[i].GetData().attributes[(int)CategoryCollum.IsCheck];
 		}
 		
-		return flag;
+		return allChecked;
 	}
 	
 	protected void _ResetSearch()

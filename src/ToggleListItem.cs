@@ -7,7 +7,7 @@ using UnityEngine;
 /// </summary>
 public class ToggleListItem : UIListItem3
 {
-	private const int CheckColumn = 2;
+	private const int CheckColumn = (int)SelectWindow.CategoryCollum.IsCheck;
 
 	private bool _syncing;
 
