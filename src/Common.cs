@@ -55,13 +55,12 @@ public class Common
         return val;
     }
     
-    public static Matrix4x4 StringToMatrix(string T)
+    public static Matrix4x4 StringToMatrix(string text)
     {
         // Uses the current culture's float format, so values saved with a decimal comma won't
         // split back correctly.
-        string[] values = T.Split(',');
-    	Matrix4x4 mat;
-        mat = new Matrix4x4();
+        string[] values = text.Split(',');
+        Matrix4x4 mat = new Matrix4x4();
         mat[0, 0] = float.Parse(values[0]);//row column
         mat[0, 1] = float.Parse(values[1]);
         mat[0, 2] = float.Parse(values[2]);
@@ -87,8 +86,7 @@ public class Common
     public static Vector3 StringToVector(string pos)
     {
 		string[] values = pos.Split(',');
-		Vector3 vector = new Vector3(float.Parse(values[0]), float.Parse(values[1]), float.Parse(values[2]));
-		return vector;
+		return new Vector3(float.Parse(values[0]), float.Parse(values[1]), float.Parse(values[2]));
     }
 	
 	public static string QuaternionToString(Quaternion quaternion)

@@ -24,7 +24,6 @@ public class GUIButtonController : CachedComponentBase
 	public bool includeChildren;
 
 	int	_buttonCode;
-	bool _codeOk;
 	bool mStarted;
 	bool mHighlighted;
 
@@ -33,17 +32,17 @@ public class GUIButtonController : CachedComponentBase
 	{
 		// Fills in a missing target and the name "default" from the shared handler set up in the
 		// scene.
-		if (SingletonBase<ButtonMethodHandle>.Instance != null)
+		if (ButtonMethodHandle.Instance != null)
 		{
-			if (target == null && SingletonBase<ButtonMethodHandle>.Instance._targetObject != null)
+			if (target == null && ButtonMethodHandle.Instance._targetObject != null)
 			{
-				target = SingletonBase<ButtonMethodHandle>.Instance._targetObject;
+				target = ButtonMethodHandle.Instance._targetObject;
 			}
 			if (string.IsNullOrEmpty(functionName) || functionName.Equals("default"))
 			{
-				if (!string.IsNullOrEmpty(SingletonBase<ButtonMethodHandle>.Instance._methodName))
+				if (!string.IsNullOrEmpty(ButtonMethodHandle.Instance._methodName))
 				{
-					functionName = SingletonBase<ButtonMethodHandle>.Instance._methodName;
+					functionName = ButtonMethodHandle.Instance._methodName;
 				}
 			}
 		}
@@ -184,7 +183,6 @@ public class GUIButtonController : CachedComponentBase
 		// Keeps only the digits of the name, so "Btn12" gives 12; a name with no digits fails to
 		// parse.
 		string number = Regex.Replace(CachedGameObject.name, @"\D", string.Empty);
-		_codeOk = int.TryParse(number, out _buttonCode);
-		return _codeOk;
+		return int.TryParse(number, out _buttonCode);
 	}
 }

@@ -123,12 +123,12 @@ public class GUIMobile : GUIMainMiddle
                     // blank save name.
                     if (fw.FileOrDirectory)
                     {
-                        string fileName = fw.CurrentOpenPath;
-                        if (!string.IsNullOrEmpty(fileName))
+                        string path = fw.CurrentOpenPath;
+                        if (!string.IsNullOrEmpty(path))
                         {
-                            Debug.Log("FileName : " + fileName);
-                            StartCoroutine(OpenPath(fileName));
-                            Configuration.SetValue("dialogPathKey", Path.GetDirectoryName(fileName));
+                            Debug.Log("FileName : " + path);
+                            StartCoroutine(OpenPath(path));
+                            Configuration.SetValue("dialogPathKey", Path.GetDirectoryName(path));
                         }
                     }
                     else
@@ -174,8 +174,7 @@ public class GUIMobile : GUIMainMiddle
     /// </summary>
     IEnumerator OpenExample()
     {
-        TextAsset m_asset = null;
-        m_asset = _galleryWindow.selectedAsset;
+        TextAsset m_asset = _galleryWindow.selectedAsset;
 
         if (m_asset == null)
         {

@@ -25,13 +25,13 @@ public class HelpWindow : Window {
 		
 		// The language code is read before SetHelpData so the matching set is chosen. Language
 		// changes later repeat the same step.
-		_code = SingletonBase<Localization>.Instance.currentLanguageCode;
+		_code = Localization.Instance.currentLanguageCode;
 		
 		SetHelpData();
 		
 		
-		SingletonBase<Localization>.Instance.onChangeLanguage += language => {
-			_code = SingletonBase<Localization>.Instance.currentLanguageCode;
+		Localization.Instance.onChangeLanguage += language => {
+			_code = Localization.Instance.currentLanguageCode;
 			SetHelpData();
 			// An open window goes on with the first page of the new set.
 			if(IsOpened) Open();

@@ -75,7 +75,7 @@ public class Localization : SingletonBase<Localization>
 		// they are and _isReady false.
 		if(PlatformPluginsManager.IsMobile || PlatformPluginsManager.IsOSX)
 		{
-			TextAsset[] textAssets = SingletonBase<PlatformPluginsManager>.Instance.localizations;
+			TextAsset[] textAssets = PlatformPluginsManager.Instance.localizations;
 			
 			if( languageSelection != null )
 			{
@@ -112,13 +112,13 @@ public class Localization : SingletonBase<Localization>
 	public void ChangeLanguage( string language )
 	{
 		// Takes a SystemLanguage name, such as "Korean". Unknown names become "en".
-		var stringLanguage = ConvertSystemLanguageToIso639_1( language );
+		var languageCode = ConvertSystemLanguageToIso639_1( language );
 		// If the language is already active, this returns before the setter runs and the callback
 		// fires.
-		if( _code == stringLanguage )
+		if( _code == languageCode )
 			return;
 		
-		currentLanguageCode = stringLanguage;
+		currentLanguageCode = languageCode;
 		
 		Debug.Log("Change Langeuage Code : " + currentLanguageCode );
 		if( onChangeLanguage != null )
@@ -149,13 +149,13 @@ public class Localization : SingletonBase<Localization>
 		List<string> languagePathList = new List<string>();
 		
 		string[] filelist = System.IO.Directory.GetFiles(pathText);
-		foreach( string fileType in filelist )
+		foreach( string filePath in filelist )
 		{
-			string fileExtension =  System.IO.Path.GetExtension( fileType );
+			string fileExtension =  System.IO.Path.GetExtension( filePath );
 			if( fileExtension == ".txt" )
 			{
-				Debug.LogWarning("path : "  + fileType);
-				languagePathList.Add( fileType );
+				Debug.LogWarning("path : "  + filePath);
+				languagePathList.Add( filePath );
 			}
 		}
 		
@@ -233,7 +233,7 @@ public class Localization : SingletonBase<Localization>
 	static public string Localize (string key)
 	{
 		// With no instance, the key is returned unchanged.
-		return SingletonBase<Localization>.Instance != null ? SingletonBase<Localization>.Instance.Get(key) : key;
+		return Localization.Instance != null ? Localization.Instance.Get(key) : key;
 	}
 
 	/// <summary>

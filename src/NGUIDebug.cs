@@ -41,16 +41,16 @@ public class NGUIDebug : MonoBehaviour
 
 	static public void DrawBounds (Bounds b)
 	{
-		Vector3 min = b.center;
-		Vector3 max = b.center - b.extents;
-		Vector3 max2 = b.center + b.extents;
+		Vector3 center = b.center;
+		Vector3 min = b.center - b.extents;
+		Vector3 max = b.center + b.extents;
 
 		// Draws a red rectangle in the XY plane at the centre's depth, with corners at centre
 		// minus and plus extents. The z extent is ignored.
-		Debug.DrawLine(new Vector3(max.x, max.y, min.z), new Vector3(max2.x, max.y, min.z), Color.red);
-		Debug.DrawLine(new Vector3(max.x, max.y, min.z), new Vector3(max.x, max2.y, min.z), Color.red);
-		Debug.DrawLine(new Vector3(max2.x, max.y, min.z), new Vector3(max2.x, max2.y, min.z), Color.red);
-		Debug.DrawLine(new Vector3(max.x, max2.y, min.z), new Vector3(max2.x, max2.y, min.z), Color.red);
+		Debug.DrawLine(new Vector3(min.x, min.y, center.z), new Vector3(max.x, min.y, center.z), Color.red);
+		Debug.DrawLine(new Vector3(min.x, min.y, center.z), new Vector3(min.x, max.y, center.z), Color.red);
+		Debug.DrawLine(new Vector3(max.x, min.y, center.z), new Vector3(max.x, max.y, center.z), Color.red);
+		Debug.DrawLine(new Vector3(min.x, max.y, center.z), new Vector3(max.x, max.y, center.z), Color.red);
 	}
 
 	/// <summary>

@@ -53,7 +53,7 @@ public class PackageWindow : Window {
 	
 	private void DrawPackageList()
 	{
-		PartPackage packages = SingletonBase<PartPackage>.Instance;
+		PartPackage packages = PartPackage.Instance;
 		
 		PackagesList.Clear();
 		DataListItem packageItem = new DataListItem( 3 );		

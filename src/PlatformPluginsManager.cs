@@ -135,10 +135,10 @@ public class PlatformPluginsManager : SingletonBase<PlatformPluginsManager>
     {
         // The folder goes under the same "dialogPathKey" that GUIMobile writes and OSXFileWindow
         // reads as its start path.
-        string local = Path.GetDirectoryName(path);
-        GUIMainBase.Instance.fileWindow.CurrentDirectory = local;
+        string directory = Path.GetDirectoryName(path);
+        GUIMainBase.Instance.fileWindow.CurrentDirectory = directory;
         GUIMainBase.Instance.fileWindow.DoCachedDirectory = true;
-        Configuration.SetValue("dialogPathKey", local);
+        Configuration.SetValue("dialogPathKey", directory);
         GUIMainBase.Instance.fileWindow.Close();
         GUIMainBase.Instance.confirmWindow.Close();
     }

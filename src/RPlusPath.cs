@@ -134,9 +134,7 @@ public static class RPlusPath {
 	public static string ReEncode( string text ) {
 		// Normalises decomposed Unicode to composed form so the same file names compare equal
 		// across platforms.
-		string ret = PlatformPluginsManager.ConvertNfdToNfc( text );
-		
-		return ret;
+		return PlatformPluginsManager.ConvertNfdToNfc( text );
 	}
 	
 	

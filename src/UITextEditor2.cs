@@ -233,9 +233,9 @@ public class UITextEditor2 : UIControlBase
         if (!IsOpened)
             return;
 
-        if (SingletonBase<ScreenResolution>.Instance.rootUI != null)
+        if (ScreenResolution.Instance.rootUI != null)
             Gizmos.DrawWireCube(CachedTransform.position,
-                Size * SingletonBase<ScreenResolution>.Instance.rootUI.CachedTransform.localScale.y);
+                Size * ScreenResolution.Instance.rootUI.CachedTransform.localScale.y);
     }
 
     #region Control

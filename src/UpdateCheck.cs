@@ -89,10 +89,9 @@ public class UpdateCheck : SingletonBase<UpdateCheck>
                 proc.EnableRaisingEvents = true;
                 proc.Start();
 
-                var main = SingletonBase<GUIMainBase>.Instance;
                 // Quitting is allowed explicitly so the running application exits and the updater
                 // can replace files.
-                main.allowQuitting = true;
+                GUIMainBase.Instance.allowQuitting = true;
                 Application.Quit();
             }
             catch (Exception e)

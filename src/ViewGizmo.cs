@@ -56,7 +56,7 @@ public class ViewGizmo : CachedComponentBase
     {
         float x = 0;
 
-        if (SingletonBase<ScreenResolution>.Instance != null)
+        if (ScreenResolution.Instance != null)
         {
             // screenPos.x is relative to the scaled scene width centred on screen, so 0.5 is
             // always screen centre whatever the aspect ratio.

@@ -32,8 +32,7 @@ public class WMPlayer : SingletonBase<WMPlayer> {
 
 		// An empty path only stops playback and starts nothing.
 		if( string.IsNullOrEmpty( filePath ) == false ) {
-			string param = '"' + filePath + '"';
-			_wmPlayerProcess.StartInfo.Arguments = param;
+			_wmPlayerProcess.StartInfo.Arguments = '"' + filePath + '"';
 			_wmPlayerProcess.StartInfo.WindowStyle = ProcessWindowStyle.Minimized;
 			_wmPlayerProcess.Start();
 		}
